@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Test : MonoBehaviour 
+{
+	// Use this for initialization
+	void Start () 
+	{ 
+		Application.backgroundLoadingPriority = ThreadPriority.Low;
+		Application.LoadLevelAdditiveAsync("GameplayScene");
+	}
+}

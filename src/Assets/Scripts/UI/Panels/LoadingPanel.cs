@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class LoadingPanel : MonoBehaviour {
+	
+	public LoadingPanel()
+	{	
+	}
+
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MiningCart : MonoBehaviour {
+	
+	private void OnEnterWater()
+	{
+	}
+}
