@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Color (Unity engine): RGBA float colour.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -42,6 +41,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) { return o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
 		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+		public override string ToString() { return Mathf.Format("F3", "RGBA({0}, {1}, {2}, {3})", r, g, b, a); }
 	}
 }

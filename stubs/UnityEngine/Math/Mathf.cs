@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Mathf (Unity engine): float math helpers over System.MathF.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -47,6 +48,17 @@ namespace UnityEngine
 		public static float Repeat(float t, float length) { return t - Floor(t / length) * length; }
 		public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
 		public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360f); return d > 180f ? d - 360f : d; }
+		internal static string Format(string digits, string text, params float[] v)
+		{
+			string[] s = new string[v.Length];
+			for (int i = 0; i < v.Length; i++)
+			{
+				s[i] = v[i].ToString(digits, CultureInfo.InvariantCulture);
+				s[i] = s[i][0] == '-' && s[i].Trim('-', '0', '.').Length == 0 ? s[i].Substring(1) : s[i];
+			}
+			return string.Format(text, s);
+		}
+
 		public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Quaternion (Unity engine): rotations; Euler angles in degrees, applied Z, then X, then Y.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -40,7 +39,7 @@ namespace UnityEngine
 			{
 				f += 360f;
 			}
-			return f >= 360f ? 0f : f;
+			return f >= 360f || f == 0f ? 0f : f;
 		}
 
 		public static Quaternion Euler(float x, float y, float z)
@@ -111,7 +110,7 @@ namespace UnityEngine
 		}
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		public static float Angle(Quaternion a, Quaternion b) { return MathF.Acos(MathF.Min(MathF.Abs(Dot(a, b)), 1f)) * 2f * Mathf.Rad2Deg; }
+		public static float Angle(Quaternion a, Quaternion b) { float d = MathF.Abs(Dot(a, b)); return d > 0.999999f ? 0f : MathF.Acos(MathF.Min(d, 1f)) * 2f * Mathf.Rad2Deg; }
 
 		public static Quaternion Inverse(Quaternion q)
 		{
@@ -167,6 +166,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) { return o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w); }
 		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
+		public override string ToString() { return Mathf.Format("F1", "({0}, {1}, {2}, {3})", x, y, z, w); }
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Rect (Unity engine): 2D rectangle from x, y, width, height.
-using System.Globalization;
-
 namespace UnityEngine
 {
 	public struct Rect
@@ -23,6 +21,6 @@ namespace UnityEngine
 		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
 
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
+		public override string ToString() { return Mathf.Format("F2", "(x:{0}, y:{1}, width:{2}, height:{3})", x, y, width, height); }
 	}
 }

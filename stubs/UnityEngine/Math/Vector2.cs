@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Vector2 (Unity engine): 2D float vector, converts to and from Vector3.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -45,6 +44,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) { return o is Vector2 v && x.Equals(v.x) && y.Equals(v.y); }
 		public override int GetHashCode() { return HashCode.Combine(x, y); }
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y); }
+		public override string ToString() { return Mathf.Format("F1", "({0}, {1})", x, y); }
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Vector3 (Unity engine): 3D float vector with Unity's tolerant equality.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -56,6 +55,6 @@ namespace UnityEngine
 
 		public override bool Equals(object o) { return o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z); }
 		public override int GetHashCode() { return HashCode.Combine(x, y, z); }
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
+		public override string ToString() { return Mathf.Format("F1", "({0}, {1}, {2})", x, y, z); }
 	}
 }
