@@ -219,14 +219,21 @@ namespace UnityEngine
 
 		static void RunCoroutines()
 		{
-			foreach (Coroutine co in coroutines.ToArray())
+			for (bool stepped = true; stepped; )
 			{
-				if (co.done || co.lastFrame == Time.frames)
-					continue;
-				if (!co.owner)
-					co.done = true;
-				else if (co.waitingOn == null || !co.waitingOn.keepWaiting)
-					Step(co);
+				stepped = false;
+				foreach (Coroutine co in coroutines.ToArray())
+				{
+					if (co.done || co.lastFrame == Time.frames)
+						continue;
+					if (!co.owner)
+						co.done = true;
+					else if (co.waitingOn == null || !co.waitingOn.keepWaiting)
+					{
+						Step(co);
+						stepped = true;
+					}
+				}
 			}
 			coroutines.RemoveAll(co => co.done);
 		}
@@ -237,7 +244,7 @@ namespace UnityEngine
 				return null;
 			if (!owner.owner.live || !owner.owner.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
 			Coroutine co = new Coroutine { owner = owner, methodName = methodName };
@@ -261,7 +268,7 @@ namespace UnityEngine
 				}
 				catch (Exception ex)
 				{
-					Debug.LogError(ex);
+					LogException(ex);
 					co.done = true;
 					return;
 				}
@@ -480,13 +487,19 @@ namespace UnityEngine
 			}
 			try
 			{
-				result = method.Invoke(c, args);
+				result = method.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null);
 			}
-			catch (TargetInvocationException ex)
+			catch (Exception ex)
 			{
-				Debug.LogError(ex.InnerException);
+				LogException(ex);
 			}
 			return true;
+		}
+
+		// As Unity does, an exception in a script is printed and the frame goes on.
+		static void LogException(Exception ex)
+		{
+			Debug.LogError(string.Join("\n", Array.FindAll(ex.ToString().Split('\n'), line => !line.Contains(" System.Reflection.") && !line.Contains(" UnityEngine.Engine."))));
 		}
 
 		static MethodInfo[] Methods(Type type, string name)

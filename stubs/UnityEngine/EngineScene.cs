@@ -91,8 +91,19 @@ namespace UnityEngine
 
 		static bool Serialized(FieldInfo f)
 		{
-			return !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+			return !f.IsStatic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && SerializableType(f.FieldType)
 				&& (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+		}
+
+		// What Unity serializes: primitives, enums, strings, engine structs, Objects, [Serializable] classes, arrays and Lists of them.
+		static bool SerializableType(Type type)
+		{
+			if (type.IsArray)
+				return type.GetArrayRank() == 1 && SerializableType(type.GetElementType());
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				return SerializableType(type.GetGenericArguments()[0]);
+			return type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
+				|| (type.IsValueType && type.Assembly == stubs) || IsSerializableClass(type) || (type.IsValueType && type.IsDefined(typeof(SerializableAttribute), false));
 		}
 
 		static bool IsSerializableClass(Type type)
