@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.MeshRenderer (Unity engine): draws a mesh (placeholder; filled by the components piece).
+// Stand-in for UnityEngine.MeshRenderer (Unity engine): draws a mesh (nothing is drawn; see Renderer).
 namespace UnityEngine
 {
 	public class MeshRenderer : Renderer

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SkinnedMeshRenderer (Unity engine): draws a skinned mesh (placeholder; filled by the components piece).
+// Stand-in for UnityEngine.SkinnedMeshRenderer (Unity engine): draws a skinned mesh (nothing is drawn; see Renderer).
 namespace UnityEngine
 {
 	public class SkinnedMeshRenderer : Renderer

@@ -1,0 +1,47 @@
+// Stand-in for UnityEngine.Material (Unity engine): a shader, a color and named textures, kept as values.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Material : Object
+	{
+		internal Renderer instanceOf;
+		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+		public Shader shader;
+		public Color color = Color.white;
+
+		internal Material()
+		{
+		}
+
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+		}
+
+		public Material(Material source)
+		{
+			name = source.name;
+			shader = source.shader;
+			color = source.color;
+			textures = new Dictionary<string, Texture>(source.textures);
+		}
+
+		public Texture mainTexture
+		{
+			get { return GetTexture("_MainTex"); }
+			set { SetTexture("_MainTex", value); }
+		}
+
+		public void SetTexture(string propertyName, Texture texture)
+		{
+			textures[propertyName] = texture;
+		}
+
+		public Texture GetTexture(string propertyName)
+		{
+			Texture texture;
+			return textures.TryGetValue(propertyName, out texture) ? texture : null;
+		}
+	}
+}
