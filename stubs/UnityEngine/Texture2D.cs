@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Texture2D (Unity engine): an image's size only, no pixels.
+namespace UnityEngine
+{
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+	}
+}
