@@ -120,8 +120,7 @@ public class Tween : AbstractTween
 			TweenConfig.Property p = properties[i];
 			if (p.kind == TweenConfig.Kind.MaterialColor)
 			{
-				Color a = startColors[i], b = endColors[i];
-				((Material)target).color = new Color(a.r + (b.r - a.r) * e, a.g + (b.g - a.g) * e, a.b + (b.b - a.b) * e, a.a + (b.a - a.a) * e);
+				((Material)target).color = startColors[i] + (endColors[i] - startColors[i]) * e;
 				continue;
 			}
 			Vector3 v = starts[i] + (ends[i] - starts[i]) * e;

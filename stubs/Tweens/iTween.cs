@@ -196,10 +196,7 @@ public class iTween : MonoBehaviour
 			Vector3 position = PointOnPath(path, e);
 			Vector3 direction = position - transform.position;
 			if ((bool)(args["orienttopath"] ?? false) && direction.magnitude > 1e-5f)
-			{
-				direction = direction.normalized;
-				transform.rotation = Quaternion.Euler(-Mathf.Asin(direction.y) * Mathf.Rad2Deg, Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg, 0f);
-			}
+				transform.rotation = Quaternion.LookRotation(direction);
 			transform.position = position;
 			return;
 		}
