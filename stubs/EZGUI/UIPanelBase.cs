@@ -1,0 +1,7 @@
+// Stand-in for EZ GUI's UIPanelBase (AnBSoft plug-in): a panel (a child of a UIPanelManager, found by its object's name), with its index.
+using UnityEngine;
+
+public abstract class UIPanelBase : MonoBehaviour
+{
+	public int index;
+}

@@ -1,0 +1,72 @@
+// Stand-in for EZ GUI's UIPanelManager (AnBSoft plug-in): shows one of its child panels at a time. BringIn deactivates
+// the current panel and activates the named one (so their scripts get OnDisable/OnEnable) and prints "Panel: NAME".
+using UnityEngine;
+
+public class UIPanelManager : MonoBehaviour
+{
+	public enum MENU_DIRECTION
+	{
+		Auto
+	}
+
+	public static UIPanelManager instance;
+
+	UIPanelBase curPanel;
+
+	public UIPanelBase CurrentPanel
+	{
+		get { return curPanel; }
+	}
+
+	// The first of its panels that is active at the start is the current one.
+	void Awake()
+	{
+		if (instance == null)
+			instance = this;
+		for (int i = 0; i < transform.childCount && curPanel == null; i++)
+			if (transform.GetChild(i).gameObject.activeSelf)
+				curPanel = transform.GetChild(i).GetComponent<UIPanelBase>();
+	}
+
+	void OnDestroy()
+	{
+		if (instance == this)
+			instance = null;
+	}
+
+	public void BringIn(string panelName, MENU_DIRECTION dir)
+	{
+		BringIn(panelName);
+	}
+
+	public void BringIn(string panelName)
+	{
+		UIPanelBase panel = null;
+		for (int i = 0; i < transform.childCount && panel == null; i++)
+			if (transform.GetChild(i).name == panelName)
+				panel = transform.GetChild(i).GetComponent<UIPanelBase>();
+		if (panel == null)
+		{
+			Debug.Log("UIPanelManager " + name + " has no panel " + panelName);
+			return;
+		}
+		if (panel == curPanel && panel.gameObject.activeSelf)
+			return;
+		DismissImmediate();
+		curPanel = panel;
+		Debug.Log("Panel: " + panelName);
+		panel.gameObject.SetActive(true);
+	}
+
+	public void Dismiss()
+	{
+		DismissImmediate();
+	}
+
+	public void DismissImmediate()
+	{
+		if (curPanel != null)
+			curPanel.gameObject.SetActive(false);
+		curPanel = null;
+	}
+}
