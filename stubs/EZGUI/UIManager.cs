@@ -15,9 +15,10 @@ public class UIManager : MonoBehaviour
 		get
 		{
 			if (s_instance == null)
-				s_instance = FindObjectOfType(typeof(UIManager)) as UIManager;
-			if (s_instance == null)
-				s_instance = new GameObject("UIManager").AddComponent<UIManager>();
+			{
+				Object[] found = FindObjectsOfType(typeof(UIManager));
+				s_instance = found.Length > 0 ? (UIManager)found[0] : new GameObject("UIManager").AddComponent<UIManager>();
+			}
 			return s_instance;
 		}
 	}
