@@ -1,0 +1,20 @@
+using UnityEngine;
+using Xunit;
+
+public class LocalizationTests
+{
+	[Fact]
+	public void SpriteTextNamedByKeyShowsEnglishText()
+	{
+		Engine.Reset();
+		SpriteText text = null;
+		Engine.LoadScene(() =>
+		{
+			GameObject label = new GameObject("Generic.LongestRun");
+			text = label.AddComponent<SpriteText>();
+			label.AddComponent<SpriteTextLocalization>();
+		});
+		Engine.Frame();
+		Assert.Equal("Longest Run", text.Text);
+	}
+}
