@@ -262,7 +262,7 @@ IsScrollingToCoins=false;
 
 	public void requestToBuyItem(MoreCoinsItem moreCoinsScript)
 	{
-		if(moreCoinsScript.Type == MoreCoinsItem.PurchaseType.Facebook)	// Like Facebook page for coins
+		if(moreCoinsScript.Type == MoreCoinsItem.PurchaseType.LikeSurvivalRun)	// Like Facebook page for coins
 		{
 			GameState.Instance.IsLikedOnFacebook = true;
 

@@ -382,7 +382,7 @@ public class FlashSale : MonoBehaviour {
             storeItemIapPrice.Text = IAPSaleItem.priceDisplay.Text;
             storeItemDescription = IAPDescription;
             storeItemDescription.SetCharacterSize(iapStoreSaleCharacterSize);
-            storeItemDescription.Text = saleItemCost.ToString("n0") + (IAPSaleItem.currencyType == MoreCoinsItem.CurrencyType.Coin ? " " : " " + Localization.instance.Get("Generic.Grubs"));
+            storeItemDescription.Text = saleItemCost.ToString("n0") + (IAPSaleItem.currencyType == MoreCoinsItem.CurrencyType.Coins ? " " : " " + Localization.instance.Get("Generic.Grubs"));
             
         } else {
             storeItemIapPrice.Text = string.Empty;
@@ -638,7 +638,7 @@ public class FlashSale : MonoBehaviour {
     public string saleItemDescription {
         get {
             if (_IAPSale) {
-                return Localization.instance.Get("FlashSale.Popup.IAP").Replace("%N", saleItemOldCost.ToString("n0") + (IAPSaleItem.currencyType == MoreCoinsItem.CurrencyType.Coin ? " " + Localization.instance.Get("Generic.Coins").ToLowerInvariant() : " " + Localization.instance.Get("Generic.Grubs").ToLowerInvariant())).Replace("%M", (saleItemCost - saleItemOldCost).ToString("n0"));
+                return Localization.instance.Get("FlashSale.Popup.IAP").Replace("%N", saleItemOldCost.ToString("n0") + (IAPSaleItem.currencyType == MoreCoinsItem.CurrencyType.Coins ? " " + Localization.instance.Get("Generic.Coins").ToLowerInvariant() : " " + Localization.instance.Get("Generic.Grubs").ToLowerInvariant())).Replace("%M", (saleItemCost - saleItemOldCost).ToString("n0"));
             } else {
                 return saleItem.DescriptionText.Text;
             }
