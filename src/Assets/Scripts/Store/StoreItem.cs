@@ -42,7 +42,7 @@ public class StoreItem : MonoBehaviour
 	public SpriteText DescriptionText;
 	public SpriteText PriceText;
 	public SpriteText GrubPriceText;
-	public SpriteText LongBuyBar;
+	public GameObject LongBuyBar;
 	
 	static StoreItem()
 	{
@@ -103,26 +103,6 @@ public class StoreItem : MonoBehaviour
 		}
 	}
 	
-	private bool isEquipped
-	{
-		get
-		{
-			GameState gameState = GameState.Instance;
-			switch(Type)
-			{
-			case ItemType.Character:
-				return gameState.CurrentCharacter == GameState.GetCharacterIndex(SaveKey);
-			case ItemType.Flag:
-				return gameState.CurrentFlag == SaveKey;
-			case ItemType.Gear:
-			case ItemType.FBCreditGearPurchase:
-				return gameState.IsGearEquipped(SaveKeyStoreItemMap.GetGearBySaveKey(SaveKey));
-			default:
-				return false;
-			}
-		}
-	}
-	
 	void OnEnable()
 	{
 		ItemChanged += UpdateDisplay;
@@ -155,8 +135,7 @@ public class StoreItem : MonoBehaviour
 		}
 		if(LongBuyBar != null)
 		{
-			LongBuyBar.Text = Localization.instance.Get(Type == ItemType.PowerUp ? "Store.FullyUpgraded" : isEquipped ? "Store.Equipped" : "Store.Owned");
-			LongBuyBar.gameObject.SetActiveRecursively(owned);
+			LongBuyBar.SetActiveRecursively(owned);
 		}
 	}
 	

@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class StoreItemTests : IDisposable
+{
+	readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+	StoreItem row;
+
+	public StoreItemTests()
+	{
+		Engine.DataFolder = folder;
+		Engine.Reset();
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		if (Directory.Exists(folder))
+			Directory.Delete(folder, true);
+	}
+
+	// The store panel with one row, and the more-coins panel, under a panel manager.
+	void Store(StoreItem.ItemType type, GameState.SaveKey saveKey, int cost, int grubCost)
+	{
+		Engine.LoadScene(() =>
+		{
+			GameObject manager = new GameObject("UIPanelManager");
+			manager.AddComponent<UIPanelManager>();
+			GameObject store = new GameObject("StorePanel");
+			store.AddComponent<UIPanel>();
+			store.transform.parent = manager.transform;
+			GameObject moreCoins = new GameObject("MoreCoinsPanel");
+			moreCoins.AddComponent<UIPanel>();
+			moreCoins.transform.parent = manager.transform;
+			moreCoins.SetActive(false);
+			row = new GameObject("Row").AddComponent<StoreItem>();
+			row.transform.parent = store.transform;
+			row.Type = type;
+			row.SaveKey = saveKey;
+			row.Cost = cost;
+			row.GrubCost = grubCost;
+		});
+	}
+
+	[Fact]
+	public void GearBoughtWithEnoughCoinsIsChargedOwnedAndEquipped()
+	{
+		GameState.Instance.Coins = 1000;
+		Store(StoreItem.ItemType.Gear, GameState.SaveKey.GearKayak, 600, 5);
+		row.gameObject.SendMessage("buyItemWithCoins");
+		Assert.Equal(400, GameState.Instance.Coins);
+		Assert.True(row.isOwned);
+		Assert.Equal(StoreItem.Gear.Kayak, GameState.Instance.GetGearAtIndex(0));
+		Assert.False(row.PriceText.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void WithoutEnoughCoinsNothingIsChargedAndMoreCoinsComesIn()
+	{
+		GameState.Instance.Coins = 100;
+		Store(StoreItem.ItemType.Character, GameState.SaveKey.Character3, 600, 5);
+		row.gameObject.SendMessage("buyItemWithCoins");
+		Assert.Equal(100, GameState.Instance.Coins);
+		Assert.False(row.isOwned);
+		Assert.Equal("MoreCoinsPanel", UIPanelManager.instance.CurrentPanel.name);
+	}
+
+	[Fact]
+	public void GrubsBuyOneMoreOfAUtility()
+	{
+		GameState.Instance.GrubCount = 5;
+		Store(StoreItem.ItemType.Utility, GameState.SaveKey.HatchetCount, 600, 2);
+		row.gameObject.SendMessage("buyItemWithGrubs");
+		row.gameObject.SendMessage("buyItemWithGrubs");
+		Assert.Equal(1, GameState.Instance.GrubCount);
+		Assert.Equal(2, GameState.Instance.HatchetCount);
+	}
+
+	[Fact]
+	public void AFlashSaleChargesItsOwnPrice()
+	{
+		GameState.Instance.GrubCount = 5;
+		Store(StoreItem.ItemType.Flag, GameState.SaveKey.FlagItaly, 600, 4);
+		Assert.True(row.buyItem(false, 3));
+		Assert.Equal(2, GameState.Instance.GrubCount);
+		Assert.Equal(GameState.SaveKey.FlagItaly, GameState.Instance.CurrentFlag);
+	}
+
+	[Fact]
+	public void AnOwnedCharacterIsChosenWithoutBeingChargedAgain()
+	{
+		GameState.Instance.Coins = 1000;
+		GameState.Instance.SetBool(GameState.SaveKey.Character2, true);
+		Store(StoreItem.ItemType.Character, GameState.SaveKey.Character2, 600, 5);
+		Assert.False(row.buyItem(true));
+		Assert.Equal(1000, GameState.Instance.Coins);
+		Assert.Equal(2, GameState.Instance.CurrentCharacter);
+	}
+}
