@@ -35,9 +35,12 @@ public class MusicManager : MonoBehaviour
 		if(musicPlayer == null)
 		{
 			musicPlayer = new GameObject("Music Player");
-			musicPlayer.AddComponent<AudioSource>();
 		}
 		sources = musicPlayer.GetComponents<AudioSource>();
+		if(sources.Length == 0)
+		{
+			sources = new AudioSource[] { musicPlayer.AddComponent<AudioSource>() };
+		}
 	}
 	
 	private void Update()
