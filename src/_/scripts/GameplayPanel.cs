@@ -1,7 +1,4 @@
 using UnityEngine;
-using com.lanvadex.libraries;
-using com.lanvadex.iCadeControllerWrapper;
-using com.lanvadex.multiplayerframework;
 
 /// <summary>
 /// GameplayPanel
