@@ -1,4 +1,4 @@
-// Stand-in for GoKit's Go (prime31 GoKit plug-in): starts and kills tweens; its hidden driver object steps them every frame on the engine's clock.
+// Stand-in for GoKit's Go (prime31 GoKit plug-in): starts and kills tweens; its driver object "GoKit" (made on first use) steps them every frame on the engine's clock.
 using System.Collections.Generic;
 using UnityEngine;
 
