@@ -43,12 +43,9 @@ public class Localization : MonoBehaviour
 				return;
 			}
 			mLanguage = value;
-			foreach ( Transform root in FindObjectsOfType(typeof(Transform)) )
+			foreach ( GameObject go in FindObjectsOfType(typeof(GameObject)) )
 			{
-				if ( root.parent == null )
-				{
-					root.gameObject.BroadcastMessage("OnLocalize", this, SendMessageOptions.DontRequireReceiver);
-				}
+				go.SendMessage("OnLocalize", this, SendMessageOptions.DontRequireReceiver);
 			}
 			if ( onLanguageChanged != null )
 			{
