@@ -94,7 +94,7 @@ public class StoreItemTests : IDisposable
 		GameState.Instance.Coins = 1000;
 		GameState.Instance.SetBool(GameState.SaveKey.Character2, true);
 		Store(StoreItem.ItemType.Character, GameState.SaveKey.Character2, 600, 5);
-		Assert.False(row.buyItem(true));
+		row.gameObject.SendMessage("buyItemWithCoins");
 		Assert.Equal(1000, GameState.Instance.Coins);
 		Assert.Equal(2, GameState.Instance.CurrentCharacter);
 	}

@@ -139,14 +139,27 @@ public class StoreItem : MonoBehaviour
 		}
 	}
 	
+	// The row's buttons: buy the item, or choose (equip) it once owned
 	public void buyItemWithCoins()
 	{
-		buyItem(true);
+		BuyOrChoose(true);
 	}
 	
 	public void buyItemWithGrubs()
 	{
-		buyItem(false);
+		BuyOrChoose(false);
+	}
+	
+	private void BuyOrChoose(bool useCoins)
+	{
+		if(isOwned)
+		{
+			Choose();
+		}
+		else
+		{
+			buyItem(useCoins);
+		}
 	}
 	
 	public bool buyItem(bool useCoins)
@@ -154,23 +167,19 @@ public class StoreItem : MonoBehaviour
 		return buyItem(useCoins, useCoins ? Cost : GrubCost);
 	}
 	
-	// Charges the price in coins or grubs and grants the item; an owned item is chosen (equipped) instead.
+	// Charges the price in coins or grubs and grants the item; false when it is owned, not for sale so, or too dear
+	// (then the more-coins panel comes in). Items bought with real money are sold in the more-coins panel.
 	public bool buyItem(bool useCoins, int price)
 	{
 		GameState gameState = GameState.Instance;
 		bool boughtWithMoney = Type == ItemType.Coins || Type == ItemType.Grubs || Type == ItemType.FBCreditItemPurchase || Type == ItemType.FBCreditGearPurchase;
-		if(isOwned)
+		if(isOwned || (!useCoins && GrubCost <= 0) || (Type == ItemType.LevelUp && gameState.CurrentLevel >= GameState.MaxLevel))
 		{
-			Choose();
 			return false;
 		}
 		if(boughtWithMoney || (useCoins ? gameState.Coins : gameState.GrubCount) < price)
 		{
 			UIPanelManager.instance.BringIn("MoreCoinsPanel");
-			return false;
-		}
-		if((!useCoins && GrubCost <= 0) || (Type == ItemType.LevelUp && gameState.CurrentLevel >= GameState.MaxLevel))
-		{
 			return false;
 		}
 		
