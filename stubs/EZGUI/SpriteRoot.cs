@@ -1,4 +1,4 @@
-// Stand-in for EZ GUI's SpriteRoot (AnBSoft plug-in): a sprite's size, pixel area and camera, kept as values (nothing is drawn).
+// Stand-in for EZ GUI's SpriteRoot (AnBSoft plug-in): a sprite's size, pixel area, material, texture and camera, kept as values (nothing is drawn).
 using UnityEngine;
 
 public abstract class SpriteRoot : MonoBehaviour
@@ -10,6 +10,8 @@ public abstract class SpriteRoot : MonoBehaviour
 	protected bool m_hidden;
 	Vector2 lowerLeftPixel;
 	Vector2 pixelDimensions;
+	Material material;
+	Texture2D texture;
 	Camera renderCamera;
 
 	// The UI camera is taken to show 0.01 world units per screen pixel.
@@ -37,6 +39,16 @@ public abstract class SpriteRoot : MonoBehaviour
 	public void SetCamera(Camera c)
 	{
 		renderCamera = c;
+	}
+
+	public void SetMaterial(Material m)
+	{
+		material = m;
+	}
+
+	public void SetTexture(Texture2D t)
+	{
+		texture = t;
 	}
 
 	public void SetLowerLeftPixel(Vector2 lowerLeft)

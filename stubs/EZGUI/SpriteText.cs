@@ -7,6 +7,9 @@ public class SpriteText : MonoBehaviour
 	public float characterSize = 1f;
 	public float maxWidth;
 
+	TextAsset font;
+	Material fontMaterial;
+
 	public string Text
 	{
 		get { return text; }
@@ -35,5 +38,11 @@ public class SpriteText : MonoBehaviour
 	public void SetCharacterSize(float size)
 	{
 		characterSize = size;
+	}
+
+	public void SetFont(TextAsset newFont, Material fontMat)
+	{
+		font = newFont;
+		fontMaterial = fontMat;
 	}
 }
