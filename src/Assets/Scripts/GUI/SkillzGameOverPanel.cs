@@ -16,7 +16,7 @@ public class SkillzGameOverPanel : MonoBehaviour {
 	private float currentTime = 0;
 	private float _deltaTime = 0;
 	
-	void Start()
+	void Awake()
 	{
 		gameState = GameState.Instance;
 	}
