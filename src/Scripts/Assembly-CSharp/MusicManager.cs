@@ -89,6 +89,7 @@ public class MusicManager : MonoBehaviour
 	private void PlayEntry()
 	{
 		sources[0].clip = playlist[playlistIndex].audioClip;
+		sources[0].loop = playlist.Count == 1;
 		sources[0].Play();
 	}
 }
