@@ -1,0 +1,291 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+// The typed commands that stand in for the touch screen, keys, tilt, controllers and the phone's app life; each lets at
+// least one frame of the loaded scene run.
+public class GameConsole
+{
+	const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+	const string Help = "commands: tap NAME, swipe left|right|up|down, key KEYCODE, tilt X, connect icade|moga, disconnect icade|moga, "
+		+ "button NAME, app pause|resume, skillz start [SEED], wait SECONDS, screen, quit";
+
+	// Reads commands one a line until quit, Application.Quit or the end of input; echo prints each (for piped input).
+	public void Run(TextReader input, bool echo)
+	{
+		for (string line = input.ReadLine(); line != null; line = input.ReadLine())
+		{
+			if (line.Trim().Length == 0)
+				continue;
+			if (echo)
+				Console.WriteLine("> " + line.Trim());
+			if (!Execute(line) || Application.quitRequested)
+				return;
+		}
+	}
+
+	// One command, then the frames it takes; false when it ends the loop. A script's exception is printed, as Unity does.
+	public bool Execute(string line)
+	{
+		string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+			return true;
+		int frames;
+		try
+		{
+			frames = Command(words[0].ToLowerInvariant(), words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : null);
+		}
+		catch (Exception ex)
+		{
+			Debug.LogError(ex.ToString());
+			frames = 1;
+		}
+		Frames(frames);
+		return frames >= 0;
+	}
+
+	// Does a command; returns how many frames it takes (-1: quit).
+	static int Command(string command, string arg, string extra)
+	{
+		float number;
+		switch (command)
+		{
+			case "tap":
+				Tap(arg);
+				return 1;
+			case "swipe":
+				Reader(command, "InputManager");
+				return Swipe(arg.ToLowerInvariant());
+			case "key":
+				Reader(command, "InputManager");
+				KeyCode key;
+				if (Enum.TryParse(arg, true, out key) && !char.IsDigit(arg[0]))
+					Input.PressKey(key);
+				else
+					Console.WriteLine("key: no KeyCode named '" + arg + "' (e.g. Escape, Space, LeftArrow)");
+				return 2;
+			case "tilt":
+				Reader(command, "Adventurer");
+				if (Number(arg, out number))
+					Input.SetAcceleration(new Vector3(number, Input.acceleration.y, Input.acceleration.z));
+				return 1;
+			case "connect":
+			case "disconnect":
+				Connect(arg.ToLowerInvariant(), command == "connect");
+				return 1;
+			case "button":
+				Reader(command, "InputManager");
+				if (!F84iCadeManager.Press(arg) && !Moga_ControllerManager.Press(arg))
+					Console.WriteLine("button: no connected controller has a button '" + arg + "'");
+				return 2;
+			case "app":
+				if (arg == "pause" || arg == "resume")
+				{
+					Engine.SendToAll("OnApplicationPause", arg == "pause");
+					Engine.SendToAll("OnApplicationFocus", arg != "pause");
+				}
+				else
+					Console.WriteLine("app: pause or resume");
+				return 1;
+			case "skillz":
+				if (arg == "start")
+					SkillzStart(extra ?? new System.Random().Next(1, 100000).ToString(CultureInfo.InvariantCulture));
+				else
+					Console.WriteLine("skillz: start [SEED]");
+				return 1;
+			case "wait":
+				if (!Number(arg, out number) || number <= 0f)
+					return 1;
+				Engine.Run(number);
+				return 0;
+			case "screen":
+				Screen();
+				return 1;
+			case "quit":
+				Application.Quit();
+				return -1;
+			default:
+				Console.WriteLine(Help);
+				return 1;
+		}
+	}
+
+	static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+			Engine.Frame();
+	}
+
+	// Says so when the scene has no script of that type to read what a command gives.
+	static void Reader(string command, string type)
+	{
+		foreach (GameObject go in Engine.Objects)
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+				if (mb.GetType().Name == type)
+					return;
+		Console.WriteLine(command + ": no " + type + " in the scene yet" + (typeof(Extensions).Assembly.GetType(type) == null ? " (not in the build)" : "") + " to read it");
+	}
+
+	static bool Number(string text, out float value)
+	{
+		if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+			return true;
+		Console.WriteLine("expected a number, got '" + text + "'");
+		return false;
+	}
+
+	// A native dialog's answer, else the active button of that name (the current panel's first), else the method of that
+	// name on the current panel's scripts or the first active script that has it, called as a button calls it.
+	static void Tap(string name)
+	{
+		if (NativeDialog.Answer(name))
+			return;
+		UIButton button = null;
+		foreach (GameObject go in Engine.Objects)
+			foreach (UIButton b in go.GetComponents<UIButton>())
+				if (go.name == name && go.activeInHierarchy && (button == null || InCurrentPanel(go)))
+					button = b;
+		if (button != null)
+		{
+			if (!button.Tap())
+				Console.WriteLine("tap: button " + name + " is disabled (or the UI input is locked)");
+			return;
+		}
+		MonoBehaviour script = null;
+		foreach (UIPanelBase panel in CurrentPanels())
+			foreach (MonoBehaviour mb in panel.GetComponents<MonoBehaviour>())
+				if (script == null && Has(mb, name))
+					script = mb;
+		foreach (GameObject go in Engine.Objects)
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+				if (script == null && go.activeInHierarchy && mb.enabled && Has(mb, name))
+					script = mb;
+		if (script == null)
+		{
+			Console.WriteLine("tap: no dialog answer, active button or script method named '" + name + "'");
+			return;
+		}
+		Console.WriteLine("tap: " + script.GetType().Name + "." + name + "() on " + script.name);
+		script.Invoke(name, 0f);
+	}
+
+	static bool Has(MonoBehaviour mb, string method)
+	{
+		for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			foreach (MethodInfo m in t.GetMethods(Members | BindingFlags.DeclaredOnly))
+				if (m.Name == method && m.GetParameters().Length == 0)
+					return true;
+		return false;
+	}
+
+	static List<UIPanelBase> CurrentPanels()
+	{
+		List<UIPanelBase> panels = new List<UIPanelBase>();
+		foreach (GameObject go in Engine.Objects)
+		{
+			UIPanelManager manager = go.GetComponent<UIPanelManager>();
+			if (manager != null && go.activeInHierarchy && manager.CurrentPanel != null && manager.CurrentPanel.gameObject.activeInHierarchy)
+				panels.Add(manager.CurrentPanel);
+		}
+		return panels;
+	}
+
+	static bool InCurrentPanel(GameObject go)
+	{
+		foreach (UIPanelBase panel in CurrentPanels())
+			for (Transform t = go.transform; t != null; t = t.parent)
+				if (t == panel.transform)
+					return true;
+		return false;
+	}
+
+	// Finger down mid-screen, moved 200 pixels, lifted: one frame each, as InputManager reads a swipe (over 30 pixels).
+	static int Swipe(string direction)
+	{
+		Vector3 start = new Vector3(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2, 0f);
+		Vector3 move = direction == "left" ? Vector3.left : direction == "right" ? Vector3.right : direction == "up" ? Vector3.up : direction == "down" ? Vector3.down : Vector3.zero;
+		if (move == Vector3.zero)
+			Console.WriteLine("swipe: left, right, up or down");
+		else
+		{
+			Input.SetMouse(true, start);
+			Input.SetMouse(true, start + move * 200f);
+			Input.SetMouse(false, start + move * 200f);
+		}
+		return 3;
+	}
+
+	static void Connect(string controller, bool connected)
+	{
+		if (controller == "icade")
+			F84iCadeManager.Connect(connected);
+		else if (controller != "moga")
+			Console.WriteLine("connect: icade or moga");
+		else if (!Moga_ControllerManager.Connect(connected))
+			Console.WriteLine("connect: this scene has no MogaControllerManager");
+	}
+
+	// Skillz launches the game into a match with that seed.
+	static void SkillzStart(string seed)
+	{
+		Type skillz = typeof(Extensions).Assembly.GetType("F84SkillzManager");
+		if (skillz == null)
+		{
+			Console.WriteLine("skillz: F84SkillzManager is not in the build yet");
+			return;
+		}
+		object manager = skillz.GetProperty("instance", Members).GetValue(null);
+		skillz.GetMethod("OnMatchWillBegin", Members).Invoke(manager, BindingFlags.DoNotWrapExceptions, null, new object[] { seed }, null);
+	}
+
+	// The current panel(s), their active buttons and the texts their active labels show; other labels on show; the track ahead.
+	static void Screen()
+	{
+		List<UIPanelBase> panels = CurrentPanels();
+		if (panels.Count == 0)
+			Console.WriteLine("Panel: (none)");
+		foreach (UIPanelBase panel in panels)
+		{
+			Console.WriteLine("Panel: " + panel.name);
+			List<string> buttons = new List<string>();
+			foreach (UIButton b in panel.GetComponentsInChildren<UIButton>())
+				if (b.gameObject.activeInHierarchy)
+					buttons.Add(b.name);
+			if (buttons.Count > 0)
+				Console.WriteLine("  buttons: " + string.Join(", ", buttons));
+			foreach (SpriteText text in panel.GetComponentsInChildren<SpriteText>())
+				Label(text, "  ");
+		}
+		foreach (GameObject go in Engine.Objects)
+			if (!InCurrentPanel(go))
+				foreach (SpriteText text in go.GetComponents<SpriteText>())
+					Label(text, "  elsewhere: ");
+		Console.WriteLine("Track: " + Track());
+	}
+
+	static void Label(SpriteText text, string prefix)
+	{
+		if (text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.Text))
+			Console.WriteLine(prefix + text.name + ": " + text.Text.Replace("\n", " / "));
+	}
+
+	// The pieces GameWorld has placed, from the one underfoot on.
+	static string Track()
+	{
+		Type gameWorld = typeof(Extensions).Assembly.GetType("GameWorld");
+		if (gameWorld == null)
+			return "GameWorld is not in the build yet";
+		object world = gameWorld.GetProperty("Instance", Members).GetValue(null);
+		IEnumerable pieces = world == null ? null : gameWorld.GetField("platformTransforms", Members).GetValue(world) as IEnumerable;
+		List<string> names = new List<string>();
+		if (pieces != null)
+			foreach (Transform t in pieces)
+				if (t != null)
+					names.Add(t.name);
+		return names.Count == 0 ? "(nothing placed)" : string.Join(", ", names);
+	}
+}

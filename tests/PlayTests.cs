@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The start: its scene builder loads and the console runs commands on it.
+public class PlayTests : IDisposable
+{
+	readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+	readonly TextWriter stdout = Console.Out;
+
+	public PlayTests()
+	{
+		Engine.Reset();
+		Engine.DataFolder = folder;
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(stdout);
+		Engine.Reset();
+		if (Directory.Exists(folder))
+			Directory.Delete(folder, true);
+	}
+
+	[Fact]
+	public void TheGameSceneLoadsAndTheConsoleWaitsShowsTheScreenAndQuits()
+	{
+		Engine.LoadScene(Scenes.Game);
+		Assert.NotNull(Camera.main);
+		Assert.NotNull(GameObject.FindGameObjectWithTag("AudioListener"));
+		Assert.Equal(2, GameObject.Find("Music Player").GetComponents<AudioSource>().Length);
+		Assert.Equal("MainMenuPanel", UIPanelManager.instance.CurrentPanel.name);
+
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		float start = Time.realtimeSinceStartup;
+		new GameConsole().Run(new StringReader("wait 1\nscreen\nquit\nwait 5\n"), true);
+
+		Assert.InRange(Time.realtimeSinceStartup - start, 1f, 1.2f);
+		Assert.True(Application.quitRequested);
+		string[] lines = output.ToString().Split(Environment.NewLine);
+		Assert.Equal(new[] { "> wait 1", "> screen", "Panel: MainMenuPanel" }, lines[..3]);
+		Assert.Contains("> quit", lines);
+		Assert.DoesNotContain("> wait 5", lines);
+	}
+}
