@@ -93,7 +93,7 @@ public class GameConsole
 				return 1;
 			case "skillz":
 				if (arg == "start")
-					SkillzStart(extra ?? new System.Random().Next(1, 100000).ToString(CultureInfo.InvariantCulture));
+					F84SkillzManager.instance.OnMatchWillBegin(extra ?? new System.Random().Next(1, 100000).ToString(CultureInfo.InvariantCulture));
 				else
 					Console.WriteLine("skillz: start [SEED]");
 				return 1;
@@ -229,20 +229,8 @@ public class GameConsole
 			Console.WriteLine("connect: this scene has no MogaControllerManager");
 	}
 
-	// Skillz launches the game into a match with that seed.
-	static void SkillzStart(string seed)
-	{
-		Type skillz = typeof(Extensions).Assembly.GetType("F84SkillzManager");
-		if (skillz == null)
-		{
-			Console.WriteLine("skillz: F84SkillzManager is not in the build yet");
-			return;
-		}
-		object manager = skillz.GetProperty("instance", Members).GetValue(null);
-		skillz.GetMethod("OnMatchWillBegin", Members).Invoke(manager, BindingFlags.DoNotWrapExceptions, null, new object[] { seed }, null);
-	}
-
-	// The current panel(s), their active buttons and the texts their active labels show; other labels on show; the track ahead.
+	// The current panel(s): their active buttons, and the texts their labels show (the labels under the panel, and those its
+	// scripts hold that the scene has not built yet); then the track ahead.
 	static void Screen()
 	{
 		List<UIPanelBase> panels = CurrentPanels();
@@ -250,27 +238,30 @@ public class GameConsole
 			Console.WriteLine("Panel: (none)");
 		foreach (UIPanelBase panel in panels)
 		{
-			Console.WriteLine("Panel: " + panel.name);
+			List<MonoBehaviour> scripts = new List<MonoBehaviour>(panel.GetComponents<MonoBehaviour>());
+			scripts.RemoveAll(mb => mb.GetType().Assembly == typeof(UIPanel).Assembly);
+			Console.WriteLine("Panel: " + panel.name + (scripts.Count == 0 ? " (no script on it yet)" : ""));
 			List<string> buttons = new List<string>();
 			foreach (UIButton b in panel.GetComponentsInChildren<UIButton>())
 				if (b.gameObject.activeInHierarchy)
 					buttons.Add(b.name);
 			if (buttons.Count > 0)
 				Console.WriteLine("  buttons: " + string.Join(", ", buttons));
-			foreach (SpriteText text in panel.GetComponentsInChildren<SpriteText>())
-				Label(text, "  ");
+			List<SpriteText> texts = new List<SpriteText>(panel.GetComponentsInChildren<SpriteText>());
+			foreach (MonoBehaviour mb in scripts)
+				for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
+					{
+						object value = f.IsStatic ? null : f.GetValue(mb);
+						foreach (object o in value is SpriteText[] ? (SpriteText[])value : new[] { value })
+							if (o is SpriteText && !texts.Contains((SpriteText)o))
+								texts.Add((SpriteText)o);
+					}
+			foreach (SpriteText text in texts)
+				if (text && text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.Text))
+					Console.WriteLine("  " + text.name + ": " + text.Text.Replace("\n", " / "));
 		}
-		foreach (GameObject go in Engine.Objects)
-			if (!InCurrentPanel(go))
-				foreach (SpriteText text in go.GetComponents<SpriteText>())
-					Label(text, "  elsewhere: ");
 		Console.WriteLine("Track: " + Track());
-	}
-
-	static void Label(SpriteText text, string prefix)
-	{
-		if (text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.Text))
-			Console.WriteLine(prefix + text.name + ": " + text.Text.Replace("\n", " / "));
 	}
 
 	// The pieces GameWorld has placed, from the one underfoot on.

@@ -16,13 +16,8 @@ public static class Program
 			RuntimePlatform platform;
 			if (args[i] == "--facebook")
 				facebook = true;
-			else if (args[i] == "--build" && Scenes.SetBuild(value.ToLowerInvariant(), true))
+			else if (args[i] == "--build" && value != "facebook" && Scenes.SetBuild(value.ToLowerInvariant(), true))
 				i++;
-			else if (args[i] == "--build" && Array.IndexOf(new[] { "nook", "amazon", "fortumo", "ouya" }, value.ToLowerInvariant()) >= 0)
-			{
-				Console.WriteLine("--build " + value + ": GameState is not in the build yet, so its flag is not set");
-				i++;
-			}
 			else if (args[i] == "--platform" && Enum.TryParse(value, true, out platform) && !char.IsDigit(value[0]))
 			{
 				Application.platform = platform;
@@ -39,9 +34,14 @@ public static class Program
 				return 2;
 			}
 		}
-		if (facebook && !Scenes.SetBuild("facebook", true))
-			Console.WriteLine("--facebook: GameState is not in the build yet, so its FACEBOOK flag is not set");
+		Scenes.SetBuild("facebook", facebook);
 		Engine.LoadScene(facebook ? (Action)Scenes.Facebook : Scenes.Game);
+		if (facebook && typeof(Extensions).Assembly.GetType("FacebookManager") == null)
+		{
+			Console.WriteLine("--facebook: FacebookManager is not in the build yet; its gameplay scene is loaded without the page's boot");
+			Engine.LoadScene(Scenes.FacebookGameplay);
+		}
+		Engine.Frame();
 		new GameConsole().Run(Console.In, Console.IsInputRedirected);
 		return 0;
 	}

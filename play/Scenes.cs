@@ -1,5 +1,3 @@
-using System;
-using System.Reflection;
 using UnityEngine;
 
 // The game's scenes as their scene files held them, built in code; Engine.LoadScene runs a builder, then wires the
@@ -22,17 +20,32 @@ public static class Scenes
 		"PausePanel", "OptionsPanel", "StorePanel", "MoreCoinsPanel"
 	};
 
-	// Each build's GameState flag.
-	static readonly string[,] BuildFlags = { { "nook", "NOOK" }, { "amazon", "AMAZON" }, { "fortumo", "ANDROID_FORTUMO_BILLING" }, { "ouya", "OUYA" }, { "facebook", "FACEBOOK" } };
-
 	// The phone build's scene.
 	public static void Game()
 	{
 		Engine.NameLayer(13, "Mask");
-		Shared("GUICamera");
+		Music music = Shared("GUICamera");
 		Make("MaskCamera").AddComponent<Camera>().depth = 2f;
 		Make("MogaControllerManager").AddComponent<Moga_ControllerManager>();
-		Panels("PanelManager", GamePanels, true);
+		Make("InputManager").AddComponent<InputManager>();
+		Make("VungleManager").AddComponent<VungleManager>();
+		Make("F84SkillzManager").AddComponent<F84SkillzManager>();
+		Transform panels = Panels("PanelManager", GamePanels, true).transform;
+		MainMenuPanel mainMenu = Script<MainMenuPanel>(panels, "MainMenuPanel");
+		mainMenu.MusicSources = music.MenuSources();
+		MoreCoinsPanel moreCoins = Script<MoreCoinsPanel>(panels, "MoreCoinsPanel");
+		OptionsPanel options = Script<OptionsPanel>(panels, "OptionsPanel");
+		options.MusicMgr = music.manager;
+		options.StorePanel = moreCoins;
+		options.MusicSources = music.MenuSources();
+		GameOverPanel gameOver = Script<GameOverPanel>(panels, "GameOverPanel");
+		gameOver.MusicMgr = music.manager;
+		gameOver.MenuMusicLoop = music.loop;
+		gameOver.mainMenuPanel = mainMenu;
+		Script<StatsPanel>(panels, "StatsPanel");
+		Script<ObjectivesPanel>(panels, "ObjectivesPanel");
+		Script<ObjectivesEarnedPanel>(panels, "ObjectivesEarnedPanel");
+		Script<SkillzGameOverPanel>(panels, "SkillzGameOverPanel").MenuMusicLoop = music.loop;
 	}
 
 	// The Facebook canvas build's scene; its gameplay part comes in the data bundle (scene "FacebookGameplayScene").
@@ -47,28 +60,69 @@ public static class Scenes
 		Engine.RegisterScene("FacebookGameplayScene", FacebookGameplay);
 	}
 
-	// The gameplay scene of the Facebook build's data bundle.
+	// The gameplay scene of the Facebook build's data bundle, loaded into the page's scene (its music is there).
 	public static void FacebookGameplay()
 	{
-		Panels("PanelManager", FacebookGamePanels, true);
+		UIPanelManager manager = Panels("PanelManager", FacebookGamePanels, true);
+		Transform panels = manager.transform;
+		GameObject listener = GameObject.FindGameObjectWithTag("AudioListener");
+		FacebookMainMenuPanel mainMenu = Script<FacebookMainMenuPanel>(panels, "MainMenuPanel");
+		mainMenu.uiPanelManager = manager;
+		mainMenu.MusicSources = new AudioSource[2 + GameObject.Find("Music Player").GetComponents<AudioSource>().Length];
+		mainMenu.MusicSources[0] = mainMenu.MusicSources[1] = listener.GetComponent<AudioSource>();
+		FacebookGameOverPanel gameOver = Script<FacebookGameOverPanel>(panels, "GameOverPanel");
+		gameOver.uiPanelManager = manager;
+		gameOver.MusicMgr = listener.GetComponent<MusicManager>();
+		gameOver.MenuMusicLoop = listener.GetComponent<AudioMenuMusicLoop>();
+		Script<FacebookStatsPanel>(panels, "StatsPanel").uiPanelManager = manager;
+		Script<FacebookObjectivesPanel>(panels, "ObjectivesPanel").uiPanelManager = manager;
 	}
 
-	// Sets (or clears) a build's GameState flag; call before the scene loads. False when there is no such build or
-	// GameState is not in the build yet.
+	// Sets (or clears) a build's GameState flag; call before the scene loads. False when there is no such build.
 	public static bool SetBuild(string build, bool on)
 	{
-		Type gameState = typeof(Extensions).Assembly.GetType("GameState");
-		for (int i = 0; i < BuildFlags.GetLength(0); i++)
-			if (BuildFlags[i, 0] == build && gameState != null)
-			{
-				gameState.GetField(BuildFlags[i, 1], BindingFlags.Public | BindingFlags.Static).SetValue(null, on);
+		switch (build)
+		{
+			case "nook":
+				GameState.NOOK = on;
 				return true;
-			}
+			case "amazon":
+				GameState.AMAZON = on;
+				return true;
+			case "fortumo":
+				GameState.ANDROID_FORTUMO_BILLING = on;
+				return true;
+			case "ouya":
+				GameState.OUYA = on;
+				return true;
+			case "facebook":
+				GameState.FACEBOOK = on;
+				return true;
+		}
 		return false;
 	}
 
+	// The music: the "AudioListener"-tagged object (menu music source, MusicManager playing the run's "Set1" tracks
+	// through the "Music Player" sources, the menu loop) and the extra menu sources the panels set volumes on.
+	class Music
+	{
+		public AudioSource menu, jingle;
+		public MusicManager manager;
+		public AudioMenuMusicLoop loop;
+		public AudioSource[] player;
+
+		// A panel's MusicSources: two sources of its own, then room for the Music Player's.
+		public AudioSource[] MenuSources()
+		{
+			AudioSource[] sources = new AudioSource[2 + player.Length];
+			sources[0] = menu;
+			sources[1] = jingle;
+			return sources;
+		}
+	}
+
 	// What both builds hold: the main camera, the GUI camera (named uiCamera), the UI manager, the music.
-	static void Shared(string uiCamera)
+	static Music Shared(string uiCamera)
 	{
 		Make("Main Camera", "MainCamera").AddComponent<Camera>();
 		GameObject gui = Make(uiCamera);
@@ -77,12 +131,34 @@ public static class Scenes
 		camera.orthographic = true;
 		camera.depth = 1f;
 		Make("UIManager").AddComponent<UIManager>();
-		GameObject music = Make("AudioListener", "AudioListener");
-		music.AddComponent<AudioListener>();
-		music.AddComponent<AudioSource>().loop = true;
+		Make("AudioMgr").AddComponent<AudioMgr>();
 		GameObject player = Make("Music Player");
-		player.AddComponent<AudioSource>().loop = true;
-		player.AddComponent<AudioSource>().loop = true;
+		GameObject listener = Make("AudioListener", "AudioListener");
+		listener.AddComponent<AudioListener>();
+		Music music = new Music();
+		music.menu = listener.AddComponent<AudioSource>();
+		music.menu.clip = Clip("MenuMusic", 60f);
+		music.menu.loop = true;
+		music.jingle = listener.AddComponent<AudioSource>();
+		music.player = new[] { player.AddComponent<AudioSource>(), player.AddComponent<AudioSource>() };
+		music.manager = listener.AddComponent<MusicManager>();
+		music.manager.TagSets = new[] { "Set1" };
+		music.manager.Clips = new[] { new ManagedAudioClip(Clip("RunMusic1", 90f), "Set1", 2), new ManagedAudioClip(Clip("RunMusic2", 90f), "Set1", 1) };
+		music.loop = listener.AddComponent<AudioMenuMusicLoop>();
+		return music;
+	}
+
+	static AudioClip Clip(string name, float seconds)
+	{
+		AudioClip clip = new AudioClip();
+		clip.name = name;
+		clip.length = seconds;
+		return clip;
+	}
+
+	static T Script<T>(Transform manager, string panel) where T : Component
+	{
+		return manager.Find(panel).gameObject.AddComponent<T>();
 	}
 
 	// A UIPanelManager with a child panel of each name (a UIPanel; the panel's game script joins it as it compiles).

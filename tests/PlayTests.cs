@@ -40,7 +40,8 @@ public class PlayTests : IDisposable
 		Assert.InRange(Time.realtimeSinceStartup - start, 1f, 1.2f);
 		Assert.True(Application.quitRequested);
 		string[] lines = output.ToString().Split(Environment.NewLine);
-		Assert.Equal(new[] { "> wait 1", "> screen", "Panel: MainMenuPanel" }, lines[..3]);
+		Assert.Equal("> wait 1", lines[0]);
+		Assert.Equal("Panel: MainMenuPanel", lines[Array.IndexOf(lines, "> screen") + 1]);
 		Assert.Contains("> quit", lines);
 		Assert.DoesNotContain("> wait 5", lines);
 	}
