@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using UnityEngine;
 
 // The start: builds a build's scene and plays it on typed commands (GameConsole).
@@ -41,8 +42,58 @@ public static class Program
 			Console.WriteLine("--facebook: FacebookManager is not in the build yet; its gameplay scene is loaded without the page's boot");
 			Engine.LoadScene(Scenes.FacebookGameplay);
 		}
+		Console.SetOut(new Collapsing(Console.Out));
 		Engine.Frame();
 		new GameConsole().Run(Console.In, Console.IsInputRedirected);
+		Console.Out.Flush();
 		return 0;
+	}
+
+	// Output where a line printed again and again (a script's log each frame) shows once, then how often it repeated.
+	class Collapsing : TextWriter
+	{
+		readonly TextWriter output;
+		readonly StringBuilder line = new StringBuilder();
+		string last;
+		int repeats;
+
+		public Collapsing(TextWriter output)
+		{
+			this.output = output;
+		}
+
+		public override Encoding Encoding
+		{
+			get { return output.Encoding; }
+		}
+
+		public override void Write(char value)
+		{
+			if (value == '\r')
+				return;
+			if (value != '\n')
+			{
+				line.Append(value);
+				return;
+			}
+			string text = line.ToString();
+			line.Clear();
+			if (text == last)
+			{
+				repeats++;
+				return;
+			}
+			Flush();
+			output.WriteLine(text);
+			last = text;
+		}
+
+		public override void Flush()
+		{
+			if (repeats > 0)
+				output.WriteLine("  (the line above " + repeats + " more times)");
+			repeats = 0;
+			output.Flush();
+		}
 	}
 }

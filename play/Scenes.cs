@@ -24,7 +24,7 @@ public static class Scenes
 	public static void Game()
 	{
 		Engine.NameLayer(13, "Mask");
-		Music music = Shared("GUICamera");
+		GameObject music = Shared("GUICamera");
 		Make("MaskCamera").AddComponent<Camera>().depth = 2f;
 		Make("MogaControllerManager").AddComponent<Moga_ControllerManager>();
 		Make("InputManager").AddComponent<InputManager>();
@@ -32,20 +32,20 @@ public static class Scenes
 		Make("F84SkillzManager").AddComponent<F84SkillzManager>();
 		Transform panels = Panels("PanelManager", GamePanels, true).transform;
 		MainMenuPanel mainMenu = Script<MainMenuPanel>(panels, "MainMenuPanel");
-		mainMenu.MusicSources = music.MenuSources();
+		mainMenu.MusicSources = MenuSources(music);
 		MoreCoinsPanel moreCoins = Script<MoreCoinsPanel>(panels, "MoreCoinsPanel");
 		OptionsPanel options = Script<OptionsPanel>(panels, "OptionsPanel");
-		options.MusicMgr = music.manager;
+		options.MusicMgr = music.GetComponent<MusicManager>();
 		options.StorePanel = moreCoins;
-		options.MusicSources = music.MenuSources();
+		options.MusicSources = MenuSources(music);
 		GameOverPanel gameOver = Script<GameOverPanel>(panels, "GameOverPanel");
-		gameOver.MusicMgr = music.manager;
-		gameOver.MenuMusicLoop = music.loop;
+		gameOver.MusicMgr = music.GetComponent<MusicManager>();
+		gameOver.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
 		gameOver.mainMenuPanel = mainMenu;
 		Script<StatsPanel>(panels, "StatsPanel");
 		Script<ObjectivesPanel>(panels, "ObjectivesPanel");
 		Script<ObjectivesEarnedPanel>(panels, "ObjectivesEarnedPanel");
-		Script<SkillzGameOverPanel>(panels, "SkillzGameOverPanel").MenuMusicLoop = music.loop;
+		Script<SkillzGameOverPanel>(panels, "SkillzGameOverPanel").MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
 	}
 
 	// The Facebook canvas build's scene; its gameplay part comes in the data bundle (scene "FacebookGameplayScene").
@@ -65,15 +65,14 @@ public static class Scenes
 	{
 		UIPanelManager manager = Panels("PanelManager", FacebookGamePanels, true);
 		Transform panels = manager.transform;
-		GameObject listener = GameObject.FindGameObjectWithTag("AudioListener");
+		GameObject music = GameObject.FindGameObjectWithTag("AudioListener");
 		FacebookMainMenuPanel mainMenu = Script<FacebookMainMenuPanel>(panels, "MainMenuPanel");
 		mainMenu.uiPanelManager = manager;
-		mainMenu.MusicSources = new AudioSource[2 + GameObject.Find("Music Player").GetComponents<AudioSource>().Length];
-		mainMenu.MusicSources[0] = mainMenu.MusicSources[1] = listener.GetComponent<AudioSource>();
+		mainMenu.MusicSources = MenuSources(music);
 		FacebookGameOverPanel gameOver = Script<FacebookGameOverPanel>(panels, "GameOverPanel");
 		gameOver.uiPanelManager = manager;
-		gameOver.MusicMgr = listener.GetComponent<MusicManager>();
-		gameOver.MenuMusicLoop = listener.GetComponent<AudioMenuMusicLoop>();
+		gameOver.MusicMgr = music.GetComponent<MusicManager>();
+		gameOver.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
 		Script<FacebookStatsPanel>(panels, "StatsPanel").uiPanelManager = manager;
 		Script<FacebookObjectivesPanel>(panels, "ObjectivesPanel").uiPanelManager = manager;
 	}
@@ -102,27 +101,10 @@ public static class Scenes
 		return false;
 	}
 
-	// The music: the "AudioListener"-tagged object (menu music source, MusicManager playing the run's "Set1" tracks
-	// through the "Music Player" sources, the menu loop) and the extra menu sources the panels set volumes on.
-	class Music
-	{
-		public AudioSource menu, jingle;
-		public MusicManager manager;
-		public AudioMenuMusicLoop loop;
-		public AudioSource[] player;
-
-		// A panel's MusicSources: two sources of its own, then room for the Music Player's.
-		public AudioSource[] MenuSources()
-		{
-			AudioSource[] sources = new AudioSource[2 + player.Length];
-			sources[0] = menu;
-			sources[1] = jingle;
-			return sources;
-		}
-	}
-
-	// What both builds hold: the main camera, the GUI camera (named uiCamera), the UI manager, the music.
-	static Music Shared(string uiCamera)
+	// What both builds hold: the main camera, the GUI camera (named uiCamera), the UI manager, the sound player, and the
+	// music: the "AudioListener"-tagged object (menu music and jingle sources, MusicManager playing the run's "Set1"
+	// tracks through the "Music Player" sources, the menu loop). Returns the music object.
+	static GameObject Shared(string uiCamera)
 	{
 		Make("Main Camera", "MainCamera").AddComponent<Camera>();
 		GameObject gui = Make(uiCamera);
@@ -133,19 +115,28 @@ public static class Scenes
 		Make("UIManager").AddComponent<UIManager>();
 		Make("AudioMgr").AddComponent<AudioMgr>();
 		GameObject player = Make("Music Player");
-		GameObject listener = Make("AudioListener", "AudioListener");
-		listener.AddComponent<AudioListener>();
-		Music music = new Music();
-		music.menu = listener.AddComponent<AudioSource>();
-		music.menu.clip = Clip("MenuMusic", 60f);
-		music.menu.loop = true;
-		music.jingle = listener.AddComponent<AudioSource>();
-		music.player = new[] { player.AddComponent<AudioSource>(), player.AddComponent<AudioSource>() };
-		music.manager = listener.AddComponent<MusicManager>();
-		music.manager.TagSets = new[] { "Set1" };
-		music.manager.Clips = new[] { new ManagedAudioClip(Clip("RunMusic1", 90f), "Set1", 2), new ManagedAudioClip(Clip("RunMusic2", 90f), "Set1", 1) };
-		music.loop = listener.AddComponent<AudioMenuMusicLoop>();
+		player.AddComponent<AudioSource>();
+		player.AddComponent<AudioSource>();
+		GameObject music = Make("AudioListener", "AudioListener");
+		music.AddComponent<AudioListener>();
+		AudioSource menu = music.AddComponent<AudioSource>();
+		menu.clip = Clip("MenuMusic", 60f);
+		menu.loop = true;
+		music.AddComponent<AudioSource>();
+		MusicManager manager = music.AddComponent<MusicManager>();
+		manager.TagSets = new[] { "Set1" };
+		manager.Clips = new[] { new ManagedAudioClip(Clip("RunMusic1", 90f), "Set1", 2), new ManagedAudioClip(Clip("RunMusic2", 90f), "Set1", 1) };
+		music.AddComponent<AudioMenuMusicLoop>();
 		return music;
+	}
+
+	// A menu panel's MusicSources: the music object's two sources, then room for the Music Player's.
+	static AudioSource[] MenuSources(GameObject music)
+	{
+		AudioSource[] own = music.GetComponents<AudioSource>();
+		AudioSource[] sources = new AudioSource[own.Length + GameObject.Find("Music Player").GetComponents<AudioSource>().Length];
+		own.CopyTo(sources, 0);
+		return sources;
 	}
 
 	static AudioClip Clip(string name, float seconds)
