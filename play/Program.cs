@@ -1,7 +1,99 @@
+using System;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+// The start: builds a build's scene and plays it on typed commands (GameConsole).
 public static class Program
 {
+	const string Usage = "usage: dotnet run --project play [-- [--facebook] [--build nook|amazon|fortumo|ouya] [--platform Android|IPhonePlayer] [--data FOLDER]]";
+
 	public static int Main(string[] args)
 	{
+		bool facebook = false;
+		for (int i = 0; i < args.Length; i++)
+		{
+			string value = i + 1 < args.Length ? args[i + 1] : "";
+			RuntimePlatform platform;
+			if (args[i] == "--facebook")
+				facebook = true;
+			else if (args[i] == "--build" && value != "facebook" && Scenes.SetBuild(value.ToLowerInvariant(), true))
+				i++;
+			else if (args[i] == "--platform" && Enum.TryParse(value, true, out platform) && !char.IsDigit(value[0]))
+			{
+				Application.platform = platform;
+				i++;
+			}
+			else if (args[i] == "--data" && value.Length > 0)
+			{
+				Engine.DataFolder = Path.GetFullPath(value);
+				i++;
+			}
+			else
+			{
+				Console.WriteLine(Usage);
+				return 2;
+			}
+		}
+		Scenes.SetBuild("facebook", facebook);
+		Engine.LoadScene(facebook ? (Action)Scenes.Facebook : Scenes.Game);
+		if (facebook && typeof(Extensions).Assembly.GetType("FacebookManager") == null)
+		{
+			Console.WriteLine("--facebook: FacebookManager is not in the build yet; its gameplay scene is loaded without the page's boot");
+			Engine.LoadScene(Scenes.FacebookGameplay);
+		}
+		Console.SetOut(new Collapsing(Console.Out));
+		Engine.Frame();
+		new GameConsole().Run(Console.In, Console.IsInputRedirected);
+		Console.Out.Flush();
 		return 0;
+	}
+
+	// Output where a line printed again and again (a script's log each frame) shows once, then how often it repeated.
+	class Collapsing : TextWriter
+	{
+		readonly TextWriter output;
+		readonly StringBuilder line = new StringBuilder();
+		string last;
+		int repeats;
+
+		public Collapsing(TextWriter output)
+		{
+			this.output = output;
+		}
+
+		public override Encoding Encoding
+		{
+			get { return output.Encoding; }
+		}
+
+		public override void Write(char value)
+		{
+			if (value == '\r')
+				return;
+			if (value != '\n')
+			{
+				line.Append(value);
+				return;
+			}
+			string text = line.ToString();
+			line.Clear();
+			if (text == last)
+			{
+				repeats++;
+				return;
+			}
+			Flush();
+			output.WriteLine(text);
+			last = text;
+		}
+
+		public override void Flush()
+		{
+			if (repeats > 0)
+				output.WriteLine("  (the line above " + repeats + " more times)");
+			repeats = 0;
+			output.Flush();
+		}
 	}
 }
