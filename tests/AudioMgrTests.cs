@@ -1,14 +1,11 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class AudioMgrTests
+public class AudioMgrTests : EngineTest
 {
 	[Fact]
 	public void VoiceOversQueuePlayOneAtATimeAsSoundAndDieDrainsThem()
 	{
-		Engine.Reset();
-		Engine.DataFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 		AudioClip[] clips = { new AudioClip(), new AudioClip(), new AudioClip() };
 		Engine.LoadScene(() => new GameObject("VoPump").AddComponent<SoundAndDie>());
 		foreach(AudioClip clip in clips)

@@ -1,26 +1,9 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The array edits the game's lists of pieces and items use (src/Assets/Scripts/Extensions.cs).
-public class ExtensionsTests : IDisposable
+public class ExtensionsTests : EngineTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-	public ExtensionsTests()
-	{
-		Engine.Reset();
-		Engine.DataFolder = folder;
-	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
-
 	[Fact]
 	public void AddPutsTheItemAtTheEndOfANewArray()
 	{

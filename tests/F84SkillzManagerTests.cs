@@ -1,15 +1,12 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class F84SkillzManagerTests
+public class F84SkillzManagerTests : EngineTest
 {
 	[Fact]
 	public void OwnLevelsOutsideAMatchAndTheSameTrackInTwoMatches()
 	{
-		Engine.Reset();
-		Engine.DataFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 		Engine.LoadScene(() =>
 		{
 			GameObject listener = new GameObject("AudioListener");

@@ -1,25 +1,8 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class GameStateTests : IDisposable
+public class GameStateTests : EngineTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-	public GameStateTests()
-	{
-		Engine.DataFolder = folder;
-		Engine.Reset();
-	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
-
 	[Fact]
 	public void AFreshGameStateReadsWhatTheLastOneWrote()
 	{

@@ -1,12 +1,11 @@
 using UnityEngine;
 using Xunit;
 
-public class LocalizationTests
+public class LocalizationTests : EngineTest
 {
 	[Fact]
 	public void SpriteTextNamedByKeyShowsEnglishText()
 	{
-		Engine.Reset();
 		SpriteText text = null;
 		Engine.LoadScene(() =>
 		{

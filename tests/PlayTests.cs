@@ -4,25 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // The start: its scene builder loads and the console runs commands on it.
-public class PlayTests : IDisposable
+public class PlayTests : EngineTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-	readonly TextWriter stdout = Console.Out;
-
-	public PlayTests()
-	{
-		Engine.Reset();
-		Engine.DataFolder = folder;
-	}
-
-	public void Dispose()
-	{
-		Console.SetOut(stdout);
-		Engine.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
-
 	[Fact]
 	public void TheGameSceneLoadsAndTheConsoleWaitsShowsTheScreenAndQuits()
 	{

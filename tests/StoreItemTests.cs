@@ -1,25 +1,11 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class StoreItemTests : IDisposable
+public class StoreItemTests : EngineTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 	StoreItem row;
 
-	public StoreItemTests()
-	{
-		Engine.DataFolder = folder;
-		Engine.Reset();
-	}
 
-	public void Dispose()
-	{
-		Engine.Reset();
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
-	}
 
 	// The store panel with one row, and the more-coins panel, under a panel manager.
 	void Store(StoreItem.ItemType type, GameState.SaveKey saveKey, int cost, int grubCost)
