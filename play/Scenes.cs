@@ -1,23 +1,21 @@
 using UnityEngine;
 
 // The game's scenes as their scene files held them, built in code; Engine.LoadScene runs a builder, then wires the
-// defaults and placeholders and sends Awake. The scenes grow as the game's files join the build.
-public static class Scenes
+// defaults and placeholders and sends Awake. The scenes grow as the game's files join the build. Each part of the
+// phone build's scene is built in a file of its own (Scenes.Menus.cs, Scenes.Store.cs, Scenes.World.cs); the
+// Facebook canvas build's scenes are in Scenes.Facebook.cs.
+public static partial class Scenes
 {
+	static partial void Store(Transform panels, GameObject music);
+	static partial void Menus(Transform panels, GameObject music);
+	static partial void World(Transform panels, GameObject music);
+
 	// The phone build's panels, under the names the code brings them in by. A panel's index is its place here
 	// (UIPanel.Type: 1 = Game, 7 = Pause); the first is shown at the start.
 	static readonly string[] GamePanels =
 	{
 		"MainMenuPanel", "GameplayPanel", "LevelSelectPanel", "GameOverPanel", "ObjectivesPanel", "OptionsPanel", "StatsPanel",
 		"PausePanel", "StorePanel", "MoreCoinsPanel", "ObjectivesEarnedPanel", "RibMinigamePanel", "SkillzGameOverPanel"
-	};
-
-	// The Facebook page's own panels, and those of the gameplay scene its data bundle holds.
-	static readonly string[] FacebookPanels = { "FacebookInboxPanel", "FacebookSendGiftsPanel", "FacebookInvitePanel", "FacebookStorePanel" };
-	static readonly string[] FacebookGamePanels =
-	{
-		"MainMenuPanel", "GameplayPanel", "LevelSelectPanel", "GameOverPanel", "MissionsPanel", "StatsPanel", "ObjectivesPanel",
-		"PausePanel", "OptionsPanel", "StorePanel", "MoreCoinsPanel"
 	};
 
 	// The phone build's scene.
@@ -31,50 +29,9 @@ public static class Scenes
 		Make("VungleManager").AddComponent<VungleManager>();
 		Make("F84SkillzManager").AddComponent<F84SkillzManager>();
 		Transform panels = Panels("PanelManager", GamePanels, true).transform;
-		MainMenuPanel mainMenu = Script<MainMenuPanel>(panels, "MainMenuPanel");
-		mainMenu.MusicSources = MenuSources(music);
-		MoreCoinsPanel moreCoins = Script<MoreCoinsPanel>(panels, "MoreCoinsPanel");
-		OptionsPanel options = Script<OptionsPanel>(panels, "OptionsPanel");
-		options.MusicMgr = music.GetComponent<MusicManager>();
-		options.StorePanel = moreCoins;
-		options.MusicSources = MenuSources(music);
-		GameOverPanel gameOver = Script<GameOverPanel>(panels, "GameOverPanel");
-		gameOver.MusicMgr = music.GetComponent<MusicManager>();
-		gameOver.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
-		gameOver.mainMenuPanel = mainMenu;
-		Script<StatsPanel>(panels, "StatsPanel");
-		Script<ObjectivesPanel>(panels, "ObjectivesPanel");
-		Script<ObjectivesEarnedPanel>(panels, "ObjectivesEarnedPanel");
-		Script<SkillzGameOverPanel>(panels, "SkillzGameOverPanel").MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
-	}
-
-	// The Facebook canvas build's scene; its gameplay part comes in the data bundle (scene "FacebookGameplayScene").
-	public static void Facebook()
-	{
-		Engine.NameLayer(17, "Mask");
-		Shared("FacebookUiCamera");
-		Make("GUICamera").AddComponent<Camera>().orthographic = true;
-		Make("MaskCamera").AddComponent<Camera>().depth = 2f;
-		Make("FacebookMaskCamera").AddComponent<Camera>().depth = 3f;
-		Panels("FacebookPanelManager", FacebookPanels, false);
-		Engine.RegisterScene("FacebookGameplayScene", FacebookGameplay);
-	}
-
-	// The gameplay scene of the Facebook build's data bundle, loaded into the page's scene (its music is there).
-	public static void FacebookGameplay()
-	{
-		UIPanelManager manager = Panels("PanelManager", FacebookGamePanels, true);
-		Transform panels = manager.transform;
-		GameObject music = GameObject.FindGameObjectWithTag("AudioListener");
-		FacebookMainMenuPanel mainMenu = Script<FacebookMainMenuPanel>(panels, "MainMenuPanel");
-		mainMenu.uiPanelManager = manager;
-		mainMenu.MusicSources = MenuSources(music);
-		FacebookGameOverPanel gameOver = Script<FacebookGameOverPanel>(panels, "GameOverPanel");
-		gameOver.uiPanelManager = manager;
-		gameOver.MusicMgr = music.GetComponent<MusicManager>();
-		gameOver.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
-		Script<FacebookStatsPanel>(panels, "StatsPanel").uiPanelManager = manager;
-		Script<FacebookObjectivesPanel>(panels, "ObjectivesPanel").uiPanelManager = manager;
+		Store(panels, music);
+		Menus(panels, music);
+		World(panels, music);
 	}
 
 	// Sets (or clears) a build's GameState flag; call before the scene loads. False when there is no such build.
