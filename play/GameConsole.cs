@@ -144,10 +144,13 @@ public class GameConsole
 	{
 		if (NativeDialog.Answer(name))
 			return;
+		// ROW/NAME: the button NAME under an object named ROW (e.g. a list row).
+		string row = name.Contains("/") ? name.Substring(0, name.LastIndexOf('/')) : null;
+		name = name.Substring(name.LastIndexOf('/') + 1);
 		UIButton button = null;
 		foreach (GameObject go in Engine.Objects)
 			foreach (UIButton b in go.GetComponents<UIButton>())
-				if (go.name == name && go.activeInHierarchy && (button == null || InCurrentPanel(go)))
+				if (go.name == name && go.activeInHierarchy && (row == null || Under(go, row)) && (button == null || InCurrentPanel(go)))
 					button = b;
 		if (button != null)
 		{
@@ -171,6 +174,14 @@ public class GameConsole
 		}
 		Console.WriteLine("tap: " + script.GetType().Name + "." + name + "() on " + script.name);
 		script.Invoke(name, 0f);
+	}
+
+	static bool Under(GameObject go, string ancestor)
+	{
+		for (Transform t = go.transform.parent; t != null; t = t.parent)
+			if (t.name == ancestor)
+				return true;
+		return false;
 	}
 
 	static bool Has(MonoBehaviour mb, string method)

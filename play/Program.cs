@@ -36,12 +36,9 @@ public static class Program
 			}
 		}
 		Scenes.SetBuild("facebook", facebook);
+		if (facebook)
+			FacebookPage.Open(Scenes.FacebookPlayer);
 		Engine.LoadScene(facebook ? (Action)Scenes.Facebook : Scenes.Game);
-		if (facebook && typeof(Extensions).Assembly.GetType("FacebookManager") == null)
-		{
-			Console.WriteLine("--facebook: FacebookManager is not in the build yet; its gameplay scene is loaded without the page's boot");
-			Engine.LoadScene(Scenes.FacebookGameplay);
-		}
 		Console.SetOut(new Collapsing(Console.Out));
 		Engine.Frame();
 		new GameConsole().Run(Console.In, Console.IsInputRedirected);

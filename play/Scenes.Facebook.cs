@@ -1,5 +1,7 @@
 using UnityEngine;
 
+// The Facebook canvas build: the page's scene (FacebookManager, the FacebookPanelManager's panels, the leaderboard and
+// invite column, the popups and the outer frame's buttons), and the gameplay scene its data bundle holds.
 public static partial class Scenes
 {
 	// The Facebook page's own panels, and those of the gameplay scene its data bundle holds.
@@ -10,16 +12,66 @@ public static partial class Scenes
 		"PausePanel", "OptionsPanel", "StorePanel", "MoreCoinsPanel"
 	};
 
+	// The player the page logs in (a facebook_id of the game server stand-in's data).
+	public const string FacebookPlayer = "100001";
+
 	// The Facebook canvas build's scene; its gameplay part comes in the data bundle (scene "FacebookGameplayScene").
 	public static void Facebook()
 	{
 		Engine.NameLayer(17, "Mask");
-		Shared("FacebookUiCamera");
+		GameObject music = Shared("FacebookUiCamera");
 		Make("GUICamera").AddComponent<Camera>().orthographic = true;
 		Make("MaskCamera").AddComponent<Camera>().depth = 2f;
-		Make("FacebookMaskCamera").AddComponent<Camera>().depth = 3f;
-		Panels("FacebookPanelManager", FacebookPanels, false);
+		GameObject maskCamera = Make("FacebookMaskCamera");
+		maskCamera.AddComponent<Camera>().depth = 3f;
 		Engine.RegisterScene("FacebookGameplayScene", FacebookGameplay);
+
+		GameObject go = Make("FacebookManager");
+		FacebookManager manager = go.AddComponent<FacebookManager>();
+		manager.storeInfoXml = TextAsset.FromFile("Data/StoreItems.xml");
+		manager.MusicSources = MenuSources(music);
+		GameObject loading = Make("GameLoadingPane");
+		manager.gameLoadingPane = loading;
+		manager.loadingProgress = Fb.Text(loading.transform, "LoadingProgress", "0%");
+		manager.blackOverlay = Fb.Shown(null, "BlackOverlay");
+		manager.mainGameScreenBlocker = Make("MainGameScreenBlocker");
+		manager.gameplayMenuBlocker = Make("MenuBlocker");
+		Transform frame = Make("Frame").transform;
+		Fb.Button(frame, "StoreButton", manager, "onStoreButtonClicked");
+		Fb.Button(frame, "InviteFriendsButton", manager, "onInviteButtonClicked");
+		Fb.Button(frame, "InboxButton", manager, "onInboxButtonClicked");
+		Fb.Button(frame, "InfoButton", manager, "OnInfoButtonClicked");
+		manager.soundDisabledSprite = Fb.Shown(Fb.Button(frame, "SoundButton", manager, "OnSoundButtonClicked").transform, "SoundDisabled").GetComponent<Sprite>();
+		Material[] thumbnails = Fb.Materials();
+		GameplayGearBoxes gear = Make("GameplayGearBoxes").AddComponent<GameplayGearBoxes>();
+		gear.thumbnail1 = Fb.Shown(gear.transform, "Gear1").GetComponent<Sprite>();
+		gear.thumbnail2 = Fb.Shown(gear.transform, "Gear2").GetComponent<Sprite>();
+		gear.thumbnailMaterials = thumbnails;
+		manager.gameplayGearBoxes = gear;
+		Dialogs();
+		manager.dailyRewardsPopup = DailyRewards();
+		manager.flashSalePopup = FlashSalePopup(thumbnails);
+		manager.creditsScreen = Credits(manager);
+		manager.friendsDisplay = FriendsColumn();
+
+		// The supply drop popup hangs under the manager, whose CloseSupplyDrop its slots reach by SendMessageUpwards.
+		GameObject supplyDrop = SupplyDrop(go.transform, thumbnails);
+		Transform panels = Panels("FacebookPanelManager", FacebookPanels, false).transform;
+		manager.facebookInboxPanel = Inbox(panels.Find("FacebookInboxPanel"), supplyDrop, maskCamera);
+		manager.facebookSendGiftsPanel = Fb.Panel<FacebookSendGiftsPanel>(panels, "FacebookSendGiftsPanel");
+		FacebookSendGiftsPanel gifts = manager.facebookSendGiftsPanel;
+		gifts.friendPane = Fb.CheckPane();
+		gifts.selectAllCheckMark = Fb.Button(gifts.transform, "SelectAllButton", gifts, "OnSelectAllClicked").gameObject;
+		gifts.scrollingList = Fb.List(gifts.transform, "FriendList");
+		Fb.Buttons(gifts, "CloseButton", "OnCloseButtonClicked", "SendGiftsButton", "OnSendGiftsButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
+		FacebookInvitePanel invites = Fb.Panel<FacebookInvitePanel>(panels, "FacebookInvitePanel");
+		manager.facebookInvitePanel = invites;
+		invites.friendPane = Fb.CheckPane();
+		invites.selectAllCheckMark = Fb.Button(invites.transform, "SelectAllButton", invites, "OnSelectAllClicked").gameObject;
+		invites.scrollingList = Fb.List(invites.transform, "FriendList");
+		Fb.Buttons(invites, "CloseButton", "OnCloseButtonClicked", "SendInvitesButton", "OnInviteButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
+		Store(panels.Find("FacebookStorePanel"), supplyDrop, thumbnails);
+		Fb.PanelsAtLoad.Add(panels, false);
 	}
 
 	// The gameplay scene of the Facebook build's data bundle, loaded into the page's scene (its music is there).
@@ -32,10 +84,350 @@ public static partial class Scenes
 		mainMenu.uiPanelManager = manager;
 		mainMenu.MusicSources = MenuSources(music);
 		FacebookGameOverPanel gameOver = Script<FacebookGameOverPanel>(panels, "GameOverPanel");
+		gameOver.gameObject.AddComponent<AudioSource>().clip = Clip("GameOverMusic", 20f);
 		gameOver.uiPanelManager = manager;
 		gameOver.MusicMgr = music.GetComponent<MusicManager>();
 		gameOver.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
 		Script<FacebookStatsPanel>(panels, "StatsPanel").uiPanelManager = manager;
 		Script<FacebookObjectivesPanel>(panels, "ObjectivesPanel").uiPanelManager = manager;
+		FacebookPausePanel pause = Script<FacebookPausePanel>(panels, "PausePanel");
+		pause.uiPanelManager = manager;
+		pause.CurrentScoreText = Fb.Text(pause.transform, "Score");
+		pause.CurrentDistanceText = Fb.Text(pause.transform, "Distance");
+		pause.CurrentCoinsText = Fb.Text(pause.transform, "Coins");
+		pause.QuitPopup = Make("QuitPopup");
+		pause.QuitPopup.transform.parent = pause.transform;
+		pause.QuitText = Fb.Text(pause.QuitPopup.transform, "QuitText");
+		pause.NextObjective = Make("NextObjective").AddComponent<ObjectiveItem>();
+		pause.NextObjective.transform.parent = pause.transform;
+		pause.NextObjective.TitleText = Fb.Text(pause.NextObjective.transform, "ObjectiveTitle");
+		pause.NextObjective.DescriptionText = Fb.Text(pause.NextObjective.transform, "ObjectiveDescription");
+		Fb.Buttons(pause, "ResumeButton", "OnResumePressed", "NewGameButton", "OnNewGamePressed", "MainMenuButton", "OnMainMenuPressed");
+		Fb.Button(pause.QuitPopup.transform, "YesButton", pause, "OnQuitConfirmed");
+		Fb.Button(pause.QuitPopup.transform, "NoButton", pause, "OnQuitCancelled");
+		World(panels, music);
+		Fb.PanelsAtLoad.Add(panels, true);
+	}
+
+	// The loading dialog and the okay dialog every part of the page shows.
+	static void Dialogs()
+	{
+		LoadingDialog loading = Make("LoadingDialog").AddComponent<LoadingDialog>();
+		loading.spriteText = Fb.Text(loading.transform, "LoadingText");
+		OkayButtonDialog okay = Make("OkayButtonDialog").AddComponent<OkayButtonDialog>();
+		okay.heading = Fb.Text(okay.transform, "Heading");
+		okay.description = Fb.Text(okay.transform, "Description");
+		Fb.Button(okay.transform, "OkayButton", okay, "OnOkayButtonClicked");
+	}
+
+	// The daily rewards popup: each day's rewards are its children, named as the server keeps them.
+	static GameObject DailyRewards()
+	{
+		DailyRewardsPopup popup = Make("DailyRewardsPopup").AddComponent<DailyRewardsPopup>();
+		Transform t = popup.transform;
+		popup.minWaitHours = 16;
+		popup.maxWaitHours = 32;
+		popup.todaysRewardIconPosRef = Make("TodaysRewardIcon");
+		popup.todaysRewardIconPosRef.transform.parent = t;
+		popup.tomorrowsRewardIconPosRef = Make("TomorrowsRewardIcon");
+		popup.tomorrowsRewardIconPosRef.transform.parent = t;
+		popup.todaysRewardText = Fb.Text(t, "TodaysReward");
+		popup.tomorrowsRewardText = Fb.Text(t, "TomorrowsReward");
+		GameObject coinIcon = Engine.MakePrefab(Fb.Shown(null, "CoinsIcon"));
+		GameObject grubIcon = Engine.MakePrefab(Fb.Shown(null, "GrubsIcon"));
+		GameObject[][] days = new GameObject[7][];
+		for (int day = 0; day < 7; day++)
+		{
+			days[day] = new GameObject[2];
+			for (int i = 0; i < 2; i++)
+			{
+				CurrencyReward reward = Make("Day" + (day + 1) + (i == 0 ? "Coins" : "Grubs")).AddComponent<CurrencyReward>();
+				reward.transform.parent = t;
+				reward.currency = i == 0 ? MoreCoinsItem.CurrencyType.Coins : MoreCoinsItem.CurrencyType.Grubs;
+				reward.amount = i == 0 ? 250 * (day + 1) : day + 1;
+				reward.icon = i == 0 ? coinIcon : grubIcon;
+				days[day][i] = reward.gameObject;
+			}
+		}
+		popup.dayOneRewards = days[0];
+		popup.dayTwoRewards = days[1];
+		popup.dayThreeRewards = days[2];
+		popup.dayFourRewards = days[3];
+		popup.dayFiveRewards = days[4];
+		popup.daySixRewards = days[5];
+		popup.daySevenRewards = days[6];
+		Fb.Button(t, "CollectButton", popup, "hidePopup");
+		return popup.gameObject;
+	}
+
+	static GameObject FlashSalePopup(Material[] thumbnails)
+	{
+		FlashSalePopup popup = Make("FlashSalePopup").AddComponent<FlashSalePopup>();
+		popup.header = Fb.Text(popup.transform, "Header", "FLASH SALE!");
+		popup.bodyText = Fb.Text(popup.transform, "Body");
+		popup.iconBG = Make("IconBG");
+		popup.iconBG.transform.parent = popup.transform;
+		popup.sprite = Fb.Shown(popup.iconBG.transform, "Thumbnail").GetComponent<Sprite>();
+		popup.thumbnailMaterials = thumbnails;
+		popup.transform.localPosition = new Vector3(0f, -1000f, 0f);
+		return popup.gameObject;
+	}
+
+	// The credits screen, shown by the Info button; a tap on it closes it.
+	static CreditsScreen Credits(FacebookManager manager)
+	{
+		CreditsScreen credits = Make("CreditsScreen").AddComponent<CreditsScreen>();
+		credits.creditsInfoXml = TextAsset.FromFile("Data/Credits.xml");
+		credits.titleGameObject = Engine.MakePrefab(Fb.Text(null, "CreditsTitle").gameObject);
+		credits.entryGameObject = Engine.MakePrefab(Fb.Text(null, "CreditsEntry").gameObject);
+		credits.scroller = Make("Scroller");
+		credits.scroller.transform.parent = credits.transform;
+		credits.lastCredit = credits.scroller;
+		Fb.Button(credits.transform, "CloseCreditsButton", credits, "OnCreditsScreenClicked");
+		credits.gameObject.SetActive(false);
+		return credits;
+	}
+
+	// The right-hand column: the friends / worldwide leaderboard and the friends to invite.
+	static FriendsDisplay FriendsColumn()
+	{
+		FriendsDisplay display = Make("FriendsDisplay").AddComponent<FriendsDisplay>();
+		Transform t = display.transform;
+		display.friendPane = Fb.FriendPane("FriendPane");
+		display.playerPane = Fb.FriendPane("PlayerPane");
+		GameObject invite = Make("InvitePane");
+		invite.AddComponent<UIListItemContainer>();
+		FacebookInvitePane pane = invite.AddComponent<FacebookInvitePane>();
+		pane.name = Fb.Text(invite.transform, "Name");
+		pane.thumbnail = Fb.Shown(invite.transform, "Picture").GetComponent<Sprite>();
+		pane.objectsToDeactivate = new[] { Fb.Shown(invite.transform, "Highlight") };
+		Fb.Button(invite.transform, "InviteButton", pane, "OnInviteButtonClicked");
+		display.invitePane = Engine.MakePrefab(invite);
+		display.leaderboardLoadingPane = Make("LeaderboardLoading");
+		display.leaderboardLoadingPane.transform.parent = t;
+		display.inviteLoadingPane = Make("InvitesLoading");
+		display.inviteLoadingPane.transform.parent = t;
+		display.FriendsButtonDark = Fb.Shown(t, "FriendsButtonDark").GetComponent<Sprite>();
+		display.WorldwideButtonDark = Fb.Shown(t, "WorldwideButtonDark").GetComponent<Sprite>();
+		display.rankingsScrollList = Fb.List(t, "Rankings");
+		display.invitesScrollList = Fb.List(t, "Invites");
+		Fb.Buttons(display, "FriendsButton", "OnFriendsButtonClicked", "WorldwideButton", "OnWorldWideButtonClicked", "LeaderboardUpButton", "OnScrollUpButtonClicked", "LeaderboardDownButton", "OnScrollDownButtonClicked");
+		return display;
+	}
+
+	// The supply drop: two slots (coins and grubs; the store's items), each with its reward text, and a button to stop them.
+	static GameObject SupplyDrop(Transform parent, Material[] thumbnails)
+	{
+		GameObject popup = Make("SupplyDropPopup");
+		popup.transform.parent = parent;
+		popup.transform.localPosition = new Vector3(1000f, 1000f, 1000f);
+		SupplyDropPopup script = popup.AddComponent<SupplyDropPopup>();
+		Fb.Shown(popup.transform, "SupplyDropCrate");
+		for (int i = 0; i < 2; i++)
+		{
+			SupplyDropSlot slot = popup.AddComponent<SupplyDropSlot>();
+			slot.Type = i == 0 ? SupplyDropSlot.SlotType.Currency : SupplyDropSlot.SlotType.FacebookStoreItems;
+			slot.spinSpeed = 0.5f;
+			slot.spinDecrement = 0.1f;
+			slot.timeAfterTapUntilStop = 0.5f;
+			slot.waitTimeBeforeSlowdown = 0.5f;
+			slot.SlotItemPosition = Make("Slot" + (i + 1)).transform;
+			slot.SlotItemPosition.parent = popup.transform;
+			slot.RewardText = Fb.Text(popup.transform, "Reward" + (i + 1));
+			slot.thumbnailMaterials = thumbnails;
+			slot.thumbnailBox = Engine.MakePrefab(Fb.Shown(null, "Thumbnail"));
+			for (int j = 0; i == 0 && j < 4; j++)
+			{
+				SupplyDropSlotItem item = Fb.Shown(slot.SlotItemPosition, (j < 2 ? "Coins" : "Grubs") + j).AddComponent<SupplyDropSlotItem>();
+				item.genericType = SupplyDropSlotItem.ItemType.Currency;
+				item.currencyType = j < 2 ? SupplyDropSlotItem.CurrencyType.Coins : SupplyDropSlotItem.CurrencyType.Grubs;
+				item.currencyAmount = new[] { 500, 2000, 5, 20 }[j];
+				item.Icon = item.gameObject;
+				slot.slotItemList.Add(item.gameObject);
+			}
+		}
+		Fb.Button(popup.transform, "StopButton", script, "OnCancelSupplyDropPopupPressed");
+		return popup;
+	}
+
+	static FacebookInboxPanel Inbox(Transform panel, GameObject supplyDrop, GameObject maskCamera)
+	{
+		FacebookInboxPanel inbox = panel.gameObject.AddComponent<FacebookInboxPanel>();
+		GameObject gift = Make("GiftPane");
+		FacebookGiftPane pane = gift.AddComponent<FacebookGiftPane>();
+		pane.name = Fb.Text(gift.transform, "From");
+		pane.thumbnail = Fb.Shown(gift.transform, "Picture").GetComponent<Sprite>();
+		Fb.Button(gift.transform, "OpenGiftButton", pane, "OnClicked");
+		inbox.giftPane = Engine.MakePrefab(gift);
+		inbox.supplyDropPopup = supplyDrop;
+		inbox.supplyDropCrate = supplyDrop.transform.Find("SupplyDropCrate").gameObject;
+		inbox.facebookMaskCamera = maskCamera;
+		inbox.scrollingList = Fb.List(panel, "GiftList");
+		Fb.Buttons(inbox, "CloseButton", "OnCloseButtonClicked", "SendGiftsButton", "OnSendGiftsButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
+		return inbox;
+	}
+
+	// The store: a row prefab with each display (buy with coins or grubs, upgrade, equip, Facebook Credits), the
+	// category buttons, the counters.
+	static void Store(Transform panel, GameObject supplyDrop, Material[] thumbnails)
+	{
+		FacebookStorePanel store = panel.gameObject.AddComponent<FacebookStorePanel>();
+		GameObject row = Make("StorePane");
+		row.AddComponent<UIListItemContainer>();
+		FacebookStorePane pane = row.AddComponent<FacebookStorePane>();
+		Transform t = row.transform;
+		pane.nameText = Fb.Text(t, "Name");
+		pane.statusText = Fb.Text(t, "Status");
+		pane.thumbnailSprite = Fb.Shown(t, "Thumbnail").GetComponent<Sprite>();
+		pane.thumbnailMaterials = thumbnails;
+		pane.quantityRoot = Make("Quantity");
+		pane.quantityRoot.transform.parent = t;
+		pane.itemQuantityText = Fb.Text(pane.quantityRoot.transform, "Owned");
+		pane.coinsGrubsDisplay = Make("BuyDisplay");
+		pane.coinsGrubsDisplay.transform.parent = t;
+		pane.costText = Fb.Text(Fb.Button(pane.coinsGrubsDisplay.transform, "CoinsBuyButton", pane, "OnCoinBuyButtonClicked").transform, "Coins");
+		pane.grubsCostText = Fb.Text(Fb.Button(pane.coinsGrubsDisplay.transform, "GrubsBuyButton", pane, "OnGrubsBuyButtonClicked").transform, "Grubs");
+		pane.upgradeDisplay = Make("UpgradeDisplay");
+		pane.upgradeDisplay.transform.parent = t;
+		pane.UpgradeCoinsText = Fb.Text(Fb.Button(pane.upgradeDisplay.transform, "UpgradeButton", pane, "OnCoinBuyButtonClicked").transform, "Upgrade");
+		pane.meterObject = Make("Meter");
+		pane.meterObject.transform.parent = pane.upgradeDisplay.transform;
+		pane.meterBars = new GameObject[10];
+		for (int i = 0; i < pane.meterBars.Length; i++)
+			(pane.meterBars[i] = Make("Bar" + i)).transform.parent = pane.meterObject.transform;
+		pane.equipDisplay = Make("EquipDisplay");
+		pane.equipDisplay.transform.parent = t;
+		pane.equipText = Fb.Text(Fb.Button(pane.equipDisplay.transform, "EquipButton", pane, "OnCoinBuyButtonClicked").transform, "Equip");
+		pane.equipCheck = Fb.Shown(pane.equipDisplay.transform, "Check").GetComponent<Sprite>();
+		pane.fbCreditsDisplay = Make("CreditsDisplay");
+		pane.fbCreditsDisplay.transform.parent = t;
+		pane.FBCreditsCostText = Fb.Text(Fb.Button(pane.fbCreditsDisplay.transform, "CreditsBuyButton", pane, "OnCoinBuyButtonClicked").transform, "Credits");
+		pane.PurchaseCoinsText = pane.costText;
+		pane.PurchaseGrubsText = pane.grubsCostText;
+		store.storePane = Engine.MakePrefab(row);
+		store.scrollList = Fb.List(panel, "Items");
+		store.categoryText = Fb.Text(panel, "Category");
+		store.coinsText = Fb.Text(panel, "CoinsCount");
+		store.grubsText = Fb.Text(panel, "GrubsCount");
+		store.supplyDropPopup = supplyDrop;
+		Fb.Buttons(store, "PowerUpsButton", "OnPowerUpsClicked", "UtilitiesButton", "OnUtilitiesClicked", "GearButton", "OnGearClicked",
+			"CharactersButton", "OnCharactersClicked", "FlagsButton", "OnFlagsClicked", "SpecialsButton", "OnSpecialsClicked",
+			"FacebookCreditsButton", "OnFacebookCreditsClicked", "CloseButton", "OnCloseButtonClicked", "ScrollUpButton",
+			"OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
+	}
+
+	// The pieces the Facebook scenes are made of.
+	static class Fb
+	{
+		public static T Panel<T>(Transform panels, string name) where T : Component
+		{
+			return Script<T>(panels, name);
+		}
+
+		public static SpriteText Text(Transform parent, string name, string text = "")
+		{
+			SpriteText label = Make(name).AddComponent<SpriteText>();
+			label.transform.parent = parent;
+			label.Text = text;
+			return label;
+		}
+
+		// A sprite drawn by a renderer (what the code shows, hides or scales by its renderer).
+		public static GameObject Shown(Transform parent, string name)
+		{
+			GameObject go = Make(name);
+			go.transform.parent = parent;
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<Sprite>();
+			return go;
+		}
+
+		public static UIButton Button(Transform parent, string name, MonoBehaviour target, string method)
+		{
+			UIButton button = Make(name).AddComponent<UIButton>();
+			button.transform.parent = parent;
+			button.scriptWithMethodToInvoke = target;
+			button.methodToInvoke = method;
+			return button;
+		}
+
+		// Buttons under the script's object, each a name and the method it calls.
+		public static void Buttons(MonoBehaviour target, params string[] namesAndMethods)
+		{
+			for (int i = 0; i + 1 < namesAndMethods.Length; i += 2)
+				Button(target.transform, namesAndMethods[i], target, namesAndMethods[i + 1]);
+		}
+
+		public static UIScrollList List(Transform parent, string name)
+		{
+			UIScrollList list = Make(name).AddComponent<UIScrollList>();
+			list.transform.parent = parent;
+			return list;
+		}
+
+		// The store thumbnails' atlases (store XML materialIndex 0..3: power-ups and utilities, gear, characters, flags).
+		public static Material[] Materials()
+		{
+			Material[] materials = new Material[4];
+			for (int i = 0; i < materials.Length; i++)
+			{
+				materials[i] = new Material(Shader.Find("Texture Only Blended No Fog"));
+				materials[i].name = "StoreThumbnails" + i;
+			}
+			return materials;
+		}
+
+		// A leaderboard row: rank, name, score, level and picture.
+		public static GameObject FriendPane(string name)
+		{
+			GameObject go = Make(name);
+			go.AddComponent<UIListItemContainer>();
+			FriendPane pane = go.AddComponent<FriendPane>();
+			pane.rankText = Text(go.transform, "Rank");
+			pane.nameText = Text(go.transform, "Name");
+			pane.scoreText = Text(go.transform, "Score");
+			pane.levelText = Text(go.transform, "Level");
+			pane.thumbnail = Shown(go.transform, "Picture").GetComponent<Sprite>();
+			return Engine.MakePrefab(go);
+		}
+
+		// A friend with a check box, for the invite and send-gifts panels.
+		public static GameObject CheckPane()
+		{
+			GameObject go = Make("FriendCheckPane");
+			FacebookInviteCheckPane pane = go.AddComponent<FacebookInviteCheckPane>();
+			pane.name = Text(go.transform, "Name");
+			pane.thumbnail = Shown(go.transform, "Picture").GetComponent<Sprite>();
+			pane.checkMark = Shown(go.transform, "CheckMark");
+			Button(go.transform, "CheckButton", pane, "OnCheckButtonClicked");
+			return Engine.MakePrefab(go);
+		}
+
+		// EZ GUI's panels are all active in a scene file, so that their scripts start; at the end of the first frame
+		// (every script started) the panel manager keeps only its current panel, or none.
+		public class PanelsAtLoad : MonoBehaviour
+		{
+			public UIPanelManager manager;
+			public bool keepCurrent;
+
+			public static void Add(Transform panels, bool keepCurrent)
+			{
+				PanelsAtLoad put = panels.gameObject.AddComponent<PanelsAtLoad>();
+				put.manager = panels.GetComponent<UIPanelManager>();
+				put.keepCurrent = keepCurrent;
+				foreach (Transform panel in panels)
+					panel.gameObject.SetActive(true);
+			}
+
+			void LateUpdate()
+			{
+				foreach (Transform panel in manager.transform)
+					if (!keepCurrent || manager.CurrentPanel == null || panel != manager.CurrentPanel.transform)
+						panel.gameObject.SetActive(false);
+				if (!keepCurrent)
+					manager.DismissImmediate();
+				Destroy(this);
+			}
+		}
 	}
 }

@@ -44,15 +44,28 @@ namespace UnityEngine
 			}
 		}
 
+		// A bundle download's bytes come in at 64 KB a frame (its progress rises frame by frame).
 		public static WWW LoadFromCacheOrDownload(string url, int version)
 		{
-			return new WWW(url);
+			WWW www = new WWW(url);
+			www.startFrame = Time.frameCount;
+			return www;
 		}
 
+		int startFrame = -1;
+
 		// The stand-in's frames take no real time, so the first look at isDone waits (up to the 10 s timeout) for this machine's answer.
-		public bool isDone { get { request.Wait(); return true; } }
+		public bool isDone { get { return progress >= 1f; } }
 		internal override bool keepWaiting { get { return !isDone; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
+		public float progress
+		{
+			get
+			{
+				request.Wait();
+				int length = request.Result.Item1.Length;
+				return startFrame < 0 || length == 0 ? 1f : Math.Min(1f, (Time.frameCount - startFrame) * 65536f / length);
+			}
+		}
 		public string error { get { return isDone ? request.Result.Item2 : null; } }
 		public byte[] bytes { get { return isDone ? request.Result.Item1 : new byte[0]; } }
 		public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }

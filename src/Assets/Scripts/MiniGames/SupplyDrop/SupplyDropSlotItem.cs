@@ -164,7 +164,7 @@ public class SupplyDropSlotItem : MonoBehaviour
 	private void OnPurchaseItemNonceRetrieved(string nonce)
 	{
 		Debug.Log ("OnPurchaseItemNonceRetrieved():" + nonce);
-		FacebookManager.Instance.PurchaseItem(facebookStoreItemToGive, stealth: false, supplyDrop: true, giftbox: null, nonce: nonce, text: "Processing Supply Drop...");
+		FacebookManager.Instance.PurchaseItem(facebookStoreItemToGive, false, true, null, nonce, "Processing Supply Drop...");
 		FireEventPurchaseNonceRetrieved();
 		LoadingDialog.Instance.Hide();
 	}

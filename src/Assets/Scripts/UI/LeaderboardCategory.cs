@@ -1,0 +1,6 @@
+// The leaderboard column's tabs
+public enum LeaderboardCategory
+{
+	Friends,
+	Worldwide
+}
