@@ -1,5 +1,6 @@
 // Stand-in for EZ GUI's UIPanelManager (AnBSoft plug-in): shows one of its child panels at a time. BringIn deactivates
 // the current panel and activates the named one (so their scripts get OnDisable/OnEnable) and prints "Panel: NAME".
+using System.Collections;
 using UnityEngine;
 
 public class UIPanelManager : MonoBehaviour
@@ -58,9 +59,21 @@ public class UIPanelManager : MonoBehaviour
 		panel.gameObject.SetActive(true);
 	}
 
+	// The panel's transition out ends with the next frame: until then its objects stay active (the code that follows a
+	// Dismiss still finds them).
 	public void Dismiss()
 	{
-		DismissImmediate();
+		UIPanelBase panel = curPanel;
+		curPanel = null;
+		if (panel != null)
+			StartCoroutine(EndTransition(panel));
+	}
+
+	IEnumerator EndTransition(UIPanelBase panel)
+	{
+		yield return null;
+		if (panel != curPanel)
+			panel.gameObject.SetActive(false);
 	}
 
 	public void DismissImmediate()

@@ -193,11 +193,11 @@ public static class GameServer
 		if (!nonces.Remove((string)d["nonce"]))
 			return "failed";
 		bool free = (bool)d["isFree"], coins = (bool)d["isUsingCoins"];
-		string currency = coins ? "coins" : "grub_count";
+		string currency = coins ? "coins" : "grub_count", unit = coins ? "coins" : "grubs";
 		long cost = free ? 0 : Convert.ToInt64(d[coins ? "coinCost" : "grubCost"], CultureInfo.InvariantCulture);
 		if (Number(player, currency) < cost)
 		{
-			Console.WriteLine("[server] purchase of item " + d["itemId"] + " refused: " + Number(player, currency) + " " + currency + ", " + cost + " needed");
+			Console.WriteLine("[server] purchase of item " + d["itemId"] + " refused: " + Number(player, currency) + " " + unit + ", " + cost + " needed");
 			return "insufficient";
 		}
 		Add(player, currency, -cost);
@@ -208,7 +208,7 @@ public static class GameServer
 			purchase["quantity"] = item < CountedPurchases ? (Convert.ToInt32(purchase["quantity"], CultureInfo.InvariantCulture) + 1).ToString(CultureInfo.InvariantCulture) : "1";
 		}
 		Save();
-		Console.WriteLine("[server] purchase of item " + item + (free ? " (free)" : " for " + cost + " " + currency) + ": success");
+		Console.WriteLine("[server] purchase of item " + item + (free ? " (free)" : " for " + cost + " " + unit) + ": success");
 		return "success";
 	}
 

@@ -197,6 +197,11 @@ public class GameState : MonoBehaviour
 	public void WriteSaveDataToMemCard()
 	{
 		PlayerPrefs.Save();
+		// The Facebook build keeps the progress on the game server
+		if(FACEBOOK && FacebookManager.Instance != null)
+		{
+			FacebookManager.Instance.GetNonce(FacebookManager.Instance.SavePlayerInfo);
+		}
 	}
 	#endregion
 	
