@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The Facebook canvas build played from the start: the page opens it for its player, the game talks to the game server.
+public class FacebookTests : EngineTest, IDisposable
+{
+	readonly List<string> pageCalls = new List<string>();
+	readonly GameConsole console = new GameConsole();
+
+	public FacebookTests()
+	{
+		Clear();
+		Console.SetOut(TextWriter.Null);
+	}
+
+	void IDisposable.Dispose()
+	{
+		Dispose();
+		Clear();
+	}
+
+	// Each boot starts anew, and leaves nothing to other tests: the game's static events and popup queue are emptied.
+	static void Clear()
+	{
+		foreach (Type type in typeof(FacebookManager).Assembly.GetTypes())
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType))
+					f.SetValue(null, null);
+		PopupQueue.popupQueue.Clear();
+		Scenes.SetBuild("facebook", false);
+	}
+
+	// The page opens the game; the data bundle's gameplay scene loads and the profile arrives.
+	void Boot()
+	{
+		FacebookPage.Open(Scenes.FacebookPlayer);
+		Action<string, object[]> page = Engine.OnExternalCall;
+		Engine.OnExternalCall = (function, args) =>
+		{
+			pageCalls.Add(function + "(" + string.Join(",", args) + ")");
+			page(function, args);
+		};
+		Engine.LoadScene(Scenes.Facebook);
+		Engine.Run(1f);
+	}
+
+	void Play(params string[] commands)
+	{
+		foreach (string command in commands)
+			console.Execute(command);
+	}
+
+	[Fact]
+	public void BootLoadsTheGameplaySceneAndDecodesTheProfileIntoTheSave()
+	{
+		Boot();
+		Assert.Equal("100001", FacebookManager.Instance.FacebookId);
+		Assert.Equal("PanelManager", UIPanelManager.instance.name);
+		Assert.Equal(-2000f, GameObject.Find("GameLoadingPane").transform.position.z);
+		Assert.Equal(5000, GameState.Instance.Coins);
+		Assert.Equal(10, GameState.Instance.GrubCount);
+		Assert.True(GameState.Instance.GetBool(GameState.SaveKey.Character0));
+		Assert.Equal(GameState.SaveKey.FlagDefault, GameState.Instance.CurrentFlag);
+		Assert.False(FacebookManager.Instance.GetPurchaseLock());
+		Assert.True(GameState.Instance.IsTutorialActive);
+	}
+
+	[Fact]
+	public void AProfileTheGameCannotReadShowsTheErrorAndKeepsTheStoreLocked()
+	{
+		Engine.LoadScene(Scenes.Facebook);
+		Engine.Frame();
+		GameObject.Find("FacebookManager").SendMessage("OnPlayerInfoRetrieved", RC4.StrToHexStr(new RC4("RC4_KEY_PLACEHOLDER", "{\"player\":{\"id\":\"1\"}}").EnDeCrypt()));
+		Assert.Equal("ERROR", GameObject.Find("OkayButtonDialog").GetComponent<OkayButtonDialog>().heading.Text);
+		Assert.True(FacebookManager.Instance.GetPurchaseLock());
+	}
+
+	[Fact]
+	public void LeaderboardsRankFriendsOrTheWorldByScore()
+	{
+		Boot();
+		Assert.Equal(new[] { "Max Berg", "Alex Rivera", "Jo Chen", "Sam Walker" }, Ranking());
+		Assert.Equal("103,400", FriendsDisplay.Instance.rankingsScrollList.GetItem(0).gameObject.GetComponent<FriendPane>().scoreText.Text);
+		Play("tap WorldwideButton", "wait 0.2");
+		Assert.Equal(new[] { "Kim Novak", "Max Berg", "Alex Rivera", "Jo Chen", "Sam Walker" }, Ranking());
+		Assert.Equal("PlayerPane(Clone)", FriendsDisplay.Instance.rankingsScrollList.GetItem(4).gameObject.name);
+	}
+
+	List<string> Ranking()
+	{
+		List<string> names = new List<string>();
+		UIScrollList list = FriendsDisplay.Instance.rankingsScrollList;
+		for (int i = 0; i < list.Count; i++)
+			names.Add(list.GetItem(i).gameObject.GetComponent<FriendPane>().nameText.Text);
+		return names;
+	}
+
+	[Fact]
+	public void InvitesGoToThePageFromTheColumnAndTheMultiSelectPanel()
+	{
+		Boot();
+		Play("tap InviteButton", "tap InviteFriendsButton", "tap SelectAllButton", "tap SendInvitesButton");
+		Assert.Equal(new[] { "sendInviteToFriend(200001)", "inviteFriendIds(200001,200002,200003)" }, pageCalls);
+	}
+
+	[Fact]
+	public void GiftsSentToFriendsReachTheirInboxesAndTheyAreNoLongerGiftable()
+	{
+		Boot();
+		Play("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2", "tap CheckButton", "tap SendGiftsButton", "wait 0.2");
+		Assert.Equal("sendGiftsToFriendIds(100004)", pageCalls[0]);
+		Assert.Equal("100004", GameServer.Gift("3")["recipient_id"]);
+		Play("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2");
+		Assert.Equal(2, FacebookSendGiftsPanel.Instance.scrollingList.GetItem(0).gameObject.transform.childCount);
+	}
+
+	[Fact]
+	public void AGiftOpenedSpinsTheSupplyDropAndIsMarkedUsedOnTheServer()
+	{
+		Boot();
+		Play("tap InboxButton", "wait 0.2", "tap OpenGiftButton", "wait 0.2");
+		Assert.Equal(new Vector3(0f, 0f, -25f), SupplyDropPopup.Instance.transform.localPosition);
+		Assert.Equal("1", GameServer.Gift("2")["used"]);
+		Assert.Equal("0", GameServer.Gift("1")["used"]);
+		Play("tap StopButton", "wait 5");
+		Assert.Equal(new Vector3(1000f, 1000f, 1000f), SupplyDropPopup.Instance.transform.localPosition);
+	}
+
+	[Fact]
+	public void AStorePurchaseGoesThroughTheServerAndIsGrantedWhenItSucceeds()
+	{
+		Boot();
+		Play("tap StoreButton", "tap UtilitiesButton", "tap Hatchet/CoinsBuyButton", "wait 0.2");
+		Assert.Equal(1, GameState.Instance.HatchetCount);
+		Assert.Equal(4000, GameState.Instance.Coins);
+		Assert.Equal("4000", GameServer.Record("100001", "coins"));
+		Play("tap GearButton", "tap HikingBoots/CoinsBuyButton", "wait 0.2");
+		Assert.False(GameState.Instance.GetBool(GameState.SaveKey.GearHikingBoots));
+		Assert.Equal("NOT ENOUGH", GameObject.Find("OkayButtonDialog").GetComponent<OkayButtonDialog>().heading.Text);
+		Assert.Equal("FacebookCredits", FacebookStorePanel.Instance.categoryText.Text);
+	}
+
+	[Fact]
+	public void AFacebookCreditsPurchaseIsAnsweredUnsuccessfulAndGrantsNothing()
+	{
+		Boot();
+		Play("tap StoreButton", "tap FacebookCreditsButton", "tap 1,000Coins/CreditsBuyButton", "wait 0.2", "tap Rib/CreditsBuyButton", "wait 0.2");
+		Assert.Equal(new[] { "requestFacebookCoinPurchase(0)", "requestFacebookCoinPurchase(53)" }, pageCalls);
+		Assert.Equal(5000, GameState.Instance.Coins);
+		Assert.False(GameState.Instance.GetBool(GameState.SaveKey.GearRib));
+		Assert.Equal(0, FacebookManager.Instance.TentativeCoinPurchaseAmount);
+		Assert.Equal(GameState.SaveKey.ObjectiveNone, FacebookManager.Instance.TentativeItemToBuy);
+	}
+
+	[Fact]
+	public void PowerUpRowsCostTheirNextLevelAndHiddenItemsAreLeftOut()
+	{
+		Boot();
+		GameState.Instance.SetInt(GameState.SaveKey.MegaCoinLevel, 3);
+		FacebookManager.Instance.storeItems.Find(i => i.saveKey == GameState.SaveKey.BoostLevel).isHidden = true;
+		Play("tap StoreButton");
+		UIScrollList rows = FacebookStorePanel.Instance.scrollList;
+		Assert.Equal(3, rows.Count);
+		FacebookStorePane megaCoin = rows.GetItem(0).gameObject.GetComponent<FacebookStorePane>();
+		Assert.Equal(StoreItem.MeterCosts[3], megaCoin.Cost);
+		Assert.Equal(Localization.instance.Get("PowerUp.MegaCoinLevel.3"), megaCoin.statusText.Text);
+	}
+
+	[Fact]
+	public void TheDayAfterARewardTheNextIsRegisteredAndTheFlashSaleFollows()
+	{
+		Boot();
+		Assert.Equal("Day2Grubs", GameServer.Record("100001", "todaysReward"));
+		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("DailyRewardsPopup").transform.localPosition);
+		Play("tap CollectButton");
+		Assert.Equal(12, GameState.Instance.GrubCount);
+		StoreItemInfo sale = FacebookManager.Instance.flashSaleItem;
+		Assert.True(sale.isFlashSaleCandidate);
+		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("FlashSalePopup").transform.localPosition);
+		Assert.Equal("The " + sale.itemName + " item is now only " + sale.coinCost + " Coins!", GameObject.Find("FlashSalePopup").GetComponent<FlashSalePopup>().bodyText.Text);
+	}
+
+	[Fact]
+	public void TheSoundButtonMutesAndUnmutesAndTheInfoButtonRollsTheCredits()
+	{
+		Boot();
+		Play("tap SoundButton");
+		Assert.Equal(0f, GameState.Instance.MusicVolume);
+		Assert.Equal(0f, AudioListener.volume);
+		Assert.Equal(Vector3.one, GameObject.Find("SoundDisabled").transform.localScale);
+		Play("tap SoundButton");
+		Assert.Equal(1f, GameState.Instance.SoundVolume);
+		Play("tap InfoButton", "wait 0.1");
+		Transform scroller = GameObject.Find("CreditsScreen").transform.Find("Scroller");
+		Assert.Equal(10, scroller.childCount);
+		Assert.Equal("Design and Programming", scroller.GetChild(2).GetComponent<SpriteText>().Text);
+		Play("tap CloseCreditsButton");
+		Assert.Null(GameObject.Find("CreditsScreen"));
+	}
+
+	[Fact]
+	public void ProgressIsSavedToTheServer()
+	{
+		Boot();
+		GameState.Instance.LongestRun = 2500;
+		GameState.Instance.TotalCoins = 300;
+		GameState.Instance.WriteSaveDataToMemCard();
+		Engine.Run(0.2f);
+		Assert.Equal("2500", GameServer.Record("100001", "longest_run"));
+		Assert.Equal("5300", GameServer.Record("100001", "coins"));
+	}
+}
