@@ -48,29 +48,29 @@ public static partial class Scenes
 		gear.thumbnail2 = Fb.Shown(gear.transform, "Gear2").GetComponent<Sprite>();
 		gear.thumbnailMaterials = thumbnails;
 		manager.gameplayGearBoxes = gear;
-		Dialogs();
-		manager.dailyRewardsPopup = DailyRewards();
-		manager.flashSalePopup = FlashSalePopup(thumbnails);
-		manager.creditsScreen = Credits(manager);
-		manager.friendsDisplay = FriendsColumn();
+		FacebookDialogs();
+		manager.dailyRewardsPopup = FacebookDailyRewards();
+		manager.flashSalePopup = FacebookFlashSale(thumbnails);
+		manager.creditsScreen = FacebookCredits();
+		manager.friendsDisplay = FacebookFriends();
 
 		// The supply drop popup hangs under the manager, whose CloseSupplyDrop its slots reach by SendMessageUpwards.
-		GameObject supplyDrop = SupplyDrop(go.transform, thumbnails);
+		GameObject supplyDrop = FacebookSupplyDrop(go.transform, thumbnails);
 		Transform panels = Panels("FacebookPanelManager", FacebookPanels, false).transform;
-		manager.facebookInboxPanel = Inbox(panels.Find("FacebookInboxPanel"), supplyDrop, maskCamera);
-		manager.facebookSendGiftsPanel = Fb.Panel<FacebookSendGiftsPanel>(panels, "FacebookSendGiftsPanel");
+		manager.facebookInboxPanel = FacebookInbox(panels.Find("FacebookInboxPanel"), supplyDrop, maskCamera);
+		manager.facebookSendGiftsPanel = Script<FacebookSendGiftsPanel>(panels, "FacebookSendGiftsPanel");
 		FacebookSendGiftsPanel gifts = manager.facebookSendGiftsPanel;
 		gifts.friendPane = Fb.CheckPane();
 		gifts.selectAllCheckMark = Fb.Button(gifts.transform, "SelectAllButton", gifts, "OnSelectAllClicked").gameObject;
 		gifts.scrollingList = Fb.List(gifts.transform, "FriendList");
 		Fb.Buttons(gifts, "CloseButton", "OnCloseButtonClicked", "SendGiftsButton", "OnSendGiftsButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
-		FacebookInvitePanel invites = Fb.Panel<FacebookInvitePanel>(panels, "FacebookInvitePanel");
+		FacebookInvitePanel invites = Script<FacebookInvitePanel>(panels, "FacebookInvitePanel");
 		manager.facebookInvitePanel = invites;
 		invites.friendPane = Fb.CheckPane();
 		invites.selectAllCheckMark = Fb.Button(invites.transform, "SelectAllButton", invites, "OnSelectAllClicked").gameObject;
 		invites.scrollingList = Fb.List(invites.transform, "FriendList");
 		Fb.Buttons(invites, "CloseButton", "OnCloseButtonClicked", "SendInvitesButton", "OnInviteButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
-		Store(panels.Find("FacebookStorePanel"), supplyDrop, thumbnails);
+		FacebookStore(panels.Find("FacebookStorePanel"), supplyDrop, thumbnails);
 		Fb.PanelsAtLoad.Add(panels, false);
 	}
 
@@ -110,7 +110,7 @@ public static partial class Scenes
 	}
 
 	// The loading dialog and the okay dialog every part of the page shows.
-	static void Dialogs()
+	static void FacebookDialogs()
 	{
 		LoadingDialog loading = Make("LoadingDialog").AddComponent<LoadingDialog>();
 		loading.spriteText = Fb.Text(loading.transform, "LoadingText");
@@ -121,7 +121,7 @@ public static partial class Scenes
 	}
 
 	// The daily rewards popup: each day's rewards are its children, named as the server keeps them.
-	static GameObject DailyRewards()
+	static GameObject FacebookDailyRewards()
 	{
 		DailyRewardsPopup popup = Make("DailyRewardsPopup").AddComponent<DailyRewardsPopup>();
 		Transform t = popup.transform;
@@ -160,7 +160,7 @@ public static partial class Scenes
 		return popup.gameObject;
 	}
 
-	static GameObject FlashSalePopup(Material[] thumbnails)
+	static GameObject FacebookFlashSale(Material[] thumbnails)
 	{
 		FlashSalePopup popup = Make("FlashSalePopup").AddComponent<FlashSalePopup>();
 		popup.header = Fb.Text(popup.transform, "Header", "FLASH SALE!");
@@ -174,7 +174,7 @@ public static partial class Scenes
 	}
 
 	// The credits screen, shown by the Info button; a tap on it closes it.
-	static CreditsScreen Credits(FacebookManager manager)
+	static CreditsScreen FacebookCredits()
 	{
 		CreditsScreen credits = Make("CreditsScreen").AddComponent<CreditsScreen>();
 		credits.creditsInfoXml = TextAsset.FromFile("Data/Credits.xml");
@@ -189,7 +189,7 @@ public static partial class Scenes
 	}
 
 	// The right-hand column: the friends / worldwide leaderboard and the friends to invite.
-	static FriendsDisplay FriendsColumn()
+	static FriendsDisplay FacebookFriends()
 	{
 		FriendsDisplay display = Make("FriendsDisplay").AddComponent<FriendsDisplay>();
 		Transform t = display.transform;
@@ -216,7 +216,7 @@ public static partial class Scenes
 	}
 
 	// The supply drop: two slots (coins and grubs; the store's items), each with its reward text, and a button to stop them.
-	static GameObject SupplyDrop(Transform parent, Material[] thumbnails)
+	static GameObject FacebookSupplyDrop(Transform parent, Material[] thumbnails)
 	{
 		GameObject popup = Make("SupplyDropPopup");
 		popup.transform.parent = parent;
@@ -250,7 +250,7 @@ public static partial class Scenes
 		return popup;
 	}
 
-	static FacebookInboxPanel Inbox(Transform panel, GameObject supplyDrop, GameObject maskCamera)
+	static FacebookInboxPanel FacebookInbox(Transform panel, GameObject supplyDrop, GameObject maskCamera)
 	{
 		FacebookInboxPanel inbox = panel.gameObject.AddComponent<FacebookInboxPanel>();
 		GameObject gift = Make("GiftPane");
@@ -269,7 +269,7 @@ public static partial class Scenes
 
 	// The store: a row prefab with each display (buy with coins or grubs, upgrade, equip, Facebook Credits), the
 	// category buttons, the counters.
-	static void Store(Transform panel, GameObject supplyDrop, Material[] thumbnails)
+	static void FacebookStore(Transform panel, GameObject supplyDrop, Material[] thumbnails)
 	{
 		FacebookStorePanel store = panel.gameObject.AddComponent<FacebookStorePanel>();
 		GameObject row = Make("StorePane");
@@ -319,11 +319,6 @@ public static partial class Scenes
 	// The pieces the Facebook scenes are made of.
 	static class Fb
 	{
-		public static T Panel<T>(Transform panels, string name) where T : Component
-		{
-			return Script<T>(panels, name);
-		}
-
 		public static SpriteText Text(Transform parent, string name, string text = "")
 		{
 			SpriteText label = Make(name).AddComponent<SpriteText>();
