@@ -229,8 +229,8 @@ public class GameConsole
 			Console.WriteLine("connect: this scene has no MogaControllerManager");
 	}
 
-	// The current panel(s): their active buttons, and the texts their labels show (the labels under the panel, and those its
-	// scripts hold that the scene has not built yet); then the track ahead.
+	// The current panel(s): their shown buttons, and the texts their labels show (the labels under the panel, and those its
+	// scripts hold that the scene has not built yet); then the popups shown; then the track ahead.
 	static void Screen()
 	{
 		List<UIPanelBase> panels = CurrentPanels();
@@ -241,13 +241,7 @@ public class GameConsole
 			List<MonoBehaviour> scripts = new List<MonoBehaviour>(panel.GetComponents<MonoBehaviour>());
 			scripts.RemoveAll(mb => mb.GetType().Assembly == typeof(UIPanel).Assembly);
 			Console.WriteLine("Panel: " + panel.name + (scripts.Count == 0 ? " (no script on it yet)" : ""));
-			List<string> buttons = new List<string>();
-			foreach (UIButton b in panel.GetComponentsInChildren<UIButton>())
-				if (b.gameObject.activeInHierarchy)
-					buttons.Add(b.name);
-			if (buttons.Count > 0)
-				Console.WriteLine("  buttons: " + string.Join(", ", buttons));
-			List<SpriteText> texts = new List<SpriteText>(panel.GetComponentsInChildren<SpriteText>());
+			List<SpriteText> texts = new List<SpriteText>();
 			foreach (MonoBehaviour mb in scripts)
 				for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
@@ -257,11 +251,42 @@ public class GameConsole
 							if (o is SpriteText && !texts.Contains((SpriteText)o))
 								texts.Add((SpriteText)o);
 					}
-			foreach (SpriteText text in texts)
-				if (text && text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.Text))
-					Console.WriteLine("  " + text.name + ": " + text.Text.Replace("\n", " / "));
+			foreach (string line in Contents(panel.gameObject, texts))
+				Console.WriteLine(line);
+		}
+		// Popups: scene roots outside the panels showing buttons or texts (the game hides a popup far off, or inactive)
+		foreach (GameObject go in Engine.Objects)
+		{
+			List<string> lines = go.transform.parent == null && go.transform.childCount > 0 && !go.GetComponent<UIPanelManager>() && Shown(go.transform) ? Contents(go, new List<SpriteText>()) : null;
+			if (lines != null && lines.Count > 0)
+				Console.WriteLine("Popup: " + go.name + Environment.NewLine + string.Join(Environment.NewLine, lines));
 		}
 		Console.WriteLine("Track: " + Track());
+	}
+
+	// The shown buttons under root, then the shown texts under it and those given.
+	static List<string> Contents(GameObject root, List<SpriteText> more)
+	{
+		List<string> lines = new List<string>();
+		List<string> buttons = new List<string>();
+		foreach (UIButton b in root.GetComponentsInChildren<UIButton>())
+			if (Shown(b))
+				buttons.Add(b.name);
+		if (buttons.Count > 0)
+			lines.Add("  buttons: " + string.Join(", ", buttons));
+		List<SpriteText> texts = new List<SpriteText>(root.GetComponentsInChildren<SpriteText>());
+		texts.AddRange(more.FindAll(t => !texts.Contains(t)));
+		foreach (SpriteText text in texts)
+			if (Shown(text) && !string.IsNullOrEmpty(text.Text))
+				lines.Add("  " + text.name + ": " + text.Text.Replace("\n", " / "));
+		return lines;
+	}
+
+	// Active and on the screen: the game hides a thing by moving it a thousand units or so away.
+	static bool Shown(Component c)
+	{
+		Vector3 p = c ? c.transform.position : Vector3.zero;
+		return c && c.gameObject.activeInHierarchy && Mathf.Abs(p.x) < 500f && Mathf.Abs(p.y) < 500f && Mathf.Abs(p.z) < 500f;
 	}
 
 	// The pieces GameWorld has placed, from the one underfoot on.

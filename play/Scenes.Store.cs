@@ -1,10 +1,227 @@
+using System.Collections.Generic;
 using UnityEngine;
 
-// The phone build's stores: the gear store, more coins, and the store's popups.
+// The phone build's stores: the gear store (a StoreItem row for everything sold for coins or grubs), more coins (the
+// billing rows), and the store's popups. Rows, buttons and texts are named after the item (e.g. HikingBoots,
+// HikingBoots.Coins, HikingBoots.Grubs, HikingBoots.Price), so `tap HikingBoots.Coins` buys the boots with coins.
 public static partial class Scenes
 {
 	static partial void Store(Transform panels, GameObject music)
 	{
-		Script<MoreCoinsPanel>(panels, "MoreCoinsPanel");
+		StoreScene.Build(panels);
+	}
+
+	static class StoreScene
+	{
+		public static void Build(Transform panels)
+		{
+			// Panels active in the scene at its load get their first OnEnable/OnDisable there (MoreCoinsPanel initializes in it)
+			panels.GetComponent<UIPanelManager>().deactivateAllButInitialAtStart = true;
+			StorePanel store = GearStore(panels.Find("StorePanel"));
+			MoreCoinsStore(panels.Find("MoreCoinsPanel"), store);
+		}
+
+		// Character names, then each gear's coin price (in StoreItem.Gear order, from CoinCounter); grub prices are a thousandth.
+		static readonly string[] CharacterNames = { "Zennoro", "Amelia", "Bruno", "Kiki", "Dakota", "Yuki", "Marco", "Sasha", "Tenzing", "Yeti" };
+		static readonly int[] GearCoins = { 5000, 7500, 10000, 15000, 12500, 10000, 20000, 20000, 15000, 12500, 30000, 40000 };
+		// Upgrades and consumables: name, save key, coins, grubs
+		static readonly object[] StoreExtras =
+		{
+			"Mega Coin", GameState.SaveKey.MegaCoinLevel, 0, 0, "Coin Magnet", GameState.SaveKey.CoinMagnetLevel, 0, 0,
+			"Boost", GameState.SaveKey.BoostLevel, 0, 0, "Coin Value", GameState.SaveKey.CoinValueLevel, 0, 0,
+			"Hatchet", GameState.SaveKey.HatchetCount, 1000, 1, "Hercules", GameState.SaveKey.HerculesCount, 2500, 2,
+			"Spirit of Adventure", GameState.SaveKey.SpiritOfAdventureCount, 2000, 2, "Rescue Chopper", GameState.SaveKey.ResurrectCount, 1500, 1,
+			"Super Chopper", GameState.SaveKey.SuperChopperCount, 5000, 4, "Head Start", GameState.SaveKey.HeadStartCount, 2000, 2,
+			"Super Head Start", GameState.SaveKey.SuperHeadStartCount, 5000, 4, "Supply Drop", GameState.SaveKey.SupplyDropsBought, 7500, 5,
+			"Level Up", GameState.SaveKey.CurrentLevel, 50000, 25
+		};
+
+		static StorePanel GearStore(Transform panel)
+		{
+			StorePanel store = panel.gameObject.AddComponent<StorePanel>();
+			store.CoinText = Label(panel, "Coins", "");
+			store.GrubText = Label(panel, "Grubs", "");
+			store.ScrollList = Part(panel, "StoreList").AddComponent<UIScrollList>();
+			List<GameObject> rows = new List<GameObject>();
+			for (int i = 0; i < CharacterNames.Length; i++)
+				rows.Add(StoreRow(store.ScrollList, CharacterNames[i], StoreItem.ItemType.Character, GameState.SaveKey.Character0 + i, i * 10000, i * 10));
+			for (GameState.SaveKey flag = GameState.SaveKey.FlagDefault; flag <= GameState.SaveKey.FlagUSA; flag++)
+				rows.Add(StoreRow(store.ScrollList, flag == GameState.SaveKey.FlagDefault ? "Survival Run" : Spaced(flag.ToString().Substring(4)), StoreItem.ItemType.Flag, flag, flag == GameState.SaveKey.FlagDefault ? 0 : 5000, 5));
+			for (int i = 0; i < GearCoins.Length; i++)
+				rows.Add(StoreRow(store.ScrollList, Spaced(((StoreItem.Gear)(i + 1)).ToString()), StoreItem.ItemType.Gear, GameState.SaveKey.GearCoinCounter + i, GearCoins[i], GearCoins[i] / 1000));
+			for (int i = 0; i < StoreExtras.Length; i += 4)
+			{
+				GameState.SaveKey key = (GameState.SaveKey)StoreExtras[i + 1];
+				StoreItem.ItemType type = key >= GameState.SaveKey.MegaCoinLevel && key <= GameState.SaveKey.CoinValueLevel ? StoreItem.ItemType.PowerUp : key == GameState.SaveKey.SupplyDropsBought ? StoreItem.ItemType.SupplyDrop : key == GameState.SaveKey.CurrentLevel ? StoreItem.ItemType.LevelUp : StoreItem.ItemType.Utility;
+				rows.Add(StoreRow(store.ScrollList, (string)StoreExtras[i], type, key, (int)StoreExtras[i + 2], (int)StoreExtras[i + 3]));
+			}
+			store.ScrollList.sceneItems = rows.ToArray();
+			SpriteText badge = Label(Button(panel, "MoreCoins", store, "OnMoreCoinsPressed").transform, "MoreCoins.Badge", "");
+			MoreCoinsCounter counter = badge.gameObject.AddComponent<MoreCoinsCounter>();
+			counter.countText = badge;
+			counter.updateOnFirstRun = true;
+			Button(panel, "Back", store, "OnBackPressed");
+			return store;
+		}
+
+		// A gear store row: the item's name (its description), its coin and grub price buttons, and the bar shown once owned.
+		public static GameObject StoreRow(UIScrollList list, string itemName, StoreItem.ItemType type, GameState.SaveKey key, int coins, int grubs)
+		{
+			string id = itemName.Replace(" ", "");
+			GameObject row = Part(list.transform, id);
+			row.AddComponent<UIListItemContainer>();
+			StoreItem item = row.AddComponent<StoreItem>();
+			item.Type = type;
+			item.SaveKey = key;
+			item.ItemName = itemName;
+			item.Cost = coins;
+			item.GrubCost = grubs;
+			item.SupplyDropWeight = Mathf.Max(1f, coins / 1000f);
+			item.Icon = Icon(row.transform, id + ".Icon");
+			item.DescriptionText = Label(row.transform, id, itemName);
+			item.PriceText = Label(Button(row.transform, id + ".Coins", item, "buyItemWithCoins").transform, id + ".Price", "");
+			if (grubs > 0)
+				item.GrubPriceText = Label(Button(row.transform, id + ".Grubs", item, "buyItemWithGrubs").transform, id + ".GrubPrice", "");
+			item.LongBuyBar = Label(row.transform, id + ".Owned", "OWNED").gameObject;
+			return row;
+		}
+
+		// The more coins rows: type, description, price (the store's price text, baked into the scene)
+		static readonly object[] CoinRows =
+		{
+			MoreCoinsItem.PurchaseType.LikeSurvivalRun, "Like Survival Run on Facebook: 500 coins", "FREE",
+			MoreCoinsItem.PurchaseType.LikeF84Games, "Like F84 Games on Facebook: 500 coins", "FREE",
+			MoreCoinsItem.PurchaseType.VungleVideoGrubs, "Watch a video: 1 grub", "FREE",
+			MoreCoinsItem.PurchaseType.CoinPack0, "10,000 coins", "$0.99", MoreCoinsItem.PurchaseType.CoinPack1, "75,000 coins", "$4.99",
+			MoreCoinsItem.PurchaseType.CoinPack2, "200,000 coins", "$9.99", MoreCoinsItem.PurchaseType.CoinPack3, "500,000 coins", "$19.99",
+			MoreCoinsItem.PurchaseType.CoinPack4, "1,500,000 coins", "$49.99", MoreCoinsItem.PurchaseType.CoinPack5, "4,000,000 coins", "$99.99",
+			MoreCoinsItem.PurchaseType.GrubPack0, "2 grubs", "$0.99", MoreCoinsItem.PurchaseType.GrubPack1, "12 grubs", "$4.99",
+			MoreCoinsItem.PurchaseType.GrubPack2, "30 grubs", "$9.99", MoreCoinsItem.PurchaseType.GrubPack3, "70 grubs", "$19.99",
+			MoreCoinsItem.PurchaseType.GrubPack4, "200 grubs", "$49.99", MoreCoinsItem.PurchaseType.GrubPack5, "500 grubs", "$99.99",
+			MoreCoinsItem.PurchaseType.Cloner0, "Coin Cloner: double coins from every run", "$2.99",
+			MoreCoinsItem.PurchaseType.Cloner1, "Grub Cloner: double grubs from every pickup", "$2.99",
+			MoreCoinsItem.PurchaseType.Rib, "Rib: race the rapids", "$1.99",
+			MoreCoinsItem.PurchaseType.FortumoCoins, "Coins on your phone bill", "BUY", MoreCoinsItem.PurchaseType.FortumoGrubs, "Grubs on your phone bill", "BUY"
+		};
+
+		static void MoreCoinsStore(Transform panel, StorePanel store)
+		{
+			panel.gameObject.SetActive(true);
+			MoreCoinsPanel more = panel.gameObject.AddComponent<MoreCoinsPanel>();
+			more.CoinText = Label(panel, "Coins", "");
+			more.GrubText = Label(panel, "Grubs", "");
+			more.PurchaseProcessingGameObject = Part(panel, "PurchaseProcessing");
+			more.BackButtonGameObject = Button(panel, "Back", more, "OnBackPressed").gameObject;
+			more.StoreButtonGameObject = Button(panel, "Store", more, "OnStorePressed").gameObject;
+			more.ScrollList = Part(panel, "MoreCoinsList").AddComponent<UIScrollList>();
+			more.FreeCoinsTitleObject = Label(more.ScrollList.transform, "FreeCoinsTitle", "FREE COINS").gameObject;
+			more.FreeCoinsTitleObject.AddComponent<UIListItemContainer>();
+			List<GameObject> rows = new List<GameObject> { more.FreeCoinsTitleObject };
+			List<GameObject> buttons = new List<GameObject>();
+			for (int i = 0; i < CoinRows.Length; i += 3)
+			{
+				MoreCoinsItem.PurchaseType type = (MoreCoinsItem.PurchaseType)CoinRows[i];
+				string id = type.ToString();
+				GameObject row = Part(more.ScrollList.transform, id);
+				row.AddComponent<UIListItemContainer>();
+				UIButton buy = Button(row.transform, id + ".Buy", null, "");
+				MoreCoinsItem item = row.AddComponent<MoreCoinsItem>();
+				item.Type = type;
+				item.currencyType = id.Contains("Grub") || type == MoreCoinsItem.PurchaseType.Cloner1 ? MoreCoinsItem.CurrencyType.Grubs : MoreCoinsItem.CurrencyType.Coins;
+				item.Icon = Icon(row.transform, id + ".Icon");
+				item.DescriptionText = Label(row.transform, id, (string)CoinRows[i + 1]);
+				item.priceDisplay = Label(buy.transform, id + ".Price", (string)CoinRows[i + 2]);
+				item.buyButton = buy.gameObject;
+				BillingIds(item, id);
+				rows.Add(row);
+				buttons.Add(buy.gameObject);
+				if (type == MoreCoinsItem.PurchaseType.Cloner0 || type == MoreCoinsItem.PurchaseType.Cloner1 || type == MoreCoinsItem.PurchaseType.Rib)
+					item.boughtDisplay = Label(row.transform, id + ".Owned", "OWNED").gameObject;
+				if (type == MoreCoinsItem.PurchaseType.CoinPack0)
+					more.CoinsScrollToItem = row.GetComponent<UIListItemContainer>();
+				if (type == MoreCoinsItem.PurchaseType.Cloner0)
+					more.coinCounterfeiter = item;
+				if (type == MoreCoinsItem.PurchaseType.Cloner1)
+					more.premiumCounterfeiter = item;
+				if (type == MoreCoinsItem.PurchaseType.Rib)
+					more.ribItem = item;
+			}
+			more.ScrollList.sceneItems = rows.ToArray();
+			more.ItemGameObjects = buttons.ToArray();
+			MoreCoinsPanelGamepadController gamepad = panel.gameObject.AddComponent<MoreCoinsPanelGamepadController>();
+			gamepad.storeScrollList = more.ScrollList;
+			gamepad.moreCoinsPanel = more;
+		}
+
+		// The NOOK and Fortumo builds' billing ids: the packs and cloners are sold through NOOK, the carrier-billing rows and
+		// the cloners through Fortumo (the code's own placeholder ids; the real ones live in the shipped scene).
+		static void BillingIds(MoreCoinsItem item, string id)
+		{
+			string cloner = item.Type == MoreCoinsItem.PurchaseType.Cloner0 ? "C0" : item.Type == MoreCoinsItem.PurchaseType.Cloner1 ? "C1" : null;
+			if (id.Contains("Pack") || cloner != null)
+			{
+				item.NookServiceID = "YOUR_NOOK_SERVICE_ID_" + (cloner ?? id.ToUpperInvariant());
+				item.NookInAppSecret = "YOUR_NOOK_IN_APP_SECRET_" + (cloner ?? id.ToUpperInvariant());
+			}
+			if (cloner != null)
+			{
+				item.FortumoServiceID = "YOUR_FORTUMO_SERVICE_ID_" + cloner;
+				item.FortumoInAppSecret = "YOUR_FORTUMO_IN_APP_SECRET_" + cloner;
+			}
+			if (item.Type == MoreCoinsItem.PurchaseType.FortumoCoins || item.Type == MoreCoinsItem.PurchaseType.FortumoGrubs)
+			{
+				item.FortumoCarrierBillingOnly = true;
+				string pack = item.Type == MoreCoinsItem.PurchaseType.FortumoCoins ? "COIN_PACK" : "GRUB_PACK";
+				item.FortumoServiceID = "YOUR_" + pack + "_SERVICE_ID";
+				item.FortumoInAppSecret = "YOUR_" + pack + "_IN_APP_SECRET";
+			}
+		}
+
+		static GameObject Part(Transform parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent;
+			return go;
+		}
+
+		static SpriteText Label(Transform parent, string name, string text)
+		{
+			SpriteText label = Part(parent, name).AddComponent<SpriteText>();
+			label.text = text;
+			return label;
+		}
+
+		// A button as EZ GUI's scene holds it: a press calls method on script (none: its input delegates act); a scroll
+		// list row's buttons are UIButtonForScrollList
+		static UIButton Button(Transform parent, string name, MonoBehaviour script, string method)
+		{
+			GameObject go = Part(parent, name);
+			UIButton button = parent.GetComponent<UIListItemContainer>() ? go.AddComponent<UIButtonForScrollList>() : (UIButton)go.AddComponent<UIActionBtn>();
+			button.scriptWithMethodToInvoke = script;
+			button.methodToInvoke = method;
+			return button;
+		}
+
+		// An item's icon: a sprite the store, the flash sale and the supply drop clone
+		static GameObject Icon(Transform parent, string name)
+		{
+			GameObject icon = Part(parent, name);
+			icon.AddComponent<MeshRenderer>();
+			icon.AddComponent<Sprite>();
+			return icon;
+		}
+
+		// "NewZealand" -> "New Zealand" (a capital after a small letter starts a word)
+		static string Spaced(string name)
+		{
+			System.Text.StringBuilder spaced = new System.Text.StringBuilder();
+			for (int i = 0; i < name.Length; i++)
+			{
+				if (i > 0 && char.IsUpper(name[i]) && char.IsLower(name[i - 1]))
+					spaced.Append(' ');
+				spaced.Append(name[i]);
+			}
+			return spaced.ToString();
+		}
 	}
 }

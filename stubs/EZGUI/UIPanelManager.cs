@@ -10,6 +10,9 @@ public class UIPanelManager : MonoBehaviour
 	}
 
 	public static UIPanelManager instance;
+	// The panels active when the scene loads, but the current one, are dismissed at Start (so each has had its
+	// OnEnable, then gets its OnDisable, as the scene loads).
+	public bool deactivateAllButInitialAtStart;
 
 	UIPanelBase curPanel;
 
@@ -26,6 +29,13 @@ public class UIPanelManager : MonoBehaviour
 		for (int i = 0; i < transform.childCount && curPanel == null; i++)
 			if (transform.GetChild(i).gameObject.activeSelf)
 				curPanel = transform.GetChild(i).GetComponent<UIPanelBase>();
+	}
+
+	void Start()
+	{
+		for (int i = 0; i < transform.childCount && deactivateAllButInitialAtStart; i++)
+			if (transform.GetChild(i).GetComponent<UIPanelBase>() != curPanel)
+				transform.GetChild(i).gameObject.SetActive(false);
 	}
 
 	void OnDestroy()
