@@ -147,10 +147,13 @@ public class GameConsole
 		UIButton button = null;
 		foreach (GameObject go in Engine.Objects)
 			foreach (UIButton b in go.GetComponents<UIButton>())
-				if (go.name == name && go.activeInHierarchy && (button == null || InCurrentPanel(go)))
+				if (go.name == name && go.activeInHierarchy && InView(go.transform) && (button == null || InCurrentPanel(go)))
 					button = b;
 		if (button != null)
 		{
+			Camera ui = UICamera();
+			if (ui != null)
+				Input.SetMouse(false, ui.WorldToScreenPoint(button.transform.position));
 			if (!button.Tap())
 				Console.WriteLine("tap: button " + name + " is disabled (or the UI input is locked)");
 			return;
@@ -171,6 +174,17 @@ public class GameConsole
 		}
 		Console.WriteLine("tap: " + script.GetType().Name + "." + name + "() on " + script.name);
 		script.Invoke(name, 0f);
+	}
+
+	// The finger is where the button is: on the UI camera (the active orthographic camera drawn last).
+	static Camera UICamera()
+	{
+		Camera ui = null;
+		foreach (GameObject go in Engine.Objects)
+			foreach (Camera c in go.GetComponents<Camera>())
+				if (c.orthographic && c.enabled && go.activeInHierarchy && (ui == null || c.depth > ui.depth))
+					ui = c;
+		return ui;
 	}
 
 	static bool Has(MonoBehaviour mb, string method)
@@ -230,38 +244,55 @@ public class GameConsole
 	}
 
 	// The current panel(s): their active buttons, and the texts their labels show (the labels under the panel, and those its
-	// scripts hold that the scene has not built yet); then the track ahead.
+	// scripts hold that the scene has not built yet); the popups and dialogs in view; then the track ahead.
 	static void Screen()
 	{
 		List<UIPanelBase> panels = CurrentPanels();
 		if (panels.Count == 0)
 			Console.WriteLine("Panel: (none)");
 		foreach (UIPanelBase panel in panels)
-		{
-			List<MonoBehaviour> scripts = new List<MonoBehaviour>(panel.GetComponents<MonoBehaviour>());
-			scripts.RemoveAll(mb => mb.GetType().Assembly == typeof(UIPanel).Assembly);
-			Console.WriteLine("Panel: " + panel.name + (scripts.Count == 0 ? " (no script on it yet)" : ""));
-			List<string> buttons = new List<string>();
-			foreach (UIButton b in panel.GetComponentsInChildren<UIButton>())
-				if (b.gameObject.activeInHierarchy)
-					buttons.Add(b.name);
-			if (buttons.Count > 0)
-				Console.WriteLine("  buttons: " + string.Join(", ", buttons));
-			List<SpriteText> texts = new List<SpriteText>(panel.GetComponentsInChildren<SpriteText>());
-			foreach (MonoBehaviour mb in scripts)
-				for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-					foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
-					{
-						object value = f.IsStatic ? null : f.GetValue(mb);
-						foreach (object o in value is SpriteText[] ? (SpriteText[])value : new[] { value })
-							if (o is SpriteText && !texts.Contains((SpriteText)o))
-								texts.Add((SpriteText)o);
-					}
-			foreach (SpriteText text in texts)
-				if (text && text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.Text))
-					Console.WriteLine("  " + text.name + ": " + text.Text.Replace("\n", " / "));
-		}
+			Show("Panel", panel);
+		foreach (GameObject go in Engine.Objects)
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			{
+				string type = mb.GetType().Name;
+				if ((type.EndsWith("Popup") || type.EndsWith("Dialog")) && go.activeInHierarchy && InView(go.transform) && !InCurrentPanel(go))
+					Show("Popup", mb);
+			}
 		Console.WriteLine("Track: " + Track());
+	}
+
+	static void Show(string kind, Component root)
+	{
+		List<MonoBehaviour> scripts = new List<MonoBehaviour>(root.GetComponents<MonoBehaviour>());
+		scripts.RemoveAll(mb => mb.GetType().Assembly == typeof(UIPanel).Assembly);
+		Console.WriteLine(kind + ": " + root.name + (scripts.Count == 0 ? " (no script on it yet)" : ""));
+		List<string> buttons = new List<string>();
+		foreach (UIButton b in root.GetComponentsInChildren<UIButton>())
+			if (b.gameObject.activeInHierarchy && InView(b.transform))
+				buttons.Add(b.name);
+		if (buttons.Count > 0)
+			Console.WriteLine("  buttons: " + string.Join(", ", buttons));
+		List<SpriteText> texts = new List<SpriteText>(root.GetComponentsInChildren<SpriteText>());
+		foreach (MonoBehaviour mb in scripts)
+			for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
+				{
+					object value = f.IsStatic ? null : f.GetValue(mb);
+					foreach (object o in value is SpriteText[] ? (SpriteText[])value : new[] { value })
+						if (o is SpriteText && !texts.Contains((SpriteText)o))
+							texts.Add((SpriteText)o);
+				}
+		foreach (SpriteText text in texts)
+			if (text && text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.Text) && InView(text.transform))
+				Console.WriteLine("  " + text.name + ": " + text.Text.Replace("\n", " / "));
+	}
+
+	// The game hides things by moving them 1000 units or more away, or by scaling them to nothing.
+	static bool InView(Transform t)
+	{
+		Vector3 p = t.position, s = t.lossyScale;
+		return Mathf.Abs(p.x) < 1000f && Mathf.Abs(p.y) < 1000f && Mathf.Abs(p.z) < 1000f && s.x != 0f && s.y != 0f;
 	}
 
 	// The pieces GameWorld has placed, from the one underfoot on.
