@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -35,6 +36,13 @@ public static partial class Scenes
 		skillz.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
 		Texts(skillz, skillz.transform, "distanceText", "GameOver.Distance", "coinsText", "Generic.Coins", "scoreText", "GameOver.Score", "autoSubmitText", null);
 		Dialogs();
+		Gamepad(mainMenu, false, "BottomBG/Play", "BottomBG/PlayNow", "BottomBG/Objectives", "BottomBG/Options", "BottomBG/Stats", "BottomBG/Store", "BottomBG/MoreGames");
+		Gamepad(panels.Find("LevelSelectPanel"), false, "Play", "Gear", "Back");
+		Gamepad(panels.Find("OptionsPanel"), true);
+		Gamepad(panels.Find("StatsPanel"), false, "Sherpa", "GooglePlay", "Back");
+		Gamepad(objectives.transform, false, "GooglePlay", "Back");
+		Gamepad(earned.transform, false, "Next");
+		Gamepad(panels.Find("GameOverPanel"), false, "Back", "FreeCoins", "Store", "Tweet");
 		GameObject[] started = Array.ConvertAll(StartedPanels, name => panels.Find(name).gameObject);
 		foreach (GameObject panel in started)
 			panel.SetActive(true);
@@ -94,6 +102,9 @@ public static partial class Scenes
 		GameObject more = Child(p, "MoreGamesMode");
 		level.MoreGames = Button(more.transform, "MoreGames", level, "OnMoreGamesPressed", "MainMenu.MoreGames").gameObject;
 		level.ScrollList = List(p, "ModeList", run, rib, more);
+		RemoveScrollItemIf noMoreGames = more.AddComponent<RemoveScrollItemIf>();
+		noMoreGames.scrollList = level.ScrollList;
+		noMoreGames.iOS = true;
 		level.RibItem = rib.AddComponent<UIListItemContainer>();
 		level.ComingSoon = Text(p, "ComingSoon", "MainMenu.ComingSoon", 0f, 1000f).gameObject;
 		SpriteText label = Text(p, "HighScoreLabel", "LevelSelect.HighScore", 0f, 3f);
@@ -152,11 +163,9 @@ public static partial class Scenes
 		options.FriendGameObject = rows[1];
 		options.FriendOnGameObject = rows[1].transform.Find("FriendMarkersOn").gameObject;
 		options.FriendOffGameObject = rows[1].transform.Find("FriendMarkersOff").gameObject;
-		RemoveScrollItemIf friends = rows[1].AddComponent<RemoveScrollItemIf>();
-		friends.scrollList = options.optionsList;
-		friends.Android = friends.Nook = true;
-		ModifyTextIf gameCenter = rows[1].AddComponent<ModifyTextIf>();
-		gameCenter.spriteText = rows[1].transform.Find("FriendMarkersLabel").GetComponent<SpriteText>();
+		rows[1].AddComponent<DisableIf>().Android = true;
+		ModifyTextIf gameCenter = rows[1].transform.Find("FriendMarkersLabel").gameObject.AddComponent<ModifyTextIf>();
+		gameCenter.spriteText = gameCenter.GetComponent<SpriteText>();
 		gameCenter.iOS = gameCenter.textIsLocKey = true;
 		gameCenter.newText = "Options.FriendMarkers.iOS";
 		options.ZenModeGameObject = rows[2];
@@ -164,7 +173,6 @@ public static partial class Scenes
 		options.ZenModeOffGameObject = rows[2].transform.Find("TrainingOff").gameObject;
 		options.NotificationsOnGameObject = rows[3].transform.Find("NotificationsOn").gameObject;
 		options.NotificationsOffGameObject = rows[3].transform.Find("NotificationsOff").gameObject;
-		rows[3].AddComponent<DisableIf>().Android = true;
 		GameObject controller = Row(list, "ControllerRow", -7f);
 		options.MogaButtonObject = Button(controller.transform, "ControllerHelp", options, "ViewMogaControls", "Options.ControllerHelp").gameObject;
 		controller.AddComponent<DisableIf>().iOS = true;
@@ -174,9 +182,10 @@ public static partial class Scenes
 		fortumo.iOS = fortumo.Android = fortumo.ignoreIfCarrierBillingEnabled = true;
 		GameObject version = Row(list, "VersionRow", -9f);
 		options.VersionText = Text(version.transform, "VersionText", null);
-		options.optionsList.sceneItems = new GameObject[list.childCount];
-		for (int i = 0; i < list.childCount; i++)
-			options.optionsList.sceneItems[i] = list.GetChild(i).gameObject;
+		GameObject[] items = new GameObject[list.childCount];
+		for (int i = 0; i < items.Length; i++)
+			items[i] = list.GetChild(i).gameObject;
+		Fill(options.optionsList, items);
 		options.MogaPopupGameObject = Child(p, "MogaControlsPopup", 1000f, 1000f, 1000f);
 		options.MogaProGameObject = Text(options.MogaPopupGameObject.transform, "MogaPro", "Options.MogaPro").gameObject;
 		options.MogaPocketGameObject = Text(options.MogaPopupGameObject.transform, "MogaPocket", "Options.MogaPocket").gameObject;
@@ -191,10 +200,11 @@ public static partial class Scenes
 	{
 		GameObject row = Row(list, name + "Row", y);
 		Text(row.transform, name + "Label", "Options." + name, -1.5f, 0f);
+		UIActionBtn thumb = Button(row.transform, name + "Slider", options, "On" + name + "Moved", null);
+		thumb.gameObject.AddComponent<SpriteText>();
+		thumb.gameObject.AddComponent<SliderThumb>();
 		for (int percent = 0; percent <= 100; percent += 25)
 			Button(row.transform, name + percent, options, "On" + name + "Moved", null, -0.4f + 3.2f * percent / 100f, 0f);
-		SpriteText thumb = Text(row.transform, name + "Slider", null);
-		thumb.gameObject.AddComponent<SliderThumb>();
 		return thumb.transform;
 	}
 
@@ -304,6 +314,17 @@ public static partial class Scenes
 		Child(loading.transform, "LoadingIcon", 0f, -1f).AddComponent<RotateTransform>().axis = RotateTransform.RotationAxis.Z;
 	}
 
+	// Gamepad navigation of a panel (iCade or Moga stick, D-pad, A): the named buttons, one a row, then, with rows, the
+	// items of its scroll list.
+	static void Gamepad(Component panel, bool rows, params string[] buttons)
+	{
+		ScrollPanelGamepadController pad = panel.gameObject.AddComponent<ScrollPanelGamepadController>();
+		pad.autoPopulateScrollItems = rows;
+		pad.scrollButtons = new List<ScrollPanelButton>();
+		foreach (string name in buttons)
+			pad.scrollButtons.Add(new ScrollPanelButton { button = panel.transform.Find(name).GetComponent<UIActionBtn>() });
+	}
+
 	// Each pair names a SpriteText field of the script, made as a child of that name, and the key of its caption (or null).
 	static void Texts(MonoBehaviour script, Transform parent, params string[] fieldsAndKeys)
 	{
@@ -362,10 +383,16 @@ public static partial class Scenes
 	static UIScrollList List(Transform parent, string name, params GameObject[] items)
 	{
 		UIScrollList list = Child(parent, name).AddComponent<UIScrollList>();
-		foreach (GameObject item in items)
-			item.transform.parent = list.transform;
-		list.sceneItems = items;
+		Fill(list, items);
 		return list;
+	}
+
+	// A list holding its scene items from the start (as EZ GUI's list has them by the time its panel's scripts use it).
+	static void Fill(UIScrollList list, GameObject[] items)
+	{
+		list.sceneItems = items;
+		foreach (GameObject item in items)
+			list.AddItem(item);
 	}
 
 	// Scaled and moved on tall screens (9:16), when its panel asks.

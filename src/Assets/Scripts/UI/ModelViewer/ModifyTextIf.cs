@@ -26,7 +26,7 @@ public class ModifyTextIf : MonoBehaviour {
 		}
 	}
 	
-	private void onEnable()
+	private void OnEnable()
 	{
 		if(textIsLocKey) {
 			setText();
