@@ -36,6 +36,7 @@ public static partial class Scenes
 		skillz.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
 		Texts(skillz, skillz.transform, "distanceText", "GameOver.Distance", "coinsText", "Generic.Coins", "scoreText", "GameOver.Score", "autoSubmitText", null);
 		Dialogs();
+		NookRows(panels.Find("StorePanel").GetComponent<StorePanel>());
 		Gamepad(mainMenu, false, "BottomBG/Play", "BottomBG/PlayNow", "BottomBG/Objectives", "BottomBG/Options", "BottomBG/Stats", "BottomBG/Store", "BottomBG/MoreGames");
 		Gamepad(panels.Find("LevelSelectPanel"), false, "Play", "Gear", "Back");
 		Gamepad(panels.Find("OptionsPanel"), true);
@@ -233,6 +234,11 @@ public static partial class Scenes
 		stats.LevelMeterMask = Child(stats.GreenHillGameObject.transform, "LevelMeterMask");
 		stats.ZennoroGameObject = Child(p, "Zennoro");
 		stats.GameCenterButton = GameCenterButton(p, stats, "OnGameCenterPressed");
+		stats.CurrentCoinsText.gameObject.AddComponent<MeshRenderer>();
+		AlignWithSpriteText coin = Child(p, "CoinIcon").AddComponent<AlignWithSpriteText>();
+		coin.spriteText = stats.CurrentCoinsText;
+		coin.alignment = AlignWithSpriteText.Alignment.RIGHT;
+		coin.offset = new Vector2(0.1f, 0f);
 		Button(p, "GooglePlay", stats, "OnGooglePlayServicesPressed", "Generic.GooglePlay", 1f, -4f).gameObject.AddComponent<DisableIf>().iOS = true;
 		Button(p, "Back", stats, "OnBackPressed", "Generic.Back", -2f, -4f);
 		Text(p, "Title", "MainMenu.Stats", 0f, 4.5f);
@@ -300,6 +306,30 @@ public static partial class Scenes
 		Scaler(button.gameObject, Vector3.one, Vector3.zero);
 		button.gameObject.AddComponent<DisableIf>().Android = true;
 		return button.gameObject;
+	}
+
+	// The NOOK build's "like us on Facebook" rows (and their title), which NookFacebookBtn puts at the top of the gear
+	// store's list: a tap gives 500 coins and opens the page.
+	static void NookRows(StorePanel store)
+	{
+		if (!GameState.NOOK || store == null || store.ScrollList == null)
+			return;
+		NookFacebookBtn[] rows = new NookFacebookBtn[3];
+		for (int i = 0; i < rows.Length; i++)
+		{
+			NookFacebookBtn.LinkType type = (NookFacebookBtn.LinkType)i;
+			GameObject row = Row(store.transform, "Nook" + type, 0f);
+			rows[i] = row.AddComponent<NookFacebookBtn>();
+			rows[i].linkType = type;
+			rows[i].storeList = store.ScrollList;
+			rows[i].CoinText = store.CoinText;
+			if (type == NookFacebookBtn.LinkType.FreeCoinsTitle)
+				Text(row.transform, "FreeCoinsTitle", "Nook.FreeCoinsTitle");
+			else
+				rows[i].facebookBtn = Button(row.transform, "Like" + type, null, null, "Nook." + type);
+		}
+		foreach (NookFacebookBtn row in rows)
+			row.FreeCoinsTitleObject = rows[2].gameObject;
 	}
 
 	// The dialogs over every panel: OK (a heading, a text and OK), loading (a text and a spinning icon).
