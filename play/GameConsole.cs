@@ -147,10 +147,13 @@ public class GameConsole
 		UIButton button = null;
 		foreach (GameObject go in Engine.Objects)
 			foreach (UIButton b in go.GetComponents<UIButton>())
-				if (go.name == name && go.activeInHierarchy && (button == null || InCurrentPanel(go)))
+				if (go.name == name && go.activeInHierarchy && InView(go.transform) && (button == null || InCurrentPanel(go)))
 					button = b;
 		if (button != null)
 		{
+			Camera ui = UICamera();
+			if (ui != null)
+				Input.SetMouse(false, ui.WorldToScreenPoint(button.transform.position));
 			if (!button.Tap())
 				Console.WriteLine("tap: button " + name + " is disabled (or the UI input is locked)");
 			return;
@@ -171,6 +174,17 @@ public class GameConsole
 		}
 		Console.WriteLine("tap: " + script.GetType().Name + "." + name + "() on " + script.name);
 		script.Invoke(name, 0f);
+	}
+
+	// The finger is where the button is: on the UI camera (the active orthographic camera drawn last).
+	static Camera UICamera()
+	{
+		Camera ui = null;
+		foreach (GameObject go in Engine.Objects)
+			foreach (Camera c in go.GetComponents<Camera>())
+				if (c.orthographic && c.enabled && go.activeInHierarchy && (ui == null || c.depth > ui.depth))
+					ui = c;
+		return ui;
 	}
 
 	static bool Has(MonoBehaviour mb, string method)
@@ -229,64 +243,56 @@ public class GameConsole
 			Console.WriteLine("connect: this scene has no MogaControllerManager");
 	}
 
-	// The current panel(s): their shown buttons, and the texts their labels show (the labels under the panel, and those its
-	// scripts hold that the scene has not built yet); then the popups shown; then the track ahead.
+	// The current panel(s): their active buttons, and the texts their labels show (the labels under the panel, and those its
+	// scripts hold that the scene has not built yet); the popups and dialogs in view; then the track ahead.
 	static void Screen()
 	{
 		List<UIPanelBase> panels = CurrentPanels();
 		if (panels.Count == 0)
 			Console.WriteLine("Panel: (none)");
 		foreach (UIPanelBase panel in panels)
-		{
-			List<MonoBehaviour> scripts = new List<MonoBehaviour>(panel.GetComponents<MonoBehaviour>());
-			scripts.RemoveAll(mb => mb.GetType().Assembly == typeof(UIPanel).Assembly);
-			Console.WriteLine("Panel: " + panel.name + (scripts.Count == 0 ? " (no script on it yet)" : ""));
-			List<SpriteText> texts = new List<SpriteText>();
-			foreach (MonoBehaviour mb in scripts)
-				for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-					foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
-					{
-						object value = f.IsStatic ? null : f.GetValue(mb);
-						foreach (object o in value is SpriteText[] ? (SpriteText[])value : new[] { value })
-							if (o is SpriteText && !texts.Contains((SpriteText)o))
-								texts.Add((SpriteText)o);
-					}
-			foreach (string line in Contents(panel.gameObject, texts))
-				Console.WriteLine(line);
-		}
-		// Popups: scene roots outside the panels showing buttons or texts (the game hides a popup far off, or inactive)
+			Show("Panel", panel);
 		foreach (GameObject go in Engine.Objects)
-		{
-			List<string> lines = go.transform.parent == null && go.transform.childCount > 0 && !go.GetComponent<UIPanelManager>() && Shown(go.transform) ? Contents(go, new List<SpriteText>()) : null;
-			if (lines != null && lines.Count > 0)
-				Console.WriteLine("Popup: " + go.name + Environment.NewLine + string.Join(Environment.NewLine, lines));
-		}
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			{
+				string type = mb.GetType().Name;
+				if ((type.EndsWith("Popup") || type.EndsWith("Dialog")) && go.activeInHierarchy && InView(go.transform) && !InCurrentPanel(go))
+					Show("Popup", mb);
+			}
 		Console.WriteLine("Track: " + Track());
 	}
 
-	// The shown buttons under root, then the shown texts under it and those given.
-	static List<string> Contents(GameObject root, List<SpriteText> more)
+	static void Show(string kind, Component root)
 	{
-		List<string> lines = new List<string>();
+		List<MonoBehaviour> scripts = new List<MonoBehaviour>(root.GetComponents<MonoBehaviour>());
+		scripts.RemoveAll(mb => mb.GetType().Assembly == typeof(UIPanel).Assembly);
+		Console.WriteLine(kind + ": " + root.name + (scripts.Count == 0 ? " (no script on it yet)" : ""));
 		List<string> buttons = new List<string>();
 		foreach (UIButton b in root.GetComponentsInChildren<UIButton>())
-			if (Shown(b))
+			if (b.gameObject.activeInHierarchy && InView(b.transform))
 				buttons.Add(b.name);
 		if (buttons.Count > 0)
-			lines.Add("  buttons: " + string.Join(", ", buttons));
+			Console.WriteLine("  buttons: " + string.Join(", ", buttons));
 		List<SpriteText> texts = new List<SpriteText>(root.GetComponentsInChildren<SpriteText>());
-		texts.AddRange(more.FindAll(t => !texts.Contains(t)));
+		foreach (MonoBehaviour mb in scripts)
+			for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
+				{
+					object value = f.IsStatic ? null : f.GetValue(mb);
+					foreach (object o in value is SpriteText[] ? (SpriteText[])value : new[] { value })
+						if (o is SpriteText && !texts.Contains((SpriteText)o))
+							texts.Add((SpriteText)o);
+				}
 		foreach (SpriteText text in texts)
-			if (Shown(text) && !string.IsNullOrEmpty(text.Text))
-				lines.Add("  " + text.name + ": " + text.Text.Replace("\n", " / "));
-		return lines;
+			if (text && text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.Text) && InView(text.transform))
+				Console.WriteLine("  " + text.name + ": " + text.Text.Replace("\n", " / "));
 	}
 
-	// Active and on the screen: the game hides a thing by moving it a thousand units or so away.
-	static bool Shown(Component c)
+	// The game hides things by moving them 1000 units or more away, or by scaling them to nothing.
+	static bool InView(Transform t)
 	{
-		Vector3 p = c ? c.transform.position : Vector3.zero;
-		return c && c.gameObject.activeInHierarchy && Mathf.Abs(p.x) < 500f && Mathf.Abs(p.y) < 500f && Mathf.Abs(p.z) < 500f;
+		Vector3 p = t.position, s = t.lossyScale;
+		return Mathf.Abs(p.x) < 1000f && Mathf.Abs(p.y) < 1000f && Mathf.Abs(p.z) < 1000f && s.x != 0f && s.y != 0f;
 	}
 
 	// The pieces GameWorld has placed, from the one underfoot on.
