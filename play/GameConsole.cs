@@ -144,10 +144,13 @@ public class GameConsole
 	{
 		if (NativeDialog.Answer(name))
 			return;
+		// ROW/NAME: the button NAME under an object named ROW (e.g. a list row).
+		string row = name.Contains("/") ? name.Substring(0, name.LastIndexOf('/')) : null;
+		name = name.Substring(name.LastIndexOf('/') + 1);
 		UIButton button = null;
 		foreach (GameObject go in Engine.Objects)
 			foreach (UIButton b in go.GetComponents<UIButton>())
-				if (go.name == name && go.activeInHierarchy && InView(go.transform) && (button == null || InCurrentPanel(go)))
+				if (go.name == name && go.activeInHierarchy && InView(go.transform) && (row == null || Under(go, row)) && (button == null || InCurrentPanel(go)))
 					button = b;
 		if (button != null)
 		{
@@ -185,6 +188,14 @@ public class GameConsole
 				if (c.orthographic && c.enabled && go.activeInHierarchy && (ui == null || c.depth > ui.depth))
 					ui = c;
 		return ui;
+	}
+
+	static bool Under(GameObject go, string ancestor)
+	{
+		for (Transform t = go.transform.parent; t != null; t = t.parent)
+			if (t.name == ancestor)
+				return true;
+		return false;
 	}
 
 	static bool Has(MonoBehaviour mb, string method)
