@@ -306,19 +306,75 @@ public class GameConsole
 		return Mathf.Abs(p.x) < 1000f && Mathf.Abs(p.y) < 1000f && Mathf.Abs(p.z) < 1000f && s.x != 0f && s.y != 0f;
 	}
 
-	// The pieces GameWorld has placed, from the one underfoot on.
+	// The run: where the runner is, then the piece underfoot and those ahead up to the next turn, each with how far ahead it
+	// is and what it asks of the runner (read from its colliders), its coins and power-up.
 	static string Track()
 	{
-		Type gameWorld = typeof(Extensions).Assembly.GetType("GameWorld");
-		if (gameWorld == null)
-			return "GameWorld is not in the build yet";
-		object world = gameWorld.GetProperty("Instance", Members).GetValue(null);
-		IEnumerable pieces = world == null ? null : gameWorld.GetField("platformTransforms", Members).GetValue(world) as IEnumerable;
-		List<string> names = new List<string>();
-		if (pieces != null)
-			foreach (Transform t in pieces)
-				if (t != null)
-					names.Add(t.name);
-		return names.Count == 0 ? "(nothing placed)" : string.Join(", ", names);
+		GameWorld world = GameWorld.Instance;
+		PlatformPiece piece = world == null ? null : world.GetNearestPlatformToPlayer();
+		Adventurer runner = Adventurer.Instance;
+		if (piece == null || runner == null)
+			return "(no run)";
+		Vector3 at = Adventurer.AdventurerTransform.position;
+		List<string> lines = new List<string>();
+		lines.Add(string.Format(CultureInfo.InvariantCulture, "{0}, {1} m, about {2:0} m/s; runner {3} at x {4:0.0}{5}", world.EnvironmentBeingDisplayed,
+			GameState.Instance.CurrentDistance, 15f + 20f * GameWorld.SpeedRatio, runner.movementState, at.x, at.y > 0.05f ? string.Format(CultureInfo.InvariantCulture, ", y {0:0.0}", at.y) : ""));
+		for (int i = 0; piece != null && i < 12; i++, piece = piece.NextPiece)
+		{
+			bool turn = piece.LeftPiece != null || piece.RightPiece != null || piece.PieceType == PlatformPiece.PlatformType.CornerLeft
+				|| piece.PieceType == PlatformPiece.PlatformType.CornerRight || piece.PieceType == PlatformPiece.PlatformType.Intersection;
+			float ahead = turn ? piece.transform.position.z : piece.ConnectionTransforms[0].position.z;
+			string name = piece.name.Replace("(Clone)", "");
+			List<string> notes = new List<string>();
+			if (turn)
+				notes.Add("swipe " + (piece.LeftPiece != null && piece.RightPiece != null ? "left or right" : piece.LeftPiece != null ? "left" : "right")
+					+ " in its last 20 m");
+			foreach (Collider c in piece.GetComponentsInChildren<Collider>())
+				if (c.enabled && c.GetComponent<Collectible>() == null && c.GetComponent<PowerUp>() == null)
+					notes.Add(What(c));
+			notes.RemoveAll(string.IsNullOrEmpty);
+			int coins = piece.GetComponentsInChildren<Collectible>().Length;
+			if (coins > 0)
+				notes.Add(coins + (coins == 1 ? " coin" : " coins"));
+			if (piece.AttachedPowerUp != null)
+				notes.Add(piece.AttachedPowerUp.PowerUpType.ToString());
+			lines.Add(string.Format(CultureInfo.InvariantCulture, "  {0,-28} {1,-12} {2}", name, ahead <= 0f ? "underfoot" : "in " + Mathf.Round(ahead) + " m", string.Join(", ", notes)));
+			if (turn)
+				break;
+		}
+		return string.Join(Environment.NewLine, lines);
+	}
+
+	// What a piece's collider asks of the runner, from its tag and where it stands across and above the run.
+	static string What(Collider c)
+	{
+		Bounds b = c.bounds;
+		bool wide = b.min.x < -2f && b.max.x > 2f;
+		string side = b.max.x <= 0.3f ? "keep right" : b.min.x >= -0.3f ? "keep left" : "keep left or right";
+		switch (c.tag)
+		{
+			case "Deadly":
+				return !wide ? side : b.min.y >= 0.9f ? "slide under" : b.min.y >= 0.5f ? "jump or slide" : "jump";
+			case "Gap":
+				return wide ? "jump the gap" : side;
+			case "Trip":
+				return "jump the root (or trip)";
+			case "Enter":
+				return "into the gully";
+			case "Exit":
+				return "out of the gully";
+			case "Start":
+				return "the slope down";
+			case "BaseStart":
+				return "base jump";
+			case "BaseEnd":
+				return "parachute";
+			case "RiverStart":
+				return "into the river";
+			case "RiverEnd":
+				return "out of the river";
+			default:
+				return "";
+		}
 	}
 }

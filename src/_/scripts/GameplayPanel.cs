@@ -756,6 +756,7 @@ public class GameplayPanel : MonoBehaviour
 		if(gameState.ZenModeActive){
 			// disable coin meter
 			RadialMeterGameObject.SetActiveRecursively(false);
+			BringInResults();
 			return;
 		}
 		
@@ -809,6 +810,15 @@ public class GameplayPanel : MonoBehaviour
 		
 		//hide the pause button
 		PauseButton.SetActiveRecursively(false);
+		BringInResults();
+	}
+
+	// The results come in (a Skillz match brings in its own): first the objectives the run earned, if it earned any.
+	private void BringInResults()
+	{
+		if(!skillzManager.inGame){
+			UIPanelManager.instance.BringIn(gameState.ObjectivesLastEarned.Count > 0 ? "ObjectivesEarnedPanel" : "GameOverPanel");
+		}
 	}
 	
 	public void ShowDistanceMarker(float value)
