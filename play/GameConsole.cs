@@ -150,10 +150,13 @@ public class GameConsole
 		UIButton button = null;
 		foreach (GameObject go in Engine.Objects)
 			foreach (UIButton b in go.GetComponents<UIButton>())
-				if (go.name == name && go.activeInHierarchy && (row == null || Under(go, row)) && (button == null || InCurrentPanel(go)))
+				if (go.name == name && go.activeInHierarchy && InView(go.transform) && (row == null || Under(go, row)) && (button == null || InCurrentPanel(go)))
 					button = b;
 		if (button != null)
 		{
+			Camera ui = UICamera();
+			if (ui != null)
+				Input.SetMouse(false, ui.WorldToScreenPoint(button.transform.position));
 			if (!button.Tap())
 				Console.WriteLine("tap: button " + name + " is disabled (or the UI input is locked)");
 			return;
@@ -174,6 +177,17 @@ public class GameConsole
 		}
 		Console.WriteLine("tap: " + script.GetType().Name + "." + name + "() on " + script.name);
 		script.Invoke(name, 0f);
+	}
+
+	// The finger is where the button is: on the UI camera (the active orthographic camera drawn last).
+	static Camera UICamera()
+	{
+		Camera ui = null;
+		foreach (GameObject go in Engine.Objects)
+			foreach (Camera c in go.GetComponents<Camera>())
+				if (c.orthographic && c.enabled && go.activeInHierarchy && (ui == null || c.depth > ui.depth))
+					ui = c;
+		return ui;
 	}
 
 	static bool Under(GameObject go, string ancestor)
@@ -241,53 +255,126 @@ public class GameConsole
 	}
 
 	// The current panel(s): their active buttons, and the texts their labels show (the labels under the panel, and those its
-	// scripts hold that the scene has not built yet); then the track ahead.
+	// scripts hold that the scene has not built yet); the popups and dialogs in view; then the track ahead.
 	static void Screen()
 	{
 		List<UIPanelBase> panels = CurrentPanels();
 		if (panels.Count == 0)
 			Console.WriteLine("Panel: (none)");
 		foreach (UIPanelBase panel in panels)
-		{
-			List<MonoBehaviour> scripts = new List<MonoBehaviour>(panel.GetComponents<MonoBehaviour>());
-			scripts.RemoveAll(mb => mb.GetType().Assembly == typeof(UIPanel).Assembly);
-			Console.WriteLine("Panel: " + panel.name + (scripts.Count == 0 ? " (no script on it yet)" : ""));
-			List<string> buttons = new List<string>();
-			foreach (UIButton b in panel.GetComponentsInChildren<UIButton>())
-				if (b.gameObject.activeInHierarchy)
-					buttons.Add(b.name);
-			if (buttons.Count > 0)
-				Console.WriteLine("  buttons: " + string.Join(", ", buttons));
-			List<SpriteText> texts = new List<SpriteText>(panel.GetComponentsInChildren<SpriteText>());
-			foreach (MonoBehaviour mb in scripts)
-				for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-					foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
-					{
-						object value = f.IsStatic ? null : f.GetValue(mb);
-						foreach (object o in value is SpriteText[] ? (SpriteText[])value : new[] { value })
-							if (o is SpriteText && !texts.Contains((SpriteText)o))
-								texts.Add((SpriteText)o);
-					}
-			foreach (SpriteText text in texts)
-				if (text && text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.Text))
-					Console.WriteLine("  " + text.name + ": " + text.Text.Replace("\n", " / "));
-		}
+			Show("Panel", panel);
+		foreach (GameObject go in Engine.Objects)
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			{
+				string type = mb.GetType().Name;
+				if ((type.EndsWith("Popup") || type.EndsWith("Dialog")) && go.activeInHierarchy && InView(go.transform) && !InCurrentPanel(go))
+					Show("Popup", mb);
+			}
 		Console.WriteLine("Track: " + Track());
 	}
 
-	// The pieces GameWorld has placed, from the one underfoot on.
+	static void Show(string kind, Component root)
+	{
+		List<MonoBehaviour> scripts = new List<MonoBehaviour>(root.GetComponents<MonoBehaviour>());
+		scripts.RemoveAll(mb => mb.GetType().Assembly == typeof(UIPanel).Assembly);
+		Console.WriteLine(kind + ": " + root.name + (scripts.Count == 0 ? " (no script on it yet)" : ""));
+		List<string> buttons = new List<string>();
+		foreach (UIButton b in root.GetComponentsInChildren<UIButton>())
+			if (b.gameObject.activeInHierarchy && InView(b.transform))
+				buttons.Add(b.name);
+		if (buttons.Count > 0)
+			Console.WriteLine("  buttons: " + string.Join(", ", buttons));
+		List<SpriteText> texts = new List<SpriteText>(root.GetComponentsInChildren<SpriteText>());
+		foreach (MonoBehaviour mb in scripts)
+			for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
+				{
+					object value = f.IsStatic ? null : f.GetValue(mb);
+					foreach (object o in value is SpriteText[] ? (SpriteText[])value : new[] { value })
+						if (o is SpriteText && !texts.Contains((SpriteText)o))
+							texts.Add((SpriteText)o);
+				}
+		foreach (SpriteText text in texts)
+			if (text && text.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.Text) && InView(text.transform))
+				Console.WriteLine("  " + text.name + ": " + text.Text.Replace("\n", " / "));
+	}
+
+	// The game hides things by moving them 1000 units or more away, or by scaling them to nothing.
+	static bool InView(Transform t)
+	{
+		Vector3 p = t.position, s = t.lossyScale;
+		return Mathf.Abs(p.x) < 1000f && Mathf.Abs(p.y) < 1000f && Mathf.Abs(p.z) < 1000f && s.x != 0f && s.y != 0f;
+	}
+
+	// The run: where the runner is, then the piece underfoot and those ahead up to the next turn, each with how far ahead it
+	// is and what it asks of the runner (read from its colliders), its coins and power-up.
 	static string Track()
 	{
-		Type gameWorld = typeof(Extensions).Assembly.GetType("GameWorld");
-		if (gameWorld == null)
-			return "GameWorld is not in the build yet";
-		object world = gameWorld.GetProperty("Instance", Members).GetValue(null);
-		IEnumerable pieces = world == null ? null : gameWorld.GetField("platformTransforms", Members).GetValue(world) as IEnumerable;
-		List<string> names = new List<string>();
-		if (pieces != null)
-			foreach (Transform t in pieces)
-				if (t != null)
-					names.Add(t.name);
-		return names.Count == 0 ? "(nothing placed)" : string.Join(", ", names);
+		GameWorld world = GameWorld.Instance;
+		PlatformPiece piece = world == null ? null : world.GetNearestPlatformToPlayer();
+		Adventurer runner = Adventurer.Instance;
+		if (piece == null || runner == null)
+			return "(no run)";
+		Vector3 at = Adventurer.AdventurerTransform.position;
+		List<string> lines = new List<string>();
+		lines.Add(string.Format(CultureInfo.InvariantCulture, "{0}, {1} m, about {2:0} m/s; runner {3} at x {4:0.0}{5}", world.EnvironmentBeingDisplayed,
+			GameState.Instance.CurrentDistance, 15f + 20f * GameWorld.SpeedRatio, runner.movementState, at.x, at.y > 0.05f ? string.Format(CultureInfo.InvariantCulture, ", y {0:0.0}", at.y) : ""));
+		for (int i = 0; piece != null && i < 12; i++, piece = piece.NextPiece)
+		{
+			bool turn = piece.LeftPiece != null || piece.RightPiece != null || piece.PieceType == PlatformPiece.PlatformType.CornerLeft
+				|| piece.PieceType == PlatformPiece.PlatformType.CornerRight || piece.PieceType == PlatformPiece.PlatformType.Intersection;
+			float ahead = turn ? piece.transform.position.z : piece.ConnectionTransforms[0].position.z;
+			string name = piece.name.Replace("(Clone)", "");
+			List<string> notes = new List<string>();
+			if (turn)
+				notes.Add("swipe " + (piece.LeftPiece != null && piece.RightPiece != null ? "left or right" : piece.LeftPiece != null ? "left" : "right")
+					+ " in its last 20 m");
+			foreach (Collider c in piece.GetComponentsInChildren<Collider>())
+				if (c.enabled && c.GetComponent<Collectible>() == null && c.GetComponent<PowerUp>() == null)
+					notes.Add(What(c));
+			notes.RemoveAll(string.IsNullOrEmpty);
+			int coins = piece.GetComponentsInChildren<Collectible>().Length;
+			if (coins > 0)
+				notes.Add(coins + (coins == 1 ? " coin" : " coins"));
+			if (piece.AttachedPowerUp != null)
+				notes.Add(piece.AttachedPowerUp.PowerUpType.ToString());
+			lines.Add(string.Format(CultureInfo.InvariantCulture, "  {0,-28} {1,-12} {2}", name, ahead <= 0f ? "underfoot" : "in " + Mathf.Round(ahead) + " m", string.Join(", ", notes)));
+			if (turn)
+				break;
+		}
+		return string.Join(Environment.NewLine, lines);
+	}
+
+	// What a piece's collider asks of the runner, from its tag and where it stands across and above the run.
+	static string What(Collider c)
+	{
+		Bounds b = c.bounds;
+		bool wide = b.min.x < -2f && b.max.x > 2f;
+		string side = b.max.x <= 0.3f ? "keep right" : b.min.x >= -0.3f ? "keep left" : "keep left or right";
+		switch (c.tag)
+		{
+			case "Deadly":
+				return !wide ? side : b.min.y >= 0.9f ? "slide under" : b.min.y >= 0.5f ? "jump or slide" : "jump";
+			case "Gap":
+				return wide ? "jump the gap" : side;
+			case "Trip":
+				return "jump the root (or trip)";
+			case "Enter":
+				return "into the gully";
+			case "Exit":
+				return "out of the gully";
+			case "Start":
+				return "the slope down";
+			case "BaseStart":
+				return "base jump";
+			case "BaseEnd":
+				return "parachute";
+			case "RiverStart":
+				return "into the river";
+			case "RiverEnd":
+				return "out of the river";
+			default:
+				return "";
+		}
 	}
 }
