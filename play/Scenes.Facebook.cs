@@ -74,23 +74,122 @@ public static partial class Scenes
 		Fb.PanelsAtLoad.Add(panels, false);
 	}
 
-	// The gameplay scene of the Facebook build's data bundle, loaded into the page's scene (its music is there).
+	// The gameplay scene of the Facebook build's data bundle, loaded into the page's scene (its music is there): the run's
+	// world, the HUD, and the menus, results, stats, objectives and pause panels of this build.
 	public static void FacebookGameplay()
 	{
 		UIPanelManager manager = Panels("PanelManager", FacebookGamePanels, true);
 		Transform panels = manager.transform;
 		GameObject music = GameObject.FindGameObjectWithTag("AudioListener");
+		GameWorld world = RunWorld();
+		FacebookHud(Script<FacebookGameplayPanel>(panels, "GameplayPanel"), manager, world);
 		FacebookMainMenuPanel mainMenu = Script<FacebookMainMenuPanel>(panels, "MainMenuPanel");
 		mainMenu.uiPanelManager = manager;
 		mainMenu.MusicSources = MenuSources(music);
-		FacebookGameOverPanel gameOver = Script<FacebookGameOverPanel>(panels, "GameOverPanel");
-		gameOver.gameObject.AddComponent<AudioSource>().clip = Clip("GameOverMusic", 20f);
+		Transform p = mainMenu.transform;
+		mainMenu.TopBG = Child(p, "TopBG", 0f, 3f);
+		mainMenu.BottomBG = Child(p, "BottomBG", 0f, -3f);
+		mainMenu.LogoGameObject = Child(p, "Logo", 0f, 3f);
+		Text(mainMenu.LogoGameObject.transform, "Title", "MainMenu.Title");
+		mainMenu.ZennoroGameObject = Child(p, "Zennoro", 1f, 0f);
+		mainMenu.BearGameObject = Child(p, "Bear", -1f, 0f);
+		string[] buttons = { "Play", "OnPlayPressed", "PlayNow", "OnPlayNowPressed", "Objectives", "OnAchievementsPressed", "Options", "OnOptionsPressed",
+			"Stats", "OnStatsPressed", "MoreGames", "OnMoreGamesPressed" };
+		for (int i = 0; i < buttons.Length; i += 2)
+			Button(mainMenu.BottomBG.transform, buttons[i], mainMenu, buttons[i + 1], "MainMenu." + buttons[i], 0f, 1f - i * 0.25f);
+		mainMenu.MoreGames = p.Find("BottomBG/MoreGames").gameObject;
+		mainMenu.ComingSoon = Text(p, "ComingSoon", "MainMenu.ComingSoon").gameObject;
+		LevelSelect(Script<LevelSelectPanel>(panels, "LevelSelectPanel"));
+		Options(Script<OptionsPanel>(panels, "OptionsPanel"), music);
+		FacebookGameOver(Script<FacebookGameOverPanel>(panels, "GameOverPanel"), manager, music);
+		FacebookStatsPanel stats = Script<FacebookStatsPanel>(panels, "StatsPanel");
+		stats.uiPanelManager = manager;
+		Texts(stats, stats.transform, "CurrentCoinsText", "Generic.Coins", "CurrentGrubsText", "Generic.Grubs", "MultiplierText", "Generic.Level",
+			"HighestScoreText", "LevelSelect.HighScore", "LongestRunText", "Generic.LongestRun", "MostCoinsText", "Stats.MostCoins",
+			"TotalGamesText", "Stats.TotalGames", "TotalDistanceText", "Stats.TotalDistance", "TotalCoinsText", "Stats.TotalCoins",
+			"NextLevelDistanceText", "Stats.NextLevel");
+		stats.TopBGGameObject = Child(stats.transform, "TopBG", 0f, 4f);
+		stats.GreenHillGameObject = Child(stats.TopBGGameObject.transform, "GreenHill", 30f, -6f);
+		stats.LevelMeterMask = Child(stats.GreenHillGameObject.transform, "LevelMeterMask");
+		stats.ZennoroGameObject = Child(stats.transform, "Zennoro");
+		stats.GameCenterButton = GameCenterButton(stats.transform, stats, "OnGameCenterPressed");
+		Button(stats.transform, "Back", stats, "OnBackPressed", "Generic.Back", -2f, -4f);
+		FacebookObjectivesPanel objectives = Script<FacebookObjectivesPanel>(panels, "ObjectivesPanel");
+		objectives.uiPanelManager = manager;
+		objectives.ItemPrefab = ObjectiveItemPrefab();
+		objectives.ScrollList = ScrollList(objectives.transform, "ObjectivesList");
+		objectives.GameCenterButton = GameCenterButton(objectives.transform, objectives, "OnGameCenterPressed");
+		Button(objectives.transform, "Back", objectives, "OnBackPressed", "Generic.Back", -2f, -4f);
+		FacebookPause(Script<FacebookPausePanel>(panels, "PausePanel"), manager);
+		Fb.PanelsAtLoad.Add(panels, true);
+	}
+
+	// The run's HUD in this build: score, coins and the coin meter, tutorial, distance markers, boosts, icons, pause.
+	static void FacebookHud(FacebookGameplayPanel hud, UIPanelManager manager, GameWorld world)
+	{
+		Transform t = hud.transform;
+		hud.uiPanelManager = manager;
+		hud.ScoreText = Fb.Text(t, "ScoreText");
+		hud.CoinText = Fb.Text(t, "CoinText");
+		hud.LevelText = Fb.Text(t, "LevelText");
+		hud.RadialMeterGameObject = Node("RadialMeter", t);
+		hud.MeterLevelGameObjects = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+			hud.MeterLevelGameObjects[i] = Node("MeterLevel" + i, hud.RadialMeterGameObject.transform);
+		hud.MaskAnimation = Clips(Node("Mask", hud.RadialMeterGameObject.transform), "Mask");
+		hud.MeterParticles = Node("MeterParticles", t).AddComponent<ParticleSystem>();
+		hud.TutorialGameObjects = new GameObject[5];
+		for (int i = 0; i < 5; i++)
+		{
+			hud.TutorialGameObjects[i] = Fb.Text(t, "Tutorial" + i).gameObject;
+			hud.TutorialGameObjects[i].AddComponent<SpriteTextLocalization>().key = "Tutorial." + i;
+		}
+		hud.TutorialArrow = Node("TutorialArrow", t);
+		hud.DistanceMarkerTransform = Node("DistanceMarker", t).transform;
+		hud.DistanceMarkerTransform.localPosition = new Vector3(0f, 3f, 0f);
+		hud.DistanceMarkerText = Fb.Text(hud.DistanceMarkerTransform, "DistanceMarkerText");
+		hud.PauseCountdownText = Fb.Text(t, "PauseCountdownText");
+		hud.PauseButton = Fb.Button(t, "PauseButton", hud, "OnPausePressed").gameObject;
+		hud.SuperBoost = Fb.Button(t, "HeadStartButton", hud, "OnSuperBoostPressed").gameObject;
+		hud.MegaBoost = Fb.Button(t, "SuperHeadStartButton", hud, "OnMegaBoostPressed").gameObject;
+		hud.ItemUsedTitleText = Fb.Text(t, "ItemUsedTitleText");
+		hud.ItemUsedText = Fb.Text(t, "ItemUsedText");
+		foreach (string icon in new[] { "HelicopterIcon", "HelicopterPlusIcon", "HelicopterPulse", "IconRun", "IconSlide", "IconJump", "IconDeath",
+			"ZenModeGameObject", "coinCounterBG", "HatchetIcon", "SoAIcon", "HerculesIcon", "TreasureArrowLeft", "TreasureArrowRight", "GPSArrowLeft", "GPSArrowRight" })
+			typeof(FacebookGameplayPanel).GetField(icon).SetValue(hud, Node(icon, t));
+		hud.chopper = world.adventurer.chopper;
+		hud.WorldCameraGameObject = world.CameraTransform.gameObject;
+		hud.GUICamera = GameObject.Find("GUICamera").GetComponent<Camera>();
+	}
+
+	// The results screen: its texts, the hill path its level marker climbs, its buttons.
+	static void FacebookGameOver(FacebookGameOverPanel gameOver, UIPanelManager manager, GameObject music)
+	{
+		Transform p = gameOver.transform;
 		gameOver.uiPanelManager = manager;
 		gameOver.MusicMgr = music.GetComponent<MusicManager>();
 		gameOver.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
-		Script<FacebookStatsPanel>(panels, "StatsPanel").uiPanelManager = manager;
-		Script<FacebookObjectivesPanel>(panels, "ObjectivesPanel").uiPanelManager = manager;
-		FacebookPausePanel pause = Script<FacebookPausePanel>(panels, "PausePanel");
+		gameOver.gameObject.AddComponent<AudioSource>().clip = Clip("GameOverMusic", 20f);
+		Texts(gameOver, p, "CurrentScoreText", "GameOver.Score", "CurrentDistanceText", "GameOver.Distance", "LevelText", "Generic.Level",
+			"NextLevelDistanceText", "Stats.NextLevel", "CurrentCoinsText", "Generic.Coins", "TotalCoinsText", "Stats.TotalCoins");
+		gameOver.GreenHillGameObject = Child(p, "GreenHill", 0f, -2f);
+		gameOver.HillPath = gameOver.GreenHillGameObject.AddComponent<iTweenPath>();
+		gameOver.HillPath.pathName = "FacebookHillPath";
+		for (int i = 0; i < 5; i++)
+			gameOver.HillPath.nodes.Add(new Vector3(-2f + i, -3f + i * 0.5f, 0f));
+		gameOver.LevelMeterMask = Child(gameOver.GreenHillGameObject.transform, "LevelMeterMask");
+		gameOver.ZennoroGameObject = Child(p, "Zennoro");
+		gameOver.VoRecapGood = new[] { Clip("VoRecapGood", 2f) };
+		gameOver.VoRecapBad = new[] { Clip("VoRecapBad", 2f) };
+		gameOver.GameCenterButton = GameCenterButton(p, gameOver, "OnGameCenterPressed");
+		gameOver.TwitterButton = Button(p, "Tweet", gameOver, "OnTwitterPressed", "GameOver.Tweet", 1f, -3f).gameObject;
+		Button(p, "Back", gameOver, "OnBackPressed", "Generic.Back", -2f, -4f);
+		Button(p, "FreeCoins", gameOver, "OnFreeCoinsPressed", "GameOver.FreeCoins", 0f, -4f);
+	}
+
+	// The pause panel: the run so far, the next objective, resume, new game or main menu (each asked again).
+	static void FacebookPause(FacebookPausePanel pause, UIPanelManager manager)
+	{
 		pause.uiPanelManager = manager;
 		pause.CurrentScoreText = Fb.Text(pause.transform, "Score");
 		pause.CurrentDistanceText = Fb.Text(pause.transform, "Distance");
@@ -102,11 +201,9 @@ public static partial class Scenes
 		pause.NextObjective.transform.parent = pause.transform;
 		pause.NextObjective.TitleText = Fb.Text(pause.NextObjective.transform, "ObjectiveTitle");
 		pause.NextObjective.DescriptionText = Fb.Text(pause.NextObjective.transform, "ObjectiveDescription");
-		Fb.Buttons(pause, "ResumeButton", "OnResumePressed", "NewGameButton", "OnNewGamePressed", "MainMenuButton", "OnMainMenuPressed");
+		Fb.Buttons(pause, "ResumeButton", "OnBackPressed", "NewGameButton", "OnNewGamePressed", "MainMenuButton", "OnMainMenuPressed");
 		Fb.Button(pause.QuitPopup.transform, "YesButton", pause, "OnQuitConfirmed");
 		Fb.Button(pause.QuitPopup.transform, "NoButton", pause, "OnQuitCancelled");
-		World(panels, music);
-		Fb.PanelsAtLoad.Add(panels, true);
 	}
 
 	// The loading dialog and the okay dialog every part of the page shows.

@@ -1027,6 +1027,7 @@ public class FacebookGameplayPanel : MonoBehaviour
 
             RadialMeterGameObject.SetActiveRecursively(false);
         }
+        uiPanelManager.BringIn("GameOverPanel");
     }
     #endregion
 
