@@ -15,10 +15,12 @@ public static partial class Scenes
 	{
 		public static void Build(Transform panels)
 		{
-			// Panels active in the scene at its load get their first OnEnable/OnDisable there (MoreCoinsPanel initializes in it)
-			panels.GetComponent<UIPanelManager>().deactivateAllButInitialAtStart = true;
 			StorePanel store = GearStore(panels.Find("StorePanel"));
 			MoreCoinsStore(panels.Find("MoreCoinsPanel"), store);
+			// Active in the scene at its load, dismissed after its first frame: MoreCoinsPanel initializes in that first
+			// OnEnable/OnDisable
+			panels.Find("MoreCoinsPanel").gameObject.SetActive(true);
+			new GameObject("StorePanelsStarted").AddComponent<PanelsStarted>().panels = new[] { panels.Find("MoreCoinsPanel").gameObject };
 		}
 
 		// Character names, then each gear's coin price (in StoreItem.Gear order, from CoinCounter); grub prices are a thousandth.
@@ -106,7 +108,6 @@ public static partial class Scenes
 
 		static void MoreCoinsStore(Transform panel, StorePanel store)
 		{
-			panel.gameObject.SetActive(true);
 			MoreCoinsPanel more = panel.gameObject.AddComponent<MoreCoinsPanel>();
 			more.CoinText = Label(panel, "Coins", "");
 			more.GrubText = Label(panel, "Grubs", "");

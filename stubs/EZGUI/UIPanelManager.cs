@@ -11,10 +11,6 @@ public class UIPanelManager : MonoBehaviour
 	}
 
 	public static UIPanelManager instance;
-	// The panels active when the scene loads, but the current one, are dismissed once the load's first frame has started
-	// every script (so each has had its OnEnable and Start, then gets its OnDisable, as the scene loads).
-	public bool deactivateAllButInitialAtStart;
-	bool started;
 
 	UIPanelBase curPanel;
 
@@ -31,16 +27,6 @@ public class UIPanelManager : MonoBehaviour
 		for (int i = 0; i < transform.childCount && curPanel == null; i++)
 			if (transform.GetChild(i).gameObject.activeSelf)
 				curPanel = transform.GetChild(i).GetComponent<UIPanelBase>();
-	}
-
-	void LateUpdate()
-	{
-		if (started)
-			return;
-		started = true;
-		for (int i = 0; i < transform.childCount && deactivateAllButInitialAtStart; i++)
-			if (transform.GetChild(i).GetComponent<UIPanelBase>() != curPanel)
-				transform.GetChild(i).gameObject.SetActive(false);
 	}
 
 	void OnDestroy()
