@@ -16,7 +16,10 @@ public static partial class Scenes
 		public static void Build(Transform panels)
 		{
 			StorePanel store = GearStore(panels.Find("StorePanel"));
-			MoreCoinsStore(panels.Find("MoreCoinsPanel"), store);
+			MoreCoinsPanel more = MoreCoinsStore(panels.Find("MoreCoinsPanel"));
+			FlashSale(store, more);
+			DailyRewards();
+			SupplyDrop(store);
 			// Active in the scene at its load, dismissed after its first frame: MoreCoinsPanel initializes in that first
 			// OnEnable/OnDisable
 			panels.Find("MoreCoinsPanel").gameObject.SetActive(true);
@@ -62,11 +65,15 @@ public static partial class Scenes
 			MoreCoinsCounter counter = badge.gameObject.AddComponent<MoreCoinsCounter>();
 			counter.countText = badge;
 			counter.updateOnFirstRun = true;
-			Button(panel, "Back", store, "OnBackPressed");
+			StorePanelGamepadController gamepad = panel.gameObject.AddComponent<StorePanelGamepadController>();
+			gamepad.storeScrollList = store.ScrollList;
+			gamepad.moreCoinsGameObject = panel.Find("MoreCoins").gameObject;
+			gamepad.homeGameObject = Button(panel, "Back", store, "OnBackPressed").gameObject;
 			return store;
 		}
 
-		// A gear store row: the item's name (its description), its coin and grub price buttons, and the bar shown once owned.
+		// A gear store row: the item's name (its description), its coin and grub price buttons (no grub button where it has no
+		// grub price: its text stays hidden), and the bar shown once owned.
 		public static GameObject StoreRow(UIScrollList list, string itemName, StoreItem.ItemType type, GameState.SaveKey key, int coins, int grubs)
 		{
 			string id = itemName.Replace(" ", "");
@@ -82,8 +89,7 @@ public static partial class Scenes
 			item.Icon = Icon(row.transform, id + ".Icon");
 			item.DescriptionText = Label(row.transform, id, itemName);
 			item.PriceText = Label(Button(row.transform, id + ".Coins", item, "buyItemWithCoins").transform, id + ".Price", "");
-			if (grubs > 0)
-				item.GrubPriceText = Label(Button(row.transform, id + ".Grubs", item, "buyItemWithGrubs").transform, id + ".GrubPrice", "");
+			item.GrubPriceText = Label(grubs > 0 ? Button(row.transform, id + ".Grubs", item, "buyItemWithGrubs").transform : Part(row.transform, id + ".NoGrubs").transform, id + ".GrubPrice", "");
 			item.LongBuyBar = Label(row.transform, id + ".Owned", "OWNED").gameObject;
 			return row;
 		}
@@ -106,7 +112,7 @@ public static partial class Scenes
 			MoreCoinsItem.PurchaseType.FortumoCoins, "Coins on your phone bill", "BUY", MoreCoinsItem.PurchaseType.FortumoGrubs, "Grubs on your phone bill", "BUY"
 		};
 
-		static void MoreCoinsStore(Transform panel, StorePanel store)
+		static MoreCoinsPanel MoreCoinsStore(Transform panel)
 		{
 			MoreCoinsPanel more = panel.gameObject.AddComponent<MoreCoinsPanel>();
 			more.CoinText = Label(panel, "Coins", "");
@@ -152,6 +158,124 @@ public static partial class Scenes
 			MoreCoinsPanelGamepadController gamepad = panel.gameObject.AddComponent<MoreCoinsPanelGamepadController>();
 			gamepad.storeScrollList = more.ScrollList;
 			gamepad.moreCoinsPanel = more;
+			return more;
+		}
+
+		// The flash sale: its manager, its header and row (kept out of the store's and more coins' lists until a sale puts
+		// them in), and its popup, hidden until a sale is shown.
+		static void FlashSale(StorePanel store, MoreCoinsPanel more)
+		{
+			FlashSaleManager manager = new GameObject("FlashSaleManager").AddComponent<FlashSaleManager>();
+			manager.StoreScrollList = store.ScrollList;
+			manager.IAPScrollList = more.ScrollList;
+			Transform t = manager.transform;
+			GameObject header = Part(t, "FlashSaleHeader");
+			GameObject row = Part(t, "FlashSale");
+			FlashSale sale = row.AddComponent<FlashSale>();
+			manager.currentSale = sale;
+			sale.flashSaleManager = manager;
+			sale.moreCoinsPanel = more;
+			sale.storeItemHeader = header.AddComponent<UIListItemContainer>();
+			sale.storeItemHeaderText = Label(header.transform, "FlashSale.Ends", "FLASH SALE!");
+			sale.storeItemObject = row.AddComponent<UIListItemContainer>();
+			UIButton buy = Button(row.transform, "FlashSale.Buy", null, "");
+			sale.storeItemBar = buy.gameObject;
+			sale.storeItemNewPrice = Label(buy.transform, "FlashSale.Price", "");
+			sale.storeItemIapPrice = Label(buy.transform, "FlashSale.PackPrice", "");
+			sale.storeItemIconPos = Part(row.transform, "FlashSale.Icon");
+			sale.storeItemPremiumBarL = Part(row.transform, "FlashSale.GrubBarL");
+			sale.storeItemPremiumBarR = Part(row.transform, "FlashSale.GrubBarR");
+			sale.storeItemCurrencyBarL = Part(row.transform, "FlashSale.CoinBarL");
+			sale.storeItemCurrencyBarR = Part(row.transform, "FlashSale.CoinBarR");
+			sale.storeItemSoldOut = Label(row.transform, "FlashSale.SoldOut", "SOLD OUT").gameObject;
+			sale.DefaultDescription = Label(row.transform, "FlashSale.Item", "");
+			sale.IAPDescription = Label(row.transform, "FlashSale.Pack", "");
+			sale.storeItemOldPrice = Label(row.transform, "FlashSale.OldPrice", "");
+			sale.storeItemSaveAmount = Label(row.transform, "FlashSale.Save", "");
+			sale.crossoutSprite = Part(row.transform, "FlashSale.Crossout").AddComponent<Sprite>();
+			sale.storeItemCounter = Part(row.transform, "FlashSale.Counter");
+			Label(sale.storeItemCounter.transform, "FlashSale.Owned", "");
+			header.SetActive(false);
+			row.SetActive(false);
+			FlashSalePopup popup = new GameObject("FlashSalePopup").AddComponent<FlashSalePopup>();
+			popup.header = Label(popup.transform, "FlashSalePopup.Header", "FLASH SALE!");
+			popup.bodyText = Label(popup.transform, "FlashSalePopup.Text", "");
+			popup.iconBG = Part(popup.transform, "FlashSalePopup.Icon");
+			Button(popup.transform, "FlashSale.Yes", manager, "onYesPressed");
+			Button(popup.transform, "FlashSale.No", manager, "hideFlashSalePopup");
+			popup.transform.position = new Vector3(1000f, 0f, -10f);
+			popup.gameObject.SetActive(false);
+			manager.flashSalePopup = popup;
+		}
+
+		// The daily rewards popup, hidden off to the side: each day's rewards (coins or grubs) are its children, named as
+		// the save keeps them; collecting dismisses it.
+		static void DailyRewards()
+		{
+			DailyRewardsPopup popup = new GameObject("DailyRewardsPopup").AddComponent<DailyRewardsPopup>();
+			Transform t = popup.transform;
+			popup.minWaitHours = 16;
+			popup.maxWaitHours = 32;
+			popup.todaysRewardIconPosRef = Part(t, "TodaysRewardIcon");
+			popup.tomorrowsRewardIconPosRef = Part(t, "TomorrowsRewardIcon");
+			popup.todaysRewardText = Label(t, "TodaysReward", "");
+			popup.tomorrowsRewardText = Label(t, "TomorrowsReward", "");
+			GameObject[] icons = { Icon(t, "CoinsIcon"), Icon(t, "GrubsIcon") };
+			GameObject[][] days = new GameObject[7][];
+			for (int day = 0; day < 7; day++)
+			{
+				days[day] = new GameObject[2];
+				for (int i = 0; i < 2; i++)
+				{
+					CurrencyReward reward = Part(t, "Day" + (day + 1) + (i == 0 ? "Coins" : "Grubs")).AddComponent<CurrencyReward>();
+					reward.currency = (MoreCoinsItem.CurrencyType)i;
+					reward.amount = i == 0 ? 250 * (day + 1) : day + 1;
+					reward.icon = icons[i];
+					days[day][i] = reward.gameObject;
+				}
+			}
+			popup.dayOneRewards = days[0];
+			popup.dayTwoRewards = days[1];
+			popup.dayThreeRewards = days[2];
+			popup.dayFourRewards = days[3];
+			popup.dayFiveRewards = days[4];
+			popup.daySixRewards = days[5];
+			popup.daySevenRewards = days[6];
+			Button(t, "DailyReward.Collect", popup, "hidePopup");
+			t.localPosition = new Vector3(1000f, 0f, -10f);
+		}
+
+		// The supply drop bought in the store, hidden until then: a coins and grubs slot and a slot of the store's items,
+		// each with its reward text, and a button to stop them. It hangs under the store panel, whose CloseSupplyDrop
+		// its slots reach by SendMessageUpwards.
+		static void SupplyDrop(StorePanel store)
+		{
+			GameObject popup = Part(store.transform, "SupplyDropPopup");
+			SupplyDropPopup script = popup.AddComponent<SupplyDropPopup>();
+			Icon(popup.transform, "SupplyDropCrate");
+			for (int i = 0; i < 2; i++)
+			{
+				SupplyDropSlot slot = popup.AddComponent<SupplyDropSlot>();
+				slot.Type = i == 0 ? SupplyDropSlot.SlotType.Currency : SupplyDropSlot.SlotType.StoreItems;
+				slot.spinSpeed = 0.5f;
+				slot.spinDecrement = 0.1f;
+				slot.timeAfterTapUntilStop = 0.5f;
+				slot.waitTimeBeforeSlowdown = 0.5f;
+				slot.SlotItemPosition = Part(popup.transform, "Slot" + (i + 1)).transform;
+				slot.RewardText = Label(popup.transform, "SupplyDrop.Reward" + (i + 1), "");
+				slot.StoreScrollList = store.ScrollList;
+				for (int j = 0; i == 0 && j < 4; j++)
+				{
+					SupplyDropSlotItem item = Icon(slot.SlotItemPosition, (j < 2 ? "Coins" : "Grubs") + j).AddComponent<SupplyDropSlotItem>();
+					item.genericType = SupplyDropSlotItem.ItemType.Currency;
+					item.currencyType = j < 2 ? SupplyDropSlotItem.CurrencyType.Coins : SupplyDropSlotItem.CurrencyType.Grubs;
+					item.currencyAmount = new[] { 500, 2000, 1, 3 }[j];
+					item.Icon = item.gameObject;
+					slot.slotItemList.Add(item.gameObject);
+				}
+			}
+			Button(popup.transform, "SupplyDrop.Stop", script, "OnCancelSupplyDropPopupPressed");
+			popup.transform.localPosition = new Vector3(1000f, 1000f, 1000f);
 		}
 
 		// The NOOK and Fortumo builds' billing ids: the packs and cloners are sold through NOOK, the carrier-billing rows and

@@ -198,9 +198,14 @@ public class PanelGamepadController : MonoBehaviour
 		highlight.transform.localScale = on ? highlightScale * 1.1f : highlightScale;
 	}
 	
-	// A plain button does what a tap on it does; the controllers' own buttons act in their Action, then call this
+	// A plain button does what a tap on it does; the controllers' own buttons act in their Action, then call this (their
+	// act may have taken the panel away, and the selection with it)
 	protected virtual void Action()
 	{
+		if(_selectedButton == null)
+		{
+			return;
+		}
 		System.Type type = _selectedButton.GetType();
 		UIActionBtn button = _selectedButton.button;
 		if((type == typeof(PanelButton) || type == typeof(ScrollPanelButton)) && button != null && button.controlIsEnabled && button.scriptWithMethodToInvoke != null && button.methodToInvoke != "")

@@ -68,6 +68,12 @@ public class StorePanel : MonoBehaviour
 		GrubText.Text = GameState.Instance.GrubCount.ToString();
 	}
 	
+	// The supply drop's slots send this up once they have stopped and shown their rewards a while
+	private void CloseSupplyDrop()
+	{
+		SupplyDropPopup.Instance.transform.localPosition = new Vector3(1000.0f, 1000.0f, 1000.0f);
+	}
+	
 	private void OnMoreCoinsPressed()
 	{
 		UIPanelManager.instance.BringIn("MoreCoinsPanel");
