@@ -6,14 +6,19 @@ using Xunit;
 // The gear store and more coins, played from the phone build's scene through the console.
 public class StoreTests : EngineTest, IDisposable
 {
+	static readonly float[] saleLengths = FlashSale.StartingLength;
+
 	void IDisposable.Dispose()
 	{
+		FlashSale.StartingLength = saleLengths;
 		Load(0, 0, "");
 		base.Dispose();
 	}
 
 	public StoreTests()
 	{
+		// Sales last (and the daily sale windows open for) two seconds, so no sale starts by the clock
+		FlashSale.StartingLength = new[] { 2f / 3600f };
 		PopupQueue.clearQueue();
 		while (PopupQueue.showingPopup)
 			PopupQueue.FireEventPopupRemoved();
@@ -129,5 +134,83 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.False(vungle.hasAvailableRewards());
 		vungle.onVungleView();
 		Assert.Equal(1, GameState.Instance.GrubCount);
+	}
+
+	[Fact]
+	public void AFlashSalesPopupLeadsToItsRowWhichSellsAtTheSalePriceUntilItExpires()
+	{
+		GameState.Instance.TotalGames = 1;
+		Load(100000, 0);
+		FlashSaleManager manager = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>();
+		FlashSale sale = manager.currentSale;
+		sale.StartSale(manager.StoreScrollList);
+		string shown = Play("tap Play", "screen", "tap FlashSale.Yes", "screen", "tap FlashSale.Buy");
+		Assert.Contains("Popup: FlashSalePopup", shown);
+		Assert.Contains("  FlashSalePopup.Text: " + sale.saleItemName + " is on sale for only " + sale.saleItemCost.ToString("n0") + " coins!", shown);
+		Assert.Contains("Panel: StorePanel", shown);
+		Assert.Contains("  FlashSale.Item: " + sale.saleItemName, shown);
+		Assert.Equal(100000 - sale.saleItemCost, GameState.Instance.Coins);
+		Assert.True(sale.soldOut || sale.saleItemIsUtility);
+		System.Threading.Thread.Sleep(2100);
+		Play("wait 0.1", "screen");
+		Assert.True(sale.expired);
+		Assert.False(sale.gameObject.activeSelf);
+		Assert.DoesNotContain("FlashSale", Play("screen"));
+	}
+
+	[Fact]
+	public void TheDailyRewardShowsOnEnteringTheMenuAndIsGrantedOnDismiss()
+	{
+		GameState.Instance.TotalGames = 1;
+		GameState.Instance.DRLastRewardTime = DateTime.Now.AddHours(-20).ToString();
+		GameState.Instance.DRConsecutiveRewards = 2;
+		GameState.Instance.DRNextRewardReference = "Day3Grubs";
+		Load(0, 0);
+		string shown = Play("tap Play", "screen", "tap DailyReward.Collect", "screen");
+		Assert.Contains("Popup: DailyRewardsPopup", shown);
+		Assert.Contains("  TodaysReward: 3 grubs", shown);
+		Assert.Equal(3, GameState.Instance.GrubCount);
+		Assert.Equal(3, GameState.Instance.DRConsecutiveRewards);
+	}
+
+	[Theory]
+	[InlineData(-2, 4, 4, 0)]
+	[InlineData(-40, 4, 1, 250)]
+	public void TheStreakWaitsOutTheDayAndStartsOverAfterAMissedOne(int hours, int streak, int streakAfter, int coins)
+	{
+		GameState.Instance.TotalGames = 1;
+		GameState.Instance.DRLastRewardTime = DateTime.Now.AddHours(hours).ToString();
+		GameState.Instance.DRConsecutiveRewards = streak;
+		GameState.Instance.DRNextRewardReference = "Day1Coins";
+		Load(0, 0);
+		Play("tap Play", "tap DailyReward.Collect");
+		Assert.Equal(streakAfter, GameState.Instance.DRConsecutiveRewards);
+		Assert.Equal(coins, GameState.Instance.Coins);
+	}
+
+	[Fact]
+	public void ASupplyDropSpinsStopsOnAWeightedRewardAndGrantsIt()
+	{
+		Load(7500, 0);
+		Transform slot = UIPanelManager.instance.transform.Find("StorePanel/SupplyDropPopup/Slot1");
+		foreach (SupplyDropSlotItem item in slot.GetComponentsInChildren<SupplyDropSlotItem>(true))
+			item.currencyAmount = item.name == "Coins1" ? 1 : 1000000;
+		string shown = Play("tap OnStorePressed", "tap SupplyDrop.Coins", "wait 1", "tap SupplyDrop.Stop", "wait 2", "screen", "wait 2", "screen");
+		Assert.Equal(1, GameState.Instance.Coins);
+		Assert.Equal(1, GameState.Instance.GetInt(GameState.SaveKey.SupplyDropsBought));
+		Assert.Contains("  SupplyDrop.Reward1: You got 1 coins!", shown);
+		Assert.Matches("SupplyDrop.Reward2: You (unlocked|got)", shown);
+		Assert.EndsWith("  MoreCoins.Badge: 3" + Environment.NewLine + "Track: (nothing placed)", shown.TrimEnd());
+	}
+
+	[Fact]
+	public void GamepadFocusMovesAlongAStoreRowAndBuysWithTheCurrencyItHolds()
+	{
+		Load(0, 20);
+		string shown = Play("tap OnStorePressed", "connect icade", "button Down", "button Down", "button Right", "button A", "button Down");
+		Assert.Contains("Gamepad: Amelia (Amelia.Grubs)", shown);
+		Assert.True(GameState.Instance.GetBool(GameState.SaveKey.Character1));
+		Assert.Equal(10, GameState.Instance.GrubCount);
+		Assert.EndsWith("Gamepad: Amelia (Amelia.Owned)\nGamepad: Bruno (Bruno.Coins)", shown.Trim().Replace("\r", ""));
 	}
 }
