@@ -128,7 +128,7 @@ public static partial class Scenes
 		}
 		level.LeftButtonMeshRenderer = Button(p, "LeftArrow", level, "OnLeftArrowTapped", null, -2f, 0f).gameObject.AddComponent<MeshRenderer>();
 		level.RightButtonMeshRenderer = Button(p, "RightArrow", level, "OnRightArrowTapped", null, 2f, 0f).gameObject.AddComponent<MeshRenderer>();
-		UIActionBtn play = Button(p, "Play", level, "OnPlayPressed", null, 0f, -3f);
+		UIActionBtn play = Button(p, "Play", level, "OnPlayPressed", null, 0.5f, -3f);
 		AlignObject center = play.gameObject.AddComponent<AlignObject>();
 		center.leftValue = -1f;
 		center.rightValue = 1f;
