@@ -185,6 +185,26 @@ public class MenusTests : EngineTest
 		Assert.Equal(32, GameObject.Find("ObjectivesList").GetComponent<UIScrollList>().Count);
 	}
 
+	[Theory]
+	[InlineData(6, true)]
+	[InlineData(2, false)]
+	public void TheObjectivesEarnedInARunAreListedThenTheResultsThenBackToLevelSelect(int earned, bool scrollbar)
+	{
+		Start();
+		GameState.FireEventStartNewGame();
+		for (int i = 0; i < earned; i++)
+			GameState.Instance.SetIsObjectiveEarned(GameState.SaveKey.Jump + i, true);
+		UIPanelManager.instance.BringIn("ObjectivesEarnedPanel");
+		string shown = Type("screen", "tap Next", "screen", "tap Back");
+
+		Assert.Equal(earned, Count(shown, "  Earned: [X]"));
+		Assert.Contains("  TitleText: Jumper", shown);
+		Assert.Equal(scrollbar, UIPanelManager.instance.transform.Find("ObjectivesEarnedPanel").GetComponent<ObjectivesEarnedPanel>().Slidebar.enabled);
+		Assert.Contains("Panel: GameOverPanel", shown);
+		Assert.Contains("  CurrentScoreText: 0", shown);
+		Assert.EndsWith("Panel: LevelSelectPanel" + Environment.NewLine + "[Xplode] promotion requested (none shown)" + Environment.NewLine, shown);
+	}
+
 	[Fact]
 	public void TheOptionsAreSavedAndReadBackByTheNextLaunch()
 	{
