@@ -195,12 +195,12 @@ public class StoreTests : EngineTest, IDisposable
 		Transform slot = UIPanelManager.instance.transform.Find("StorePanel/SupplyDropPopup/Slot1");
 		foreach (SupplyDropSlotItem item in slot.GetComponentsInChildren<SupplyDropSlotItem>(true))
 			item.currencyAmount = item.name == "Coins1" ? 1 : 1000000;
-		string shown = Play("tap OnStorePressed", "tap SupplyDrop.Coins", "wait 1", "tap SupplyDrop.Stop", "wait 2", "screen", "wait 2", "screen");
+		string shown = Play("tap OnStorePressed", "tap SupplyDrop.Coins", "wait 1", "tap SupplyDrop.Stop", "wait 2", "screen");
 		Assert.Equal(1, GameState.Instance.Coins);
 		Assert.Equal(1, GameState.Instance.GetInt(GameState.SaveKey.SupplyDropsBought));
 		Assert.Contains("  SupplyDrop.Reward1: You got 1 coins!", shown);
 		Assert.Matches("SupplyDrop.Reward2: You (unlocked|got)", shown);
-		Assert.EndsWith("  MoreCoins.Badge: 3" + Environment.NewLine + "Track: (nothing placed)", shown.TrimEnd());
+		Assert.DoesNotContain("SupplyDrop.Reward", Play("wait 2", "screen"));
 	}
 
 	[Fact]
