@@ -91,7 +91,7 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void TheCarrierBuildsPayThroughFortumoAndOnlyABilledPaymentCredits()
+	public void TheOtherBuildsPayThroughTheirBillingAndOnlyACompletedPaymentCredits()
 	{
 		Load(0, 0, "fortumo");
 		string shown = Play("tap OnStorePressed", "tap MoreCoins", "tap FortumoCoins.Buy", "wait 0.1", "screen");
@@ -106,6 +106,12 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Contains("[Fortumo] payment for COIN CLONER failed: not billed", shown);
 		Assert.DoesNotContain("FortumoCoins.Buy", shown);
 		Assert.False(GameState.Instance.CoinCounterfeit);
+
+		Load(0, 0, "amazon");
+		shown = Play("tap OnStorePressed", "tap MoreCoins", "wait 0.1", "tap CoinPack0.Buy", "wait 0.1");
+		Assert.Contains("[Amazon IAP] purchase of com.f84games.survivalrun.newcoinpack0 failed: not paid", shown);
+		AmazonIAP.TestCompletePurchase("com.f84games.survivalrun.newcoinpack0");
+		Assert.Equal(10000, GameState.Instance.Coins);
 	}
 
 	[Fact]
