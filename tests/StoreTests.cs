@@ -62,6 +62,8 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Contains("  Coins: 2,000", shown);
 		Assert.Contains("  HikingBoots.Owned: OWNED", shown);
 		Assert.DoesNotContain("HikingBoots.Price", shown);
+		Play("tap Back", "tap Gear", "wait 0.1");
+		Assert.Equal("HikingBoots", UIPanelManager.instance.CurrentPanel.GetComponent<StorePanel>().ScrollList.SnappedItem.gameObject.name);
 	}
 
 	[Fact]
