@@ -13,6 +13,9 @@ public abstract class EngineTest : IDisposable
 	{
 		Engine.DataFolder = folder;
 		Engine.Reset();
+		// The game's popup queue is static: a popup another test left showing would hold this test's back.
+		PopupQueue.clearQueue();
+		PopupQueue.FireEventPopupRemoved();
 	}
 
 	public void Dispose()

@@ -191,7 +191,6 @@ public class MenusTests : EngineTest
 	public void TheObjectivesEarnedInARunAreListedThenTheResultsThenBackToLevelSelect(int earned, bool scrollbar)
 	{
 		Start();
-		GameState.FireEventStartNewGame();
 		for (int i = 0; i < earned; i++)
 			GameState.Instance.SetIsObjectiveEarned(GameState.SaveKey.Jump + i, true);
 		UIPanelManager.instance.BringIn("ObjectivesEarnedPanel");
