@@ -266,6 +266,26 @@ public class MenusTests : EngineTest
 	}
 
 	[Fact]
+	public void TheNookBuildsStoreOffersEachLikeOnceFor500CoinsThenDropsTheTitle()
+	{
+		GameState.NOOK = true;
+		try
+		{
+			string shown = Start("tap Store", "tap LikeSurvivalRun", "tap LikeSurvivalRun", "tap LikeF84Games", "wait 0.1", "screen");
+
+			Assert.Equal(1000L, GameState.Instance.Coins);
+			Assert.Contains("OpenURL: http://www.facebook.com/ExampleRunnerGame", shown);
+			Assert.Contains("tap: no dialog answer, active button or script method named 'LikeSurvivalRun'", shown);
+			Assert.DoesNotContain("FreeCoinsTitle", shown);
+			Assert.Contains("  Coins: 1,000", shown);
+		}
+		finally
+		{
+			GameState.NOOK = false;
+		}
+	}
+
+	[Fact]
 	public void PopupsComeOneAtATimeAndTheBackKeyWaitsForThem()
 	{
 		Start("tap Options", "connect moga", "disconnect moga", "tap ControllerHelp", "key Escape");
