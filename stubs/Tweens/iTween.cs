@@ -18,7 +18,7 @@ public class iTween : MonoBehaviour
 	Hashtable args;
 	string method, tweenName;
 	EaseType easeType;
-	bool realtime, started, isFloat;
+	bool realtime, begun, isFloat;
 	float time, delay, elapsed, lastRealtime;
 	Vector3 from, to;
 	Vector3[] path;
@@ -152,7 +152,7 @@ public class iTween : MonoBehaviour
 	// reads the start values once the delay is over
 	void Begin()
 	{
-		started = true;
+		begun = true;
 		bool local = args.Contains("islocal") && (bool)args["islocal"];
 		float length;
 		if (method == "value")
@@ -230,7 +230,7 @@ public class iTween : MonoBehaviour
 		lastRealtime = now;
 		if (elapsed < delay)
 			return;
-		if (!started)
+		if (!begun)
 			Begin();
 		float t = time > 0f ? Mathf.Min((elapsed - delay) / time, 1f) : 1f;
 		float e = easeType == EaseType.easeInCubic ? t * t * t : easeType == EaseType.easeOutCubic ? 1f - (1f - t) * (1f - t) * (1f - t) : t;
