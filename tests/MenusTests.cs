@@ -191,7 +191,6 @@ public class MenusTests : EngineTest
 	public void TheObjectivesEarnedInARunAreListedThenTheResultsThenBackToLevelSelect(int earned, bool scrollbar)
 	{
 		Start();
-		GameState.FireEventStartNewGame();
 		for (int i = 0; i < earned; i++)
 			GameState.Instance.SetIsObjectiveEarned(GameState.SaveKey.Jump + i, true);
 		UIPanelManager.instance.BringIn("ObjectivesEarnedPanel");
@@ -263,6 +262,26 @@ public class MenusTests : EngineTest
 		finally
 		{
 			Scenes.SetBuild(build, false);
+		}
+	}
+
+	[Fact]
+	public void TheNookBuildsStoreOffersEachLikeOnceFor500CoinsThenDropsTheTitle()
+	{
+		GameState.NOOK = true;
+		try
+		{
+			string shown = Start("tap Store", "tap LikeSurvivalRun", "tap LikeSurvivalRun", "tap LikeF84Games", "wait 0.1", "screen");
+
+			Assert.Equal(1000L, GameState.Instance.Coins);
+			Assert.Contains("OpenURL: http://www.facebook.com/ExampleRunnerGame", shown);
+			Assert.Contains("tap: no dialog answer, active button or script method named 'LikeSurvivalRun'", shown);
+			Assert.DoesNotContain("FreeCoinsTitle", shown);
+			Assert.Contains("  Coins: 1,000", shown);
+		}
+		finally
+		{
+			GameState.NOOK = false;
 		}
 	}
 
