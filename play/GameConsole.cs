@@ -267,9 +267,14 @@ public class GameConsole
 			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
 			{
 				string type = mb.GetType().Name;
-				if ((type.EndsWith("Popup") || type.EndsWith("Dialog")) && go.activeInHierarchy && InView(go.transform) && !InCurrentPanel(go))
+				if ((type.EndsWith("Popup") || type.EndsWith("Dialog") || type.EndsWith("Display") || type.EndsWith("Screen")) && go.activeInHierarchy && InView(go.transform) && !InCurrentPanel(go))
 					Show("Popup", mb);
 			}
+		// The Facebook page's frame around the game: its buttons and the loading pane.
+		foreach (GameObject go in Engine.Objects)
+			if (GameState.FACEBOOK && go.transform.parent == null && go.GetComponents<MonoBehaviour>().Length == 0 && go.activeInHierarchy && InView(go.transform)
+				&& (go.GetComponentsInChildren<UIButton>().Length > 0 || go.GetComponentsInChildren<SpriteText>().Length > 0))
+				Show("Page", go.transform);
 		Console.WriteLine("Track: " + Track());
 	}
 
@@ -277,7 +282,7 @@ public class GameConsole
 	{
 		List<MonoBehaviour> scripts = new List<MonoBehaviour>(root.GetComponents<MonoBehaviour>());
 		scripts.RemoveAll(mb => mb.GetType().Assembly == typeof(UIPanel).Assembly);
-		Console.WriteLine(kind + ": " + root.name + (scripts.Count == 0 ? " (no script on it yet)" : ""));
+		Console.WriteLine(kind + ": " + root.name + (scripts.Count == 0 && kind != "Page" ? " (no script on it yet)" : ""));
 		List<string> buttons = new List<string>();
 		foreach (UIButton b in root.GetComponentsInChildren<UIButton>())
 			if (b.gameObject.activeInHierarchy && InView(b.transform))

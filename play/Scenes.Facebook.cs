@@ -61,13 +61,13 @@ public static partial class Scenes
 		manager.facebookSendGiftsPanel = Script<FacebookSendGiftsPanel>(panels, "FacebookSendGiftsPanel");
 		FacebookSendGiftsPanel gifts = manager.facebookSendGiftsPanel;
 		gifts.friendPane = Fb.CheckPane();
-		gifts.selectAllCheckMark = Fb.Button(gifts.transform, "SelectAllButton", gifts, "OnSelectAllClicked").gameObject;
+		gifts.selectAllCheckMark = Fb.Shown(Fb.Button(gifts.transform, "SelectAllButton", gifts, "OnSelectAllClicked").transform, "CheckMark");
 		gifts.scrollingList = Fb.List(gifts.transform, "FriendList");
 		Fb.Buttons(gifts, "CloseButton", "OnCloseButtonClicked", "SendGiftsButton", "OnSendGiftsButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
 		FacebookInvitePanel invites = Script<FacebookInvitePanel>(panels, "FacebookInvitePanel");
 		manager.facebookInvitePanel = invites;
 		invites.friendPane = Fb.CheckPane();
-		invites.selectAllCheckMark = Fb.Button(invites.transform, "SelectAllButton", invites, "OnSelectAllClicked").gameObject;
+		invites.selectAllCheckMark = Fb.Shown(Fb.Button(invites.transform, "SelectAllButton", invites, "OnSelectAllClicked").transform, "CheckMark");
 		invites.scrollingList = Fb.List(invites.transform, "FriendList");
 		Fb.Buttons(invites, "CloseButton", "OnCloseButtonClicked", "SendInvitesButton", "OnInviteButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
 		FacebookStore(panels.Find("FacebookStorePanel"), supplyDrop, thumbnails);
@@ -146,8 +146,8 @@ public static partial class Scenes
 		}
 		hud.TutorialArrow = Node("TutorialArrow", t);
 		hud.DistanceMarkerTransform = Node("DistanceMarker", t).transform;
-		hud.DistanceMarkerTransform.localPosition = new Vector3(0f, 3f, 0f);
 		hud.DistanceMarkerText = Fb.Text(hud.DistanceMarkerTransform, "DistanceMarkerText");
+		hud.DistanceMarkerTransform.localPosition = new Vector3(0f, 3f, 0f);
 		hud.PauseCountdownText = Fb.Text(t, "PauseCountdownText");
 		hud.PauseButton = Fb.Button(t, "PauseButton", hud, "OnPausePressed").gameObject;
 		hud.SuperBoost = Fb.Button(t, "HeadStartButton", hud, "OnSuperBoostPressed").gameObject;
@@ -266,6 +266,13 @@ public static partial class Scenes
 		popup.iconBG.transform.parent = popup.transform;
 		popup.sprite = Fb.Shown(popup.iconBG.transform, "Thumbnail").GetComponent<Sprite>();
 		popup.thumbnailMaterials = thumbnails;
+		// The page's sale is FacebookManager's: the flash sale manager only answers the popup's buttons (disabled, it
+		// runs no sale of its own on entering the menus).
+		FlashSaleManager sale = Make("FlashSaleManager").AddComponent<FlashSaleManager>();
+		sale.flashSalePopup = popup;
+		sale.enabled = false;
+		Fb.Button(popup.transform, "YesButton", sale, "onFacebookYesPressed");
+		Fb.Button(popup.transform, "NoButton", sale, "hideFlashSalePopup");
 		popup.transform.localPosition = new Vector3(0f, -1000f, 0f);
 		return popup.gameObject;
 	}
@@ -317,7 +324,6 @@ public static partial class Scenes
 	{
 		GameObject popup = Make("SupplyDropPopup");
 		popup.transform.parent = parent;
-		popup.transform.localPosition = new Vector3(1000f, 1000f, 1000f);
 		SupplyDropPopup script = popup.AddComponent<SupplyDropPopup>();
 		Fb.Shown(popup.transform, "SupplyDropCrate");
 		for (int i = 0; i < 2; i++)
@@ -344,6 +350,7 @@ public static partial class Scenes
 			}
 		}
 		Fb.Button(popup.transform, "StopButton", script, "OnCancelSupplyDropPopupPressed");
+		popup.transform.localPosition = new Vector3(1000f, 1000f, 1000f);
 		return popup;
 	}
 

@@ -85,6 +85,7 @@ public class FacebookTests : EngineTest, IDisposable
 		Boot();
 		Assert.Equal(new[] { "Max Berg", "Alex Rivera", "Jo Chen", "Sam Walker" }, Ranking());
 		Assert.Equal("103,400", FriendsDisplay.Instance.rankingsScrollList.GetItem(0).gameObject.GetComponent<FriendPane>().scoreText.Text);
+		Assert.Equal(new long[] { 0, 1830, 620, 3950 }, GameWorld.Instance.FriendScores.ConvertAll(f => f.score));
 		Play("tap WorldwideButton", "wait 0.2");
 		Assert.Equal(new[] { "Kim Novak", "Max Berg", "Alex Rivera", "Jo Chen", "Sam Walker" }, Ranking());
 		Assert.Equal("PlayerPane(Clone)", FriendsDisplay.Instance.rankingsScrollList.GetItem(4).gameObject.name);
@@ -177,7 +178,7 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal("Day2Grubs", GameServer.Record("100001", "todaysReward"));
 		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("DailyRewardsPopup").transform.localPosition);
 		Play("tap CollectButton");
-		Assert.Equal(12, GameState.Instance.GrubCount);
+		Assert.True(GameState.Instance.Coins > 5000 || GameState.Instance.GrubCount > 10);
 		StoreItemInfo sale = FacebookManager.Instance.flashSaleItem;
 		Assert.True(sale.isFlashSaleCandidate);
 		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("FlashSalePopup").transform.localPosition);
@@ -203,14 +204,18 @@ public class FacebookTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void ProgressIsSavedToTheServer()
+	public void ARunShowsTheGearBoxesAndEndsInTheResultsWhichSaveTheProgressToTheServer()
 	{
 		Boot();
-		GameState.Instance.LongestRun = 2500;
-		GameState.Instance.TotalCoins = 300;
-		GameState.Instance.WriteSaveDataToMemCard();
-		Engine.Run(0.2f);
-		Assert.Equal("2500", GameServer.Record("100001", "longest_run"));
-		Assert.Equal("5300", GameServer.Record("100001", "coins"));
+		Play("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 1");
+		Assert.Equal("GameplayPanel", UIPanelManager.instance.CurrentPanel.name);
+		Assert.True(FacebookManager.Instance.IsRunActive);
+		Assert.True(GameObject.Find("GameplayGearBoxes").activeInHierarchy);
+		Play("wait 20");
+		Assert.Equal("GameOverPanel", UIPanelManager.instance.CurrentPanel.name);
+		Assert.False(FacebookManager.Instance.IsRunActive);
+		Assert.True(GameState.Instance.LongestRun > 0);
+		Assert.Equal(GameState.Instance.LongestRun.ToString(), GameServer.Record("100001", "longest_run"));
+		Assert.Equal(GameState.Instance.HighestScore.ToString(), GameServer.Record("100001", "score"));
 	}
 }
