@@ -132,17 +132,22 @@ public class FacebookTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void AStorePurchaseGoesThroughTheServerAndIsGrantedWhenItSucceeds()
+	public void AStorePurchaseGoesThroughTheServerAndTheGearBoughtIsWorn()
 	{
 		Boot();
-		Play("tap StoreButton", "tap UtilitiesButton", "tap Hatchet/CoinsBuyButton", "wait 0.2");
-		Assert.Equal(1, GameState.Instance.HatchetCount);
-		Assert.Equal(4000, GameState.Instance.Coins);
-		Assert.Equal("4000", GameServer.Record("100001", "coins"));
-		Play("tap GearButton", "tap HikingBoots/CoinsBuyButton", "wait 0.2");
-		Assert.False(GameState.Instance.GetBool(GameState.SaveKey.GearHikingBoots));
+		Play("tap StoreButton", "tap GearButton", "tap CoinCounter/CoinsBuyButton", "wait 0.2");
+		Assert.Equal(0, GameState.Instance.Coins);
+		Assert.Equal("0", GameServer.Record("100001", "coins"));
+		Assert.True(GameState.Instance.GetBool(GameState.SaveKey.GearCoinCounter));
+		Assert.Equal(StoreItem.Gear.CoinCounter, GameState.Instance.GetGearAtIndex(0));
+		Assert.Equal("Equipped!", FacebookStorePanel.Instance.scrollList.GetItem(0).gameObject.GetComponent<FacebookStorePane>().equipText.Text);
+		Play("tap UtilitiesButton", "tap Hatchet/CoinsBuyButton", "wait 0.2");
+		Assert.Equal(0, GameState.Instance.HatchetCount);
 		Assert.Equal("NOT ENOUGH", GameObject.Find("OkayButtonDialog").GetComponent<OkayButtonDialog>().heading.Text);
 		Assert.Equal("FacebookCredits", FacebookStorePanel.Instance.categoryText.Text);
+		Play("tap OkayButton", "tap UtilitiesButton", "tap Hatchet/GrubsBuyButton", "wait 0.2");
+		Assert.Equal(1, GameState.Instance.HatchetCount);
+		Assert.Equal(8, GameState.Instance.GrubCount);
 	}
 
 	[Fact]

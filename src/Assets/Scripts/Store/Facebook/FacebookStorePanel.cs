@@ -45,6 +45,8 @@ public class FacebookStorePanel : MonoBehaviour
 		FacebookStorePane.GrubsUpdated += UpdateCounters;
 		FacebookStorePane.NotEnoughCoins += OnNotEnoughCurrency;
 		FacebookStorePane.NotEnoughGrubs += OnNotEnoughCurrency;
+		FacebookStorePane.GearSelected += OnGearSelected;
+		FacebookStorePane.ItemChanged += OnItemChanged;
 		UpdateCounters();
 	}
 	
@@ -54,12 +56,32 @@ public class FacebookStorePanel : MonoBehaviour
 		FacebookStorePane.GrubsUpdated -= UpdateCounters;
 		FacebookStorePane.NotEnoughCoins -= OnNotEnoughCurrency;
 		FacebookStorePane.NotEnoughGrubs -= OnNotEnoughCurrency;
+		FacebookStorePane.GearSelected -= OnGearSelected;
+		FacebookStorePane.ItemChanged -= OnItemChanged;
 	}
 	
 	void UpdateCounters()
 	{
 		coinsText.Text = FacebookUiUtils.AddCommasToNumberString(GameState.Instance.Coins.ToString());
 		grubsText.Text = FacebookUiUtils.AddCommasToNumberString(GameState.Instance.GrubCount.ToString());
+	}
+	
+	// A gear bought or chosen is worn: in the first slot if it is free, else in the second
+	void OnGearSelected(StoreItem.Gear gear)
+	{
+		if(!GameState.Instance.IsGearEquipped(gear))
+		{
+			GameState.Instance.SetGearAtIndex(GameState.Instance.GetGearAtIndex(0) == StoreItem.Gear.DefaultGear ? 0 : 1, gear);
+		}
+	}
+	
+	// Every row shows what is worn now
+	void OnItemChanged()
+	{
+		for(int i = 0; i < scrollList.Count; i++)
+		{
+			scrollList.GetItem(i).gameObject.GetComponent<FacebookStorePane>().UpdateEquipStatus();
+		}
 	}
 	
 	// Short of coins or grubs: the packs sold for Facebook Credits
