@@ -190,6 +190,20 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal("The " + sale.itemName + " item is now only " + sale.coinCost + " Coins!", GameObject.Find("FlashSalePopup").GetComponent<FlashSalePopup>().bodyText.Text);
 	}
 
+	// Two days or more since the last reward: a new set, not registered; under 16 hours: none.
+	[Theory]
+	[InlineData(40, true)]
+	[InlineData(2, false)]
+	public void TheDailyRewardFollowsTheHoursSinceTheLastOne(int hours, bool shown)
+	{
+		string data = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Plugins", "GameServer.json"));
+		Directory.CreateDirectory(Engine.DataFolder);
+		File.WriteAllText(Path.Combine(Engine.DataFolder, "gameserver.json"), data.Replace("\"reward_hours_ago\": \"20\"", "\"reward_time\": \"" + DateTime.Now.AddHours(-hours).ToString("s") + "\""));
+		Boot();
+		Assert.Equal(shown, GameObject.Find("DailyRewardsPopup").transform.localPosition.y == 0f);
+		Assert.Equal("Day2Grubs", GameServer.Record("100001", "tomorrowsReward"));
+	}
+
 	[Fact]
 	public void TheSoundButtonMutesAndUnmutesAndTheInfoButtonRollsTheCredits()
 	{
