@@ -87,39 +87,39 @@ public static partial class Scenes
 		mainMenu.uiPanelManager = manager;
 		mainMenu.MusicSources = MenuSources(music);
 		Transform p = mainMenu.transform;
-		mainMenu.TopBG = Child(p, "TopBG", 0f, 3f);
-		mainMenu.BottomBG = Child(p, "BottomBG", 0f, -3f);
-		mainMenu.LogoGameObject = Child(p, "Logo", 0f, 3f);
-		Text(mainMenu.LogoGameObject.transform, "Title", "MainMenu.Title");
-		mainMenu.ZennoroGameObject = Child(p, "Zennoro", 1f, 0f);
-		mainMenu.BearGameObject = Child(p, "Bear", -1f, 0f);
+		mainMenu.TopBG = Fb.Child(p, "TopBG", 0f, 3f);
+		mainMenu.BottomBG = Fb.Child(p, "BottomBG", 0f, -3f);
+		mainMenu.LogoGameObject = Fb.Child(p, "Logo", 0f, 3f);
+		Fb.Text(mainMenu.LogoGameObject.transform, "Title").gameObject.AddComponent<SpriteTextLocalization>().key = "MainMenu.Title";
+		mainMenu.ZennoroGameObject = Fb.Child(p, "Zennoro", 1f, 0f);
+		mainMenu.BearGameObject = Fb.Child(p, "Bear", -1f, 0f);
 		string[] buttons = { "Play", "OnPlayPressed", "PlayNow", "OnPlayNowPressed", "Objectives", "OnAchievementsPressed", "Options", "OnOptionsPressed",
 			"Stats", "OnStatsPressed", "MoreGames", "OnMoreGamesPressed" };
 		for (int i = 0; i < buttons.Length; i += 2)
-			Button(mainMenu.BottomBG.transform, buttons[i], mainMenu, buttons[i + 1], "MainMenu." + buttons[i], 0f, 1f - i * 0.25f);
+			Fb.Button(mainMenu.BottomBG.transform, buttons[i], mainMenu, buttons[i + 1]);
 		mainMenu.MoreGames = p.Find("BottomBG/MoreGames").gameObject;
-		mainMenu.ComingSoon = Text(p, "ComingSoon", "MainMenu.ComingSoon").gameObject;
-		LevelSelect(Script<LevelSelectPanel>(panels, "LevelSelectPanel"));
-		Options(Script<OptionsPanel>(panels, "OptionsPanel"), music);
+		mainMenu.ComingSoon = Fb.Text(p, "ComingSoon", "Coming soon!").gameObject;
+		MenuParts.LevelSelect(Script<LevelSelectPanel>(panels, "LevelSelectPanel"));
+		MenuParts.Options(Script<OptionsPanel>(panels, "OptionsPanel"), music);
 		FacebookGameOver(Script<FacebookGameOverPanel>(panels, "GameOverPanel"), manager, music);
 		FacebookStatsPanel stats = Script<FacebookStatsPanel>(panels, "StatsPanel");
 		stats.uiPanelManager = manager;
-		Texts(stats, stats.transform, "CurrentCoinsText", "Generic.Coins", "CurrentGrubsText", "Generic.Grubs", "MultiplierText", "Generic.Level",
+		MenuParts.Texts(stats, stats.transform, "CurrentCoinsText", "Generic.Coins", "CurrentGrubsText", "Generic.Grubs", "MultiplierText", "Generic.Level",
 			"HighestScoreText", "LevelSelect.HighScore", "LongestRunText", "Generic.LongestRun", "MostCoinsText", "Stats.MostCoins",
 			"TotalGamesText", "Stats.TotalGames", "TotalDistanceText", "Stats.TotalDistance", "TotalCoinsText", "Stats.TotalCoins",
 			"NextLevelDistanceText", "Stats.NextLevel");
-		stats.TopBGGameObject = Child(stats.transform, "TopBG", 0f, 4f);
-		stats.GreenHillGameObject = Child(stats.TopBGGameObject.transform, "GreenHill", 30f, -6f);
-		stats.LevelMeterMask = Child(stats.GreenHillGameObject.transform, "LevelMeterMask");
-		stats.ZennoroGameObject = Child(stats.transform, "Zennoro");
-		stats.GameCenterButton = GameCenterButton(stats.transform, stats, "OnGameCenterPressed");
-		Button(stats.transform, "Back", stats, "OnBackPressed", "Generic.Back", -2f, -4f);
+		stats.TopBGGameObject = Fb.Child(stats.transform, "TopBG", 0f, 4f);
+		stats.GreenHillGameObject = Fb.Child(stats.TopBGGameObject.transform, "GreenHill", 30f, -6f);
+		stats.LevelMeterMask = Fb.Child(stats.GreenHillGameObject.transform, "LevelMeterMask");
+		stats.ZennoroGameObject = Fb.Child(stats.transform, "Zennoro");
+		stats.GameCenterButton = MenuParts.GameCenterButton(stats.transform, stats, "OnGameCenterPressed");
+		Fb.Button(stats.transform, "Back", stats, "OnBackPressed");
 		FacebookObjectivesPanel objectives = Script<FacebookObjectivesPanel>(panels, "ObjectivesPanel");
 		objectives.uiPanelManager = manager;
-		objectives.ItemPrefab = ObjectiveItemPrefab();
-		objectives.ScrollList = ScrollList(objectives.transform, "ObjectivesList");
-		objectives.GameCenterButton = GameCenterButton(objectives.transform, objectives, "OnGameCenterPressed");
-		Button(objectives.transform, "Back", objectives, "OnBackPressed", "Generic.Back", -2f, -4f);
+		objectives.ItemPrefab = MenuParts.ObjectiveItemPrefab();
+		objectives.ScrollList = MenuParts.ScrollList(objectives.transform, "ObjectivesList");
+		objectives.GameCenterButton = MenuParts.GameCenterButton(objectives.transform, objectives, "OnGameCenterPressed");
+		Fb.Button(objectives.transform, "Back", objectives, "OnBackPressed");
 		FacebookPause(Script<FacebookPausePanel>(panels, "PausePanel"), manager);
 		Fb.PanelsAtLoad.Add(panels, true);
 	}
@@ -170,21 +170,21 @@ public static partial class Scenes
 		gameOver.MusicMgr = music.GetComponent<MusicManager>();
 		gameOver.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
 		gameOver.gameObject.AddComponent<AudioSource>().clip = Clip("GameOverMusic", 20f);
-		Texts(gameOver, p, "CurrentScoreText", "GameOver.Score", "CurrentDistanceText", "GameOver.Distance", "LevelText", "Generic.Level",
+		MenuParts.Texts(gameOver, p, "CurrentScoreText", "GameOver.Score", "CurrentDistanceText", "GameOver.Distance", "LevelText", "Generic.Level",
 			"NextLevelDistanceText", "Stats.NextLevel", "CurrentCoinsText", "Generic.Coins", "TotalCoinsText", "Stats.TotalCoins");
-		gameOver.GreenHillGameObject = Child(p, "GreenHill", 0f, -2f);
+		gameOver.GreenHillGameObject = Fb.Child(p, "GreenHill", 0f, -2f);
 		gameOver.HillPath = gameOver.GreenHillGameObject.AddComponent<iTweenPath>();
 		gameOver.HillPath.pathName = "FacebookHillPath";
 		for (int i = 0; i < 5; i++)
 			gameOver.HillPath.nodes.Add(new Vector3(-2f + i, -3f + i * 0.5f, 0f));
-		gameOver.LevelMeterMask = Child(gameOver.GreenHillGameObject.transform, "LevelMeterMask");
-		gameOver.ZennoroGameObject = Child(p, "Zennoro");
+		gameOver.LevelMeterMask = Fb.Child(gameOver.GreenHillGameObject.transform, "LevelMeterMask");
+		gameOver.ZennoroGameObject = Fb.Child(p, "Zennoro");
 		gameOver.VoRecapGood = new[] { Clip("VoRecapGood", 2f) };
 		gameOver.VoRecapBad = new[] { Clip("VoRecapBad", 2f) };
-		gameOver.GameCenterButton = GameCenterButton(p, gameOver, "OnGameCenterPressed");
-		gameOver.TwitterButton = Button(p, "Tweet", gameOver, "OnTwitterPressed", "GameOver.Tweet", 1f, -3f).gameObject;
-		Button(p, "Back", gameOver, "OnBackPressed", "Generic.Back", -2f, -4f);
-		Button(p, "FreeCoins", gameOver, "OnFreeCoinsPressed", "GameOver.FreeCoins", 0f, -4f);
+		gameOver.GameCenterButton = MenuParts.GameCenterButton(p, gameOver, "OnGameCenterPressed");
+		gameOver.TwitterButton = Fb.Button(p, "Tweet", gameOver, "OnTwitterPressed").gameObject;
+		Fb.Button(p, "Back", gameOver, "OnBackPressed");
+		Fb.Button(p, "FreeCoins", gameOver, "OnFreeCoinsPressed");
 	}
 
 	// The pause panel: the run so far, the next objective, resume, new game or main menu (each asked again).
@@ -423,6 +423,14 @@ public static partial class Scenes
 	// The pieces the Facebook scenes are made of.
 	static class Fb
 	{
+		public static GameObject Child(Transform parent, string name, float x = 0f, float y = 0f)
+		{
+			GameObject go = Make(name);
+			go.transform.parent = parent;
+			go.transform.localPosition = new Vector3(x, y, 0f);
+			return go;
+		}
+
 		public static SpriteText Text(Transform parent, string name, string text = "")
 		{
 			SpriteText label = Make(name).AddComponent<SpriteText>();

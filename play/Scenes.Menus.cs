@@ -96,7 +96,7 @@ public static partial class Scenes
 
 		// Level select: the mode list (run, rib minigame, more games), high score, the two equipped gear icons, the rib's
 		// availability and countdown, the arrows and the rib's help popup.
-		static void LevelSelect(LevelSelectPanel level)
+		internal static void LevelSelect(LevelSelectPanel level)
 		{
 			Transform p = level.transform;
 			GameObject run = Child(p, "RunMode");
@@ -151,7 +151,7 @@ public static partial class Scenes
 
 		// Options: a scroll list of rows (the sliders, the toggles, controller help, restore purchases, the version), some
 		// hidden or retitled per build, the Moga controls popup and the "processing" overlay.
-		static void Options(OptionsPanel options, GameObject music)
+		internal static void Options(OptionsPanel options, GameObject music)
 		{
 			Transform p = options.transform;
 			options.MusicMgr = music.GetComponent<MusicManager>();
@@ -288,7 +288,7 @@ public static partial class Scenes
 		}
 
 		// The objectives list's row, an asset: title, description (shrunk to fit) and the two icons, not earned and earned.
-		static GameObject ObjectiveItemPrefab()
+		internal static GameObject ObjectiveItemPrefab()
 		{
 			GameObject root = Make("ObjectiveItem");
 			ObjectiveItem item = root.AddComponent<ObjectiveItem>();
@@ -300,7 +300,7 @@ public static partial class Scenes
 		}
 
 		// A panel's scroll list with its scrollbar.
-		static UIScrollList ScrollList(Transform panel, string name)
+		internal static UIScrollList ScrollList(Transform panel, string name)
 		{
 			UIScrollList list = Child(panel, name).AddComponent<UIScrollList>();
 			Child(Child(panel, "Scrollbar", 2.5f, 0f).transform, "Thumb").AddComponent<Scrollbar>().ScrollList = list;
@@ -308,7 +308,7 @@ public static partial class Scenes
 		}
 
 		// The Game Center button (iOS), shown once a player signs in.
-		static GameObject GameCenterButton(Transform panel, MonoBehaviour script, string method)
+		internal static GameObject GameCenterButton(Transform panel, MonoBehaviour script, string method)
 		{
 			UIActionBtn button = Button(panel, "GameCenter", script, method, "Generic.GameCenter", 2f, -4f);
 			Scaler(button.gameObject, Vector3.one, Vector3.zero);
@@ -364,7 +364,7 @@ public static partial class Scenes
 		}
 
 		// Each pair names a SpriteText field of the script, made as a child of that name, and the key of its caption (or null).
-		static void Texts(MonoBehaviour script, Transform parent, params string[] fieldsAndKeys)
+		internal static void Texts(MonoBehaviour script, Transform parent, params string[] fieldsAndKeys)
 		{
 			for (int i = 0; i < fieldsAndKeys.Length; i += 2)
 			{
