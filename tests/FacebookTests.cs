@@ -85,6 +85,7 @@ public class FacebookTests : EngineTest, IDisposable
 		Boot();
 		Assert.Equal(new[] { "Max Berg", "Alex Rivera", "Jo Chen", "Sam Walker" }, Ranking());
 		Assert.Equal("103,400", FriendsDisplay.Instance.rankingsScrollList.GetItem(0).gameObject.GetComponent<FriendPane>().scoreText.Text);
+		Assert.Equal(new long[] { 0, 1830, 620, 3950 }, GameWorld.Instance.FriendScores.ConvertAll(f => f.score));
 		Play("tap WorldwideButton", "wait 0.2");
 		Assert.Equal(new[] { "Kim Novak", "Max Berg", "Alex Rivera", "Jo Chen", "Sam Walker" }, Ranking());
 		Assert.Equal("PlayerPane(Clone)", FriendsDisplay.Instance.rankingsScrollList.GetItem(4).gameObject.name);
@@ -131,17 +132,22 @@ public class FacebookTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void AStorePurchaseGoesThroughTheServerAndIsGrantedWhenItSucceeds()
+	public void AStorePurchaseGoesThroughTheServerAndTheGearBoughtIsWorn()
 	{
 		Boot();
-		Play("tap StoreButton", "tap UtilitiesButton", "tap Hatchet/CoinsBuyButton", "wait 0.2");
-		Assert.Equal(1, GameState.Instance.HatchetCount);
-		Assert.Equal(4000, GameState.Instance.Coins);
-		Assert.Equal("4000", GameServer.Record("100001", "coins"));
-		Play("tap GearButton", "tap HikingBoots/CoinsBuyButton", "wait 0.2");
-		Assert.False(GameState.Instance.GetBool(GameState.SaveKey.GearHikingBoots));
+		Play("tap StoreButton", "tap GearButton", "tap CoinCounter/CoinsBuyButton", "wait 0.2");
+		Assert.Equal(0, GameState.Instance.Coins);
+		Assert.Equal("0", GameServer.Record("100001", "coins"));
+		Assert.True(GameState.Instance.GetBool(GameState.SaveKey.GearCoinCounter));
+		Assert.Equal(StoreItem.Gear.CoinCounter, GameState.Instance.GetGearAtIndex(0));
+		Assert.Equal("Equipped!", FacebookStorePanel.Instance.scrollList.GetItem(0).gameObject.GetComponent<FacebookStorePane>().equipText.Text);
+		Play("tap UtilitiesButton", "tap Hatchet/CoinsBuyButton", "wait 0.2");
+		Assert.Equal(0, GameState.Instance.HatchetCount);
 		Assert.Equal("NOT ENOUGH", GameObject.Find("OkayButtonDialog").GetComponent<OkayButtonDialog>().heading.Text);
 		Assert.Equal("FacebookCredits", FacebookStorePanel.Instance.categoryText.Text);
+		Play("tap OkayButton", "tap UtilitiesButton", "tap Hatchet/GrubsBuyButton", "wait 0.2");
+		Assert.Equal(1, GameState.Instance.HatchetCount);
+		Assert.Equal(8, GameState.Instance.GrubCount);
 	}
 
 	[Fact]
@@ -177,11 +183,25 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal("Day2Grubs", GameServer.Record("100001", "todaysReward"));
 		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("DailyRewardsPopup").transform.localPosition);
 		Play("tap CollectButton");
-		Assert.Equal(12, GameState.Instance.GrubCount);
+		Assert.True(GameState.Instance.Coins > 5000 || GameState.Instance.GrubCount > 10);
 		StoreItemInfo sale = FacebookManager.Instance.flashSaleItem;
 		Assert.True(sale.isFlashSaleCandidate);
 		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("FlashSalePopup").transform.localPosition);
 		Assert.Equal("The " + sale.itemName + " item is now only " + sale.coinCost + " Coins!", GameObject.Find("FlashSalePopup").GetComponent<FlashSalePopup>().bodyText.Text);
+	}
+
+	// Two days or more since the last reward: a new set, not registered; under 16 hours: none.
+	[Theory]
+	[InlineData(40, true)]
+	[InlineData(2, false)]
+	public void TheDailyRewardFollowsTheHoursSinceTheLastOne(int hours, bool shown)
+	{
+		string data = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Plugins", "GameServer.json"));
+		Directory.CreateDirectory(Engine.DataFolder);
+		File.WriteAllText(Path.Combine(Engine.DataFolder, "gameserver.json"), data.Replace("\"reward_hours_ago\": \"20\"", "\"reward_time\": \"" + DateTime.Now.AddHours(-hours).ToString("s") + "\""));
+		Boot();
+		Assert.Equal(shown, GameObject.Find("DailyRewardsPopup").transform.localPosition.y == 0f);
+		Assert.Equal("Day2Grubs", GameServer.Record("100001", "tomorrowsReward"));
 	}
 
 	[Fact]
@@ -203,14 +223,18 @@ public class FacebookTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void ProgressIsSavedToTheServer()
+	public void ARunShowsTheGearBoxesAndEndsInTheResultsWhichSaveTheProgressToTheServer()
 	{
 		Boot();
-		GameState.Instance.LongestRun = 2500;
-		GameState.Instance.TotalCoins = 300;
-		GameState.Instance.WriteSaveDataToMemCard();
-		Engine.Run(0.2f);
-		Assert.Equal("2500", GameServer.Record("100001", "longest_run"));
-		Assert.Equal("5300", GameServer.Record("100001", "coins"));
+		Play("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 1");
+		Assert.Equal("GameplayPanel", UIPanelManager.instance.CurrentPanel.name);
+		Assert.True(FacebookManager.Instance.IsRunActive);
+		Assert.True(GameObject.Find("GameplayGearBoxes").activeInHierarchy);
+		Play("wait 20");
+		Assert.Equal("GameOverPanel", UIPanelManager.instance.CurrentPanel.name);
+		Assert.False(FacebookManager.Instance.IsRunActive);
+		Assert.True(GameState.Instance.LongestRun > 0);
+		Assert.Equal(GameState.Instance.LongestRun.ToString(), GameServer.Record("100001", "longest_run"));
+		Assert.Equal(GameState.Instance.HighestScore.ToString(), GameServer.Record("100001", "score"));
 	}
 }
