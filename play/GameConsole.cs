@@ -317,41 +317,46 @@ public class GameConsole
 			return "(no run)";
 		Vector3 at = Adventurer.AdventurerTransform.position;
 		List<string> lines = new List<string>();
+		float speed = (15f + 20f * GameWorld.SpeedRatio) * (runner.IsInBaseJump ? 1.5f : 1f);
 		lines.Add(string.Format(CultureInfo.InvariantCulture, "{0}, {1} m, about {2:0} m/s; runner {3} at x {4:0.0}{5}", world.EnvironmentBeingDisplayed,
-			GameState.Instance.CurrentDistance, 15f + 20f * GameWorld.SpeedRatio, runner.movementState, at.x, at.y > 0.05f ? string.Format(CultureInfo.InvariantCulture, ", y {0:0.0}", at.y) : ""));
+			GameState.Instance.CurrentDistance, speed, runner.movementState, at.x, at.y > 0.05f ? string.Format(CultureInfo.InvariantCulture, ", y {0:0.0}", at.y) : ""));
+		float ahead = piece.ConnectionTransforms[0].position.z;
 		for (int i = 0; piece != null && i < 12; i++, piece = piece.NextPiece)
 		{
-			bool turn = piece.LeftPiece != null || piece.RightPiece != null || piece.PieceType == PlatformPiece.PlatformType.CornerLeft
-				|| piece.PieceType == PlatformPiece.PlatformType.CornerRight || piece.PieceType == PlatformPiece.PlatformType.Intersection;
-			float ahead = turn ? piece.transform.position.z : piece.ConnectionTransforms[0].position.z;
-			string name = piece.name.Replace("(Clone)", "");
+			bool turn = piece.ConnectionTransforms.Length > 2 || piece.PieceType == PlatformPiece.PlatformType.CornerLeft || piece.PieceType == PlatformPiece.PlatformType.CornerRight;
 			List<string> notes = new List<string>();
 			if (turn)
-				notes.Add("swipe " + (piece.LeftPiece != null && piece.RightPiece != null ? "left or right" : piece.LeftPiece != null ? "left" : "right")
-					+ " in its last 20 m");
-			foreach (Collider c in piece.GetComponentsInChildren<Collider>())
+				notes.Add("swipe " + (piece.LeftPiece != null && piece.RightPiece != null ? "left or right" : piece.LeftPiece != null ? "left" : "right") + " in its last 20 m");
+			foreach (BoxCollider c in piece.GetComponentsInChildren<BoxCollider>())
 				if (c.enabled && c.GetComponent<Collectible>() == null && c.GetComponent<PowerUp>() == null)
-					notes.Add(What(c));
+					notes.Add(What(c.tag, new Bounds(c.center, c.size)));
 			notes.RemoveAll(string.IsNullOrEmpty);
+			if (notes.Contains("keep left") && notes.Contains("keep right"))
+			{
+				notes.RemoveAll(n => n.StartsWith("keep "));
+				notes.Add("keep to the middle");
+			}
 			int coins = piece.GetComponentsInChildren<Collectible>().Length;
 			if (coins > 0)
 				notes.Add(coins + (coins == 1 ? " coin" : " coins"));
 			if (piece.AttachedPowerUp != null)
 				notes.Add(piece.AttachedPowerUp.PowerUpType.ToString());
-			lines.Add(string.Format(CultureInfo.InvariantCulture, "  {0,-28} {1,-12} {2}", name, ahead <= 0f ? "underfoot" : "in " + Mathf.Round(ahead) + " m", string.Join(", ", notes)));
+			// A turn is where it turns, half way through it.
+			float distance = turn ? ahead + 5f : ahead;
+			lines.Add(string.Format(CultureInfo.InvariantCulture, "  {0,-28} {1,-18} {2}", piece.name.Replace("(Clone)", ""), distance <= 0f ? "underfoot" : string.Format(CultureInfo.InvariantCulture, "in {0:0} m ({1:0.0} s)", distance, distance / speed), string.Join(", ", notes)));
 			if (turn)
 				break;
+			ahead += (piece.ConnectionTransforms[1].position - piece.ConnectionTransforms[0].position).magnitude;
 		}
 		return string.Join(Environment.NewLine, lines);
 	}
 
-	// What a piece's collider asks of the runner, from its tag and where it stands across and above the run.
-	static string What(Collider c)
+	// What a piece's collider asks of the runner, from its tag and its box across and above the piece's run.
+	static string What(string tag, Bounds b)
 	{
-		Bounds b = c.bounds;
 		bool wide = b.min.x < -2f && b.max.x > 2f;
-		string side = b.max.x <= 0.3f ? "keep right" : b.min.x >= -0.3f ? "keep left" : "keep left or right";
-		switch (c.tag)
+		string side = b.center.x < -0.3f ? "keep right" : b.center.x > 0.3f ? "keep left" : "keep left or right";
+		switch (tag)
 		{
 			case "Deadly":
 				return !wide ? side : b.min.y >= 0.9f ? "slide under" : b.min.y >= 0.5f ? "jump or slide" : "jump";

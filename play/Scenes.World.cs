@@ -290,11 +290,11 @@ public static partial class Scenes
 		return root;
 	}
 
-	// The squirrel suit's eagle: its collider catches the eagle coins in a base jump.
+	// The squirrel suit's eagle: in a base jump its collider spots the eagle coins beside the runner, out of his reach.
 	static void Eagle()
 	{
 		GameObject eagleObject = Node("Eagle", null);
-		Box(eagleObject.transform, null, "Untagged", Vector3.zero, new Vector3(0.3f, 0.3f, 0.3f), Quaternion.identity).enabled = false;
+		Box(eagleObject.transform, null, "Untagged", Vector3.zero, new Vector3(12f, 4f, 1f), Quaternion.identity).enabled = false;
 		Clips(Node("EagleMesh", eagleObject.transform), "fly", "glide", "dive");
 		eagleObject.AddComponent<Eagle>();
 	}
