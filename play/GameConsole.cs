@@ -270,6 +270,8 @@ public class GameConsole
 				if ((type.EndsWith("Popup") || type.EndsWith("Dialog")) && go.activeInHierarchy && InView(go.transform) && !InCurrentPanel(go))
 					Show("Popup", mb);
 			}
+		if (VungleManager.instance != null && VungleManager.instance.KeepRunningNotification != null && InView(VungleManager.instance.KeepRunningNotification.transform))
+			Show("Popup", VungleManager.instance);
 		Console.WriteLine("Track: " + Track());
 	}
 
@@ -311,10 +313,10 @@ public class GameConsole
 	static string Track()
 	{
 		GameWorld world = GameWorld.Instance;
-		PlatformPiece piece = world == null ? null : world.GetNearestPlatformToPlayer();
+		PlatformPiece piece = world == null || !world.MainCamera.gameObject.activeInHierarchy ? null : world.GetNearestPlatformToPlayer();
 		Adventurer runner = Adventurer.Instance;
 		if (piece == null || runner == null)
-			return "(no run)";
+			return runner == null || piece == null && world != null && !world.MainCamera.gameObject.activeInHierarchy ? "(no run)" : "(none underfoot; runner " + runner.movementState + ")";
 		Vector3 at = Adventurer.AdventurerTransform.position;
 		List<string> lines = new List<string>();
 		float speed = (15f + 20f * GameWorld.SpeedRatio) * (runner.IsInBaseJump ? 1.5f : 1f);

@@ -87,8 +87,9 @@ public static partial class Scenes
 
 		// The keep-running offer after a death: a video for another go, or no thanks.
 		VungleManager vungle = GameObject.Find("VungleManager").GetComponent<VungleManager>();
-		vungle.KeepRunningNotification = Node("KeepRunningNotification", null);
+		vungle.KeepRunningNotification = Node("KeepRunningNotification", vungle.transform);
 		vungle.KeepRunningNotification.transform.localPosition = new Vector3(1000f, 1000f, 1000f);
+		Text(vungle.KeepRunningNotification.transform, "KeepRunningText", "").gameObject.AddComponent<SpriteTextLocalization>().key = "KeepRunning.Offer";
 		vungle.KeepRunningMeterFill = Node("KeepRunningMeterFill", vungle.KeepRunningNotification.transform);
 		Button(vungle.KeepRunningNotification.transform, "KeepRunningButton", vungle, "AcceptKeepRunningNotification");
 		Button(vungle.KeepRunningNotification.transform, "NoThanksButton", vungle, "DeclineKeepRunningNotification");
@@ -594,10 +595,13 @@ public static partial class Scenes
 		return texture;
 	}
 
+	// An object at its parent's origin.
 	static GameObject Node(string name, Transform parent, string tag = "Untagged")
 	{
 		GameObject go = Make(name, tag);
 		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		go.transform.localRotation = Quaternion.identity;
 		return go;
 	}
 
