@@ -87,8 +87,9 @@ public static partial class Scenes
 
 		// The keep-running offer after a death: a video for another go, or no thanks.
 		VungleManager vungle = GameObject.Find("VungleManager").GetComponent<VungleManager>();
-		vungle.KeepRunningNotification = Node("KeepRunningNotification", null);
+		vungle.KeepRunningNotification = Node("KeepRunningNotification", vungle.transform);
 		vungle.KeepRunningNotification.transform.localPosition = new Vector3(1000f, 1000f, 1000f);
+		Text(vungle.KeepRunningNotification.transform, "KeepRunningText", "").gameObject.AddComponent<SpriteTextLocalization>().key = "KeepRunning.Offer";
 		vungle.KeepRunningMeterFill = Node("KeepRunningMeterFill", vungle.KeepRunningNotification.transform);
 		Button(vungle.KeepRunningNotification.transform, "KeepRunningButton", vungle, "AcceptKeepRunningNotification");
 		Button(vungle.KeepRunningNotification.transform, "NoThanksButton", vungle, "DeclineKeepRunningNotification");
@@ -290,11 +291,11 @@ public static partial class Scenes
 		return root;
 	}
 
-	// The squirrel suit's eagle: its collider catches the eagle coins in a base jump.
+	// The squirrel suit's eagle: in a base jump its collider spots the eagle coins beside the runner, out of his reach.
 	static void Eagle()
 	{
 		GameObject eagleObject = Node("Eagle", null);
-		Box(eagleObject.transform, null, "Untagged", Vector3.zero, new Vector3(0.3f, 0.3f, 0.3f), Quaternion.identity).enabled = false;
+		Box(eagleObject.transform, null, "Untagged", Vector3.zero, new Vector3(12f, 4f, 1f), Quaternion.identity).enabled = false;
 		Clips(Node("EagleMesh", eagleObject.transform), "fly", "glide", "dive");
 		eagleObject.AddComponent<Eagle>();
 	}
@@ -594,10 +595,13 @@ public static partial class Scenes
 		return texture;
 	}
 
+	// An object at its parent's origin.
 	static GameObject Node(string name, Transform parent, string tag = "Untagged")
 	{
 		GameObject go = Make(name, tag);
 		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		go.transform.localRotation = Quaternion.identity;
 		return go;
 	}
 

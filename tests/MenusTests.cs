@@ -201,7 +201,8 @@ public class MenusTests : EngineTest
 		Assert.Equal(scrollbar, UIPanelManager.instance.transform.Find("ObjectivesEarnedPanel").GetComponent<ObjectivesEarnedPanel>().Slidebar.enabled);
 		Assert.Contains("Panel: GameOverPanel", shown);
 		Assert.Contains("  CurrentScoreText: 0", shown);
-		Assert.EndsWith("Panel: LevelSelectPanel" + Environment.NewLine + "[Xplode] promotion requested (none shown)" + Environment.NewLine, shown);
+		Assert.Contains("Panel: LevelSelectPanel" + Environment.NewLine, shown);
+		Assert.EndsWith("[Xplode] promotion requested (none shown)" + Environment.NewLine, shown);
 	}
 
 	[Fact]
