@@ -275,7 +275,8 @@ public class GameConsole
 			if (GameState.FACEBOOK && go.transform.parent == null && go.GetComponents<MonoBehaviour>().Length == 0 && go.activeInHierarchy && InView(go.transform)
 				&& (go.GetComponentsInChildren<UIButton>().Length > 0 || go.GetComponentsInChildren<SpriteText>().Length > 0))
 				Show("Page", go.transform);
-		if (VungleManager.instance != null && VungleManager.instance.KeepRunningNotification != null && InView(VungleManager.instance.KeepRunningNotification.transform))
+		VungleManager vungle = VungleManager.instance;
+		if (vungle != null && ((vungle.KeepRunningNotification != null && InView(vungle.KeepRunningNotification.transform)) || (vungle.GrubRewardNotification != null && vungle.GrubRewardNotification.transform.parent != null && InView(vungle.GrubRewardNotification.transform))))
 			Show("Popup", VungleManager.instance);
 		Console.WriteLine("Track: " + Track());
 	}

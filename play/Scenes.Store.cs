@@ -158,6 +158,12 @@ public static partial class Scenes
 			MoreCoinsPanelGamepadController gamepad = panel.gameObject.AddComponent<MoreCoinsPanelGamepadController>();
 			gamepad.storeScrollList = more.ScrollList;
 			gamepad.moreCoinsPanel = more;
+			// The video row's reward notice, hidden until a watched video grants its grub
+			VungleManager vungle = GameObject.Find("VungleManager").GetComponent<VungleManager>();
+			vungle.GrubRewardNotification = Part(vungle.transform, "GrubRewardNotification");
+			Label(vungle.GrubRewardNotification.transform, "GrubRewardText", "").gameObject.AddComponent<SpriteTextLocalization>().key = "MoreCoinsPanel.GrubReward";
+			Button(vungle.GrubRewardNotification.transform, "GrubRewardOkay", vungle, "DismissGrubRewardNotification");
+			vungle.GrubRewardNotification.transform.localPosition = new Vector3(1000f, 1000f, 1000f);
 			return more;
 		}
 
