@@ -147,6 +147,7 @@ public class PanelGamepadController : MonoBehaviour
 	// Selects a button of the group (clamped), else of the next group in the direction step that has buttons
 	private void Select(int group, int button, int step)
 	{
+		PanelButton previous = _selectedButton;
 		Highlight(false);
 		_selectedButton = null;
 		for(int g = group; g >= 0 && g < buttonGroups.Count; g += step)
@@ -179,7 +180,10 @@ public class PanelGamepadController : MonoBehaviour
 				scrollButton.scrollList.ScrollToItem(scrollButton.listItemContainer, 0.25f);
 			}
 		}
-		Debug.Log("Gamepad: " + name);
+		if(_selectedButton != previous)
+		{
+			Debug.Log("Gamepad: " + name);
+		}
 	}
 	
 	// The selected button's highlight (its highlight object, else the button) is drawn a tenth larger
