@@ -33,6 +33,7 @@ public static partial class Scenes
 		// The HUD was active when the scene loaded (its Start takes the game's state before the first run starts).
 		Transform hud = panels.Find("GameplayPanel");
 		hud.gameObject.SetActive(true);
+		Make("RunPanelsStarted").AddComponent<PanelsStarted>().panels = new[] { hud.gameObject };
 		GameplayPanel gameplay = hud.gameObject.AddComponent<GameplayPanel>();
 		gameplay.ScoreText = Text(hud, "ScoreText", "");
 		gameplay.CoinText = Text(hud, "CoinText", "");
@@ -100,6 +101,7 @@ public static partial class Scenes
 	public static GameWorld RunWorld()
 	{
 		Engine.RegisterScene("BackgroundLoadingScene", Background);
+		BackgroundLoader.IsLoadingComplete = false;
 		MusicManager music = GameObject.FindGameObjectWithTag("AudioListener").GetComponent<MusicManager>();
 		if (music.TagSets.Length < MusicSets.Length)
 		{
