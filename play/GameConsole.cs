@@ -321,6 +321,8 @@ public class GameConsole
 		GameWorld world = GameWorld.Instance;
 		PlatformPiece piece = world == null || !world.MainCamera.gameObject.activeInHierarchy ? null : world.GetNearestPlatformToPlayer();
 		Adventurer runner = Adventurer.Instance;
+		if (runner != null && runner.movementState == Adventurer.MovementState.Dead && Time.timeScale == 0f)
+			return "(the run is over)";
 		if (piece == null || runner == null)
 			return runner == null || piece == null && world != null && !world.MainCamera.gameObject.activeInHierarchy ? "(no run)" : "(none underfoot; runner " + runner.movementState + ")";
 		Vector3 at = Adventurer.AdventurerTransform.position;

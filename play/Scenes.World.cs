@@ -293,11 +293,12 @@ public static partial class Scenes
 		return root;
 	}
 
-	// The squirrel suit's eagle: in a base jump its collider spots the eagle coins beside the runner, out of his reach.
+	// The squirrel suit's eagle: in a base jump its collider spots the eagle coins beside the runner, out of his reach. It is
+	// tagged as the power-ups are, for the runner to pass through it when it dives for one.
 	static void Eagle()
 	{
-		GameObject eagleObject = Node("Eagle", null);
-		Box(eagleObject.transform, null, "Untagged", Vector3.zero, new Vector3(12f, 4f, 1f), Quaternion.identity).enabled = false;
+		GameObject eagleObject = Node("Eagle", null, "Power");
+		Box(eagleObject.transform, null, "Untagged", Vector3.zero, new Vector3(12f, 1f, 1f), Quaternion.identity).enabled = false;
 		Clips(Node("EagleMesh", eagleObject.transform), "fly", "glide", "dive");
 		eagleObject.AddComponent<Eagle>();
 	}
@@ -510,7 +511,7 @@ public static partial class Scenes
 			case "GullyJumpAndSlide":
 				return new[] { new Vector3(0f, 0.9f, 5f), new Vector3(5f, 0.6f, 1f) };
 			case "BaseJumpDouble":
-				return new[] { new Vector3(-2.2f, 0f, 7.5f), new Vector3(2.8f, 4f, 1f), new Vector3(2.2f, 0f, 7.5f), new Vector3(2.8f, 4f, 1f) };
+				return new[] { new Vector3(-2.6f, 0f, 7.5f), new Vector3(2f, 4f, 1f), new Vector3(2.6f, 0f, 7.5f), new Vector3(2f, 4f, 1f) };
 			case "RiverCrocLeft":
 				return new[] { new Vector3(-1.25f, 0.5f, 5f), new Vector3(2.5f, 1.5f, 2f) };
 			case "RiverCrocRight":
@@ -518,7 +519,7 @@ public static partial class Scenes
 			case "PatagoniaPillar":
 				return new[] { new Vector3(0f, 1.5f, 5f), new Vector3(1.2f, 3f, 6f) };
 			default:
-				return new[] { new Vector3(0f, kind == "BaseJumpDouble2" ? 0f : 1f, 5f), new Vector3(1.5f, 3f, 2f) };
+				return new[] { new Vector3(0f, kind == "BaseJumpDouble2" ? 0f : 1f, 5f), new Vector3(kind == "BaseJumpDouble2" ? 1.2f : 1.5f, 3f, 2f) };
 		}
 	}
 
