@@ -351,6 +351,9 @@ public class GameConsole
 				notes.Add(coins + (coins == 1 ? " coin" : " coins"));
 			if (piece.AttachedPowerUp != null)
 				notes.Add(piece.AttachedPowerUp.PowerUpType.ToString());
+			if (piece.DistanceMarkers != null)
+				foreach (GameObject marker in piece.DistanceMarkers)
+					notes.Add("marker \"" + marker.GetComponent<ScoreMarker>().ScoreText.Text + "\"");
 			// A turn is where it turns, half way through it.
 			float distance = turn ? ahead + 5f : ahead;
 			lines.Add(string.Format(CultureInfo.InvariantCulture, "  {0,-28} {1,-18} {2}", piece.name.Replace("(Clone)", ""), distance <= 0f ? "underfoot" : string.Format(CultureInfo.InvariantCulture, "in {0:0} m ({1:0.0} s)", distance, distance / speed), string.Join(", ", notes)));

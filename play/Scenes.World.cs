@@ -42,7 +42,7 @@ public static partial class Scenes
 		gameplay.RadialMeterGameObject = Node("RadialMeter", hud);
 		gameplay.MeterLevelGameObjects = new GameObject[4];
 		for (int i = 0; i < 4; i++)
-			gameplay.MeterLevelGameObjects[i] = Node("MeterLevel" + i, gameplay.RadialMeterGameObject.transform);
+			gameplay.MeterLevelGameObjects[i] = Text(gameplay.RadialMeterGameObject.transform, "MeterLevel" + i, "[coin meter " + i + "]").gameObject;
 		gameplay.MaskAnimation = Clips(Node("Mask", gameplay.RadialMeterGameObject.transform), "Mask");
 		gameplay.MeterParticles = Node("MeterParticles", hud).AddComponent<ParticleSystem>();
 		gameplay.TutorialGameObjects = new GameObject[5];
@@ -51,7 +51,7 @@ public static partial class Scenes
 			gameplay.TutorialGameObjects[i] = Text(hud, "Tutorial" + i, "").gameObject;
 			gameplay.TutorialGameObjects[i].AddComponent<SpriteTextLocalization>().key = "Tutorial." + i;
 		}
-		gameplay.TutorialArrow = Node("TutorialArrow", hud);
+		gameplay.TutorialArrow = Text(hud, "TutorialArrow", "[swipe arrow]").gameObject;
 		gameplay.DistanceMarkerTransform = Node("DistanceMarker", hud).transform;
 		gameplay.DistanceMarkerTransform.localPosition = new Vector3(0f, 3f, 0f);
 		gameplay.DistanceMarkerText = Text(gameplay.DistanceMarkerTransform, "DistanceMarkerText", "");
@@ -61,9 +61,16 @@ public static partial class Scenes
 		gameplay.MegaBoost = Button(hud, "SuperHeadStartButton", gameplay, "OnMegaBoostPressed").gameObject;
 		gameplay.ItemUsedTitleText = Text(hud, "ItemUsedTitleText", "");
 		gameplay.ItemUsedText = Text(hud, "ItemUsedText", "");
-		foreach (string icon in new[] { "HelicopterIcon", "HelicopterPlusIcon", "HelicopterPulse", "IconRun", "IconSlide", "IconJump", "IconDeath",
-			"ZenModeGameObject", "coinCounterBG", "HatchetIcon", "SoAIcon", "HerculesIcon", "TreasureArrowLeft", "TreasureArrowRight", "GPSArrowLeft", "GPSArrowRight" })
-			typeof(GameplayPanel).GetField(icon).SetValue(gameplay, Node(icon, hud));
+		// The icons carry a short text, for screen to show them when they are up.
+		string[] icons =
+		{
+			"HelicopterIcon", "[chopper]", "HelicopterPlusIcon", "[super chopper]", "HelicopterPulse", "[chopper flying over]", "IconRun", "[running]",
+			"IconSlide", "[sliding]", "IconJump", "[jumping]", "IconDeath", "[down]", "ZenModeGameObject", "[training]", "coinCounterBG", "",
+			"HatchetIcon", "[hatchet]", "SoAIcon", "[spirit of adventure]", "HerculesIcon", "[hercules]", "TreasureArrowLeft", "[treasure to the left]",
+			"TreasureArrowRight", "[treasure to the right]", "GPSArrowLeft", "[GPS: left]", "GPSArrowRight", "[GPS: right]"
+		};
+		for (int i = 0; i < icons.Length; i += 2)
+			typeof(GameplayPanel).GetField(icons[i]).SetValue(gameplay, Text(hud, icons[i], icons[i + 1]).gameObject);
 		gameplay.chopper = runner.chopper;
 		gameplay.WorldCameraGameObject = world.CameraTransform.gameObject;
 		gameplay.GUICamera = GameObject.Find("GUICamera").GetComponent<Camera>();

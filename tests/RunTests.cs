@@ -114,6 +114,18 @@ public class RunTests : EngineTest
 		Assert.Contains("  CoinText: " + GameState.Instance.CurrentCoins + Environment.NewLine, Type("screen"));
 	}
 
+	[Fact]
+	public void TheFirstRunIsTheTutorialWhichShowsItsSlidesOnItsTrack()
+	{
+		Console.SetOut(output);
+		Engine.LoadScene(Scenes.Game);
+		string first = Type("wait 1", "tap OnPlayNowPressed", "wait 4", "screen");
+
+		Assert.Contains("  Tutorial0: Swipe left or right to turn", first);
+		Assert.True(GameState.Instance.IsTutorialActive);
+		Assert.DoesNotContain(" coin", first.Substring(first.IndexOf("Track:")));
+	}
+
 	[Theory]
 	[InlineData("Jump", "swipe up", Adventurer.MovementState.Jumping, false)]
 	[InlineData("Jump", "", Adventurer.MovementState.Crashing, true)]
