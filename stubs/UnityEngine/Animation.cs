@@ -16,17 +16,6 @@ namespace UnityEngine
 			get { return states.Find(s => s.stateName == name); }
 		}
 
-		public bool isPlaying
-		{
-			get { return states.Exists(s => s.playing); }
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState state = this[name];
-			return state != null && state.playing;
-		}
-
 		// A state named newName for the clip (replacing one of that name): how the start gives an object its clips.
 		public void AddClip(AnimationClip clip, string newName)
 		{

@@ -11,12 +11,6 @@ namespace UnityEngine
 		// Settable: the stand-in's control surface for the start (a clip made without a length lasts one second).
 		public float length { get; set; } = 1f;
 
-		public AnimationEvent[] events
-		{
-			get { return eventList.ToArray(); }
-			set { eventList = new List<AnimationEvent>(value); }
-		}
-
 		public void AddEvent(AnimationEvent evt)
 		{
 			eventList.Add(evt);

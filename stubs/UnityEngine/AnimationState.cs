@@ -15,10 +15,8 @@ namespace UnityEngine
 		internal bool playing;
 		internal WrapMode mode;
 
-		public string name { get { return stateName; } }
 		public AnimationClip clip { get { return stateClip; } }
 		public float length { get { return stateClip != null ? stateClip.length : 0f; } }
-		public bool enabled { get { return playing; } set { playing = value; } }
 		public float time { get { return stateTime; } set { stateTime = value; } }
 		public float speed { get { return stateSpeed; } set { stateSpeed = value; } }
 		public float weight { get { return stateWeight; } set { stateWeight = value; } }

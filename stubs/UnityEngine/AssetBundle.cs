@@ -3,8 +3,5 @@ namespace UnityEngine
 {
 	public class AssetBundle : Object
 	{
-		public void Unload(bool unloadAllLoadedObjects)
-		{
-		}
 	}
 }

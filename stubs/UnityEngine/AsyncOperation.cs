@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; private set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 
 		internal void Complete()
 		{

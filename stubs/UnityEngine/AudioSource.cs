@@ -12,7 +12,6 @@ namespace UnityEngine
 		public bool loop;
 		public bool playOnAwake = true;
 		public bool ignoreListenerVolume;
-		public bool mute;
 		public float minDistance = 1f;
 
 		double played

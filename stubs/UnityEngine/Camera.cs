@@ -36,11 +36,6 @@ namespace UnityEngine
 			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
 		}
 
-		public float pixelWidth
-		{
-			get { return pixelRect.width; }
-		}
-
 		public float pixelHeight
 		{
 			get { return pixelRect.height; }

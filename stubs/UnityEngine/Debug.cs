@@ -11,6 +11,5 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { Log(message); }
 		public static void LogError(object message) { Log(message); }
 		public static void LogError(object message, Object context) { Log(message); }
-		public static void LogException(Exception exception) { Log(exception); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input (Unity engine): keys, mouse/touch, accelerometer and axes, set by the console for the frames they last.
+// Stand-in for UnityEngine.Input (Unity engine): keys, mouse/touch and accelerometer, set by the console for the frames they last; axes rest at 0.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -38,7 +38,6 @@ namespace UnityEngine
 
 		static Dictionary<KeyCode, Timeline<bool>> keys = new Dictionary<KeyCode, Timeline<bool>>();
 		static Timeline<Pointer> mouse = new Timeline<Pointer>();
-		static Dictionary<string, float> axes = new Dictionary<string, float>();
 
 		static Input()
 		{
@@ -46,7 +45,6 @@ namespace UnityEngine
 			{
 				keys.Clear();
 				mouse = new Timeline<Pointer>();
-				axes.Clear();
 				acceleration = new Vector3(0f, 0f, -1f);
 			};
 		}
@@ -69,10 +67,10 @@ namespace UnityEngine
 		public static Vector3 acceleration { get; private set; } = new Vector3(0f, 0f, -1f);
 		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
 
+		// No stick is moved from the console: every axis rests at 0.
 		public static float GetAxis(string axisName)
 		{
-			float value;
-			return axes.TryGetValue(axisName, out value) ? value : 0f;
+			return 0f;
 		}
 
 		// The stand-in's control surface (console and tests). A key pressed is down for the next frame
@@ -95,11 +93,6 @@ namespace UnityEngine
 		public static void SetAcceleration(Vector3 value)
 		{
 			acceleration = value;
-		}
-
-		public static void SetAxis(string axisName, float value)
-		{
-			axes[axisName] = value;
 		}
 	}
 }

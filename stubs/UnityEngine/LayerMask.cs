@@ -13,12 +13,6 @@ namespace UnityEngine
 			Reset();
 		}
 
-		public int value
-		{
-			get { return mask; }
-			set { mask = value; }
-		}
-
 		public static implicit operator int(LayerMask mask) { return mask.mask; }
 		public static implicit operator LayerMask(int mask) { return new LayerMask { mask = mask }; }
 
@@ -28,12 +22,6 @@ namespace UnityEngine
 				if (pair.Value == layerName)
 					return pair.Key;
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			string name;
-			return names.TryGetValue(layer, out name) ? name : "";
 		}
 
 		internal static void Reset()

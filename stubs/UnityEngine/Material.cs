@@ -27,21 +27,9 @@ namespace UnityEngine
 			textures = new Dictionary<string, Texture>(source.textures);
 		}
 
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
 		public void SetTexture(string propertyName, Texture texture)
 		{
 			textures[propertyName] = texture;
-		}
-
-		public Texture GetTexture(string propertyName)
-		{
-			Texture texture;
-			return textures.TryGetValue(propertyName, out texture) ? texture : null;
 		}
 	}
 }

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public sealed class Mesh : Object
 	{
-		internal MeshFilter instanceOf;
 		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
 	}
 }

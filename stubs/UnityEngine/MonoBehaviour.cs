@@ -11,8 +11,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.target == this); }
 		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-		public bool IsInvoking() { return Engine.invokes.Exists(i => i.target == this); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.target == this && i.method == methodName); }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -29,13 +27,6 @@ namespace UnityEngine
 			object routine;
 			Engine.CallMethod(this, methodName, value, value != null, out routine);
 			return Engine.StartCoroutine(this, routine as IEnumerator, methodName);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in Engine.coroutines)
-				if (c.owner == this && c.methodName == methodName)
-					c.done = true;
 		}
 
 		public void StopAllCoroutines()

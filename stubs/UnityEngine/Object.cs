@@ -72,11 +72,6 @@ namespace UnityEngine
 				Engine.destroys.Add(new KeyValuePair<Object, double>(obj, Time.now + t));
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			Engine.DestroyNow(obj);
-		}
-
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			List<Object> found = new List<Object>();

@@ -86,18 +86,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 
-		public static void DeleteKey(string key)
-		{
-			if (Prefs.Remove(key))
-				Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Prefs.Clear();
-			Save();
-		}
-
 		public static void Save()
 		{
 			StringBuilder b = new StringBuilder();

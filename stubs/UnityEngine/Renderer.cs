@@ -32,17 +32,6 @@ namespace UnityEngine
 			set { sharedMaterial = value; }
 		}
 
-		public Material[] materials
-		{
-			get
-			{
-				for (int i = 0; i < shared.Length; i++)
-					Own(i);
-				return sharedMaterials;
-			}
-			set { sharedMaterials = value; }
-		}
-
 		Material Own(int i)
 		{
 			if (shared[i] != null && shared[i].instanceOf != this)

@@ -8,7 +8,6 @@ namespace UnityEngine
 		internal static int frames;
 		internal static bool inFixedStep;
 
-		public static float time { get { return (float)now; } }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : delta; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;

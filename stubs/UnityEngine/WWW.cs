@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : YieldInstruction, IDisposable
+	public class WWW : YieldInstruction
 	{
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -83,9 +83,5 @@ namespace UnityEngine
 		}
 
 		public AssetBundle assetBundle { get { return error == null ? new AssetBundle { name = url } : null; } }
-
-		public void Dispose()
-		{
-		}
 	}
 }

@@ -53,19 +53,6 @@ namespace UnityEngine
 			};
 		}
 
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t = new Matrix4x4();
-				for (int i = 0; i < 16; i++)
-				{
-					t[i % 4, i / 4] = this[i / 4, i % 4];
-				}
-				return t;
-			}
-		}
-
 		public Matrix4x4 inverse
 		{
 			get
@@ -121,13 +108,6 @@ namespace UnityEngine
 				}
 				return m;
 			}
-		}
-
-		public Vector3 MultiplyPoint(Vector3 v)
-		{
-			Vector3 p = MultiplyPoint3x4(v);
-			float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-			return p / w;
 		}
 
 		public Vector3 MultiplyPoint3x4(Vector3 v)

@@ -110,7 +110,6 @@ namespace UnityEngine
 		}
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		public static float Angle(Quaternion a, Quaternion b) { float d = MathF.Abs(Dot(a, b)); return d > 0.999999f ? 0f : MathF.Acos(MathF.Min(d, 1f)) * 2f * Mathf.Rad2Deg; }
 
 		public static Quaternion Inverse(Quaternion q)
 		{
@@ -122,30 +121,6 @@ namespace UnityEngine
 		{
 			float m = MathF.Sqrt(Dot(q, q));
 			return m > 0f ? new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m) : identity;
-		}
-
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float s = Dot(a, b) < 0f ? -t : t;
-			return Normalized(new Quaternion(a.x * (1f - t) + b.x * s, a.y * (1f - t) + b.y * s, a.z * (1f - t) + b.z * s, a.w * (1f - t) + b.w * s));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float d = Dot(a, b), sign = 1f;
-			if (d < 0f)
-			{
-				d = -d;
-				sign = -1f;
-			}
-			if (d > 0.9995f)
-			{
-				return Lerp(a, b, t);
-			}
-			float th = MathF.Acos(d), sn = MathF.Sin(th), ka = MathF.Sin((1f - t) * th) / sn, kb = sign * MathF.Sin(t * th) / sn;
-			return new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb);
 		}
 
 		public static Quaternion operator *(Quaternion l, Quaternion r)
