@@ -127,7 +127,7 @@ public class GameConsole
 			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
 				if (mb.GetType().Name == type)
 					return;
-		Console.WriteLine(command + ": no " + type + " in the scene yet" + (typeof(Extensions).Assembly.GetType(type) == null ? " (not in the build)" : "") + " to read it");
+		Console.WriteLine(command + ": no " + type + " in the scene yet to read it");
 	}
 
 	static bool Number(string text, out float value)

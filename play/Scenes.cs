@@ -1,9 +1,8 @@
 using UnityEngine;
 
 // The game's scenes as their scene files held them, built in code; Engine.LoadScene runs a builder, then wires the
-// defaults and placeholders and sends Awake. The scenes grow as the game's files join the build. Each part of the
-// phone build's scene is built in a file of its own (Scenes.Menus.cs, Scenes.Store.cs, Scenes.World.cs); the
-// Facebook canvas build's scenes are in Scenes.Facebook.cs.
+// defaults and placeholders and sends Awake. Each part of the phone build's scene is built in a file of its own
+// (Scenes.Menus.cs, Scenes.Store.cs, Scenes.World.cs); the Facebook canvas build's scenes are in Scenes.Facebook.cs.
 public static partial class Scenes
 {
 	static partial void Store(Transform panels, GameObject music);
@@ -109,7 +108,7 @@ public static partial class Scenes
 		return manager.Find(panel).gameObject.AddComponent<T>();
 	}
 
-	// A UIPanelManager with a child panel of each name (a UIPanel; the panel's game script joins it as it compiles).
+	// A UIPanelManager with a child panel of each name (a UIPanel; the part that builds the panel adds its game script).
 	static UIPanelManager Panels(string name, string[] panels, bool showFirst)
 	{
 		GameObject manager = Make(name);
