@@ -19,9 +19,6 @@ public class StoreTests : EngineTest, IDisposable
 	{
 		// Sales last (and the daily sale windows open for) two seconds, so no sale starts by the clock
 		FlashSale.StartingLength = new[] { 2f / 3600f };
-		PopupQueue.clearQueue();
-		while (PopupQueue.showingPopup)
-			PopupQueue.FireEventPopupRemoved();
 	}
 
 	// The phone build (with a build's billing flag; "": the flags only cleared) with that much in the wallet, past its first frame.
