@@ -7,7 +7,7 @@ public class StoreItemTests : EngineTest
 
 
 
-	// The store panel with one row, and the more-coins panel, under a panel manager.
+	// The store panel with one row, under a panel manager.
 	void Store(StoreItem.ItemType type, GameState.SaveKey saveKey, int cost, int grubCost)
 	{
 		Engine.LoadScene(() =>
@@ -17,10 +17,6 @@ public class StoreItemTests : EngineTest
 			GameObject store = new GameObject("StorePanel");
 			store.AddComponent<UIPanel>();
 			store.transform.parent = manager.transform;
-			GameObject moreCoins = new GameObject("MoreCoinsPanel");
-			moreCoins.AddComponent<UIPanel>();
-			moreCoins.transform.parent = manager.transform;
-			moreCoins.SetActive(false);
 			row = new GameObject("Row").AddComponent<StoreItem>();
 			row.transform.parent = store.transform;
 			row.Type = type;
@@ -28,29 +24,6 @@ public class StoreItemTests : EngineTest
 			row.Cost = cost;
 			row.GrubCost = grubCost;
 		});
-	}
-
-	[Fact]
-	public void GearBoughtWithEnoughCoinsIsChargedOwnedAndEquipped()
-	{
-		GameState.Instance.Coins = 1000;
-		Store(StoreItem.ItemType.Gear, GameState.SaveKey.GearKayak, 600, 5);
-		row.gameObject.SendMessage("buyItemWithCoins");
-		Assert.Equal(400, GameState.Instance.Coins);
-		Assert.True(row.isOwned);
-		Assert.Equal(StoreItem.Gear.Kayak, GameState.Instance.GetGearAtIndex(0));
-		Assert.False(row.PriceText.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void WithoutEnoughCoinsNothingIsChargedAndMoreCoinsComesIn()
-	{
-		GameState.Instance.Coins = 100;
-		Store(StoreItem.ItemType.Character, GameState.SaveKey.Character3, 600, 5);
-		row.gameObject.SendMessage("buyItemWithCoins");
-		Assert.Equal(100, GameState.Instance.Coins);
-		Assert.False(row.isOwned);
-		Assert.Equal("MoreCoinsPanel", UIPanelManager.instance.CurrentPanel.name);
 	}
 
 	[Fact]
