@@ -33,7 +33,7 @@ public static partial class Scenes
 		GameObject loading = Make("GameLoadingPane");
 		manager.gameLoadingPane = loading;
 		manager.loadingProgress = Fb.Text(loading.transform, "LoadingProgress", "0%");
-		manager.blackOverlay = Fb.Shown(null, "BlackOverlay");
+		manager.blackOverlay = Shown(null, "BlackOverlay");
 		manager.mainGameScreenBlocker = Make("MainGameScreenBlocker");
 		manager.gameplayMenuBlocker = Make("MenuBlocker");
 		Transform frame = Make("Frame").transform;
@@ -41,11 +41,11 @@ public static partial class Scenes
 		Fb.Button(frame, "InviteFriendsButton", manager, "onInviteButtonClicked");
 		Fb.Button(frame, "InboxButton", manager, "onInboxButtonClicked");
 		Fb.Button(frame, "InfoButton", manager, "OnInfoButtonClicked");
-		manager.soundDisabledSprite = Fb.Shown(Fb.Button(frame, "SoundButton", manager, "OnSoundButtonClicked").transform, "SoundDisabled").GetComponent<Sprite>();
+		manager.soundDisabledSprite = Shown(Fb.Button(frame, "SoundButton", manager, "OnSoundButtonClicked").transform, "SoundDisabled").GetComponent<Sprite>();
 		Material[] thumbnails = Fb.Materials();
 		GameplayGearBoxes gear = Make("GameplayGearBoxes").AddComponent<GameplayGearBoxes>();
-		gear.thumbnail1 = Fb.Shown(gear.transform, "Gear1").GetComponent<Sprite>();
-		gear.thumbnail2 = Fb.Shown(gear.transform, "Gear2").GetComponent<Sprite>();
+		gear.thumbnail1 = Shown(gear.transform, "Gear1").GetComponent<Sprite>();
+		gear.thumbnail2 = Shown(gear.transform, "Gear2").GetComponent<Sprite>();
 		gear.thumbnailMaterials = thumbnails;
 		manager.gameplayGearBoxes = gear;
 		FacebookDialogs();
@@ -61,13 +61,13 @@ public static partial class Scenes
 		manager.facebookSendGiftsPanel = Script<FacebookSendGiftsPanel>(panels, "FacebookSendGiftsPanel");
 		FacebookSendGiftsPanel gifts = manager.facebookSendGiftsPanel;
 		gifts.friendPane = Fb.CheckPane();
-		gifts.selectAllCheckMark = Fb.Shown(Fb.Button(gifts.transform, "SelectAllButton", gifts, "OnSelectAllClicked").transform, "CheckMark");
+		gifts.selectAllCheckMark = Shown(Fb.Button(gifts.transform, "SelectAllButton", gifts, "OnSelectAllClicked").transform, "CheckMark");
 		gifts.scrollingList = Fb.List(gifts.transform, "FriendList");
 		Fb.Buttons(gifts, "CloseButton", "OnCloseButtonClicked", "SendGiftsButton", "OnSendGiftsButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
 		FacebookInvitePanel invites = Script<FacebookInvitePanel>(panels, "FacebookInvitePanel");
 		manager.facebookInvitePanel = invites;
 		invites.friendPane = Fb.CheckPane();
-		invites.selectAllCheckMark = Fb.Shown(Fb.Button(invites.transform, "SelectAllButton", invites, "OnSelectAllClicked").transform, "CheckMark");
+		invites.selectAllCheckMark = Shown(Fb.Button(invites.transform, "SelectAllButton", invites, "OnSelectAllClicked").transform, "CheckMark");
 		invites.scrollingList = Fb.List(invites.transform, "FriendList");
 		Fb.Buttons(invites, "CloseButton", "OnCloseButtonClicked", "SendInvitesButton", "OnInviteButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
 		FacebookStore(panels.Find("FacebookStorePanel"), supplyDrop, thumbnails);
@@ -230,8 +230,8 @@ public static partial class Scenes
 		popup.tomorrowsRewardIconPosRef.transform.parent = t;
 		popup.todaysRewardText = Fb.Text(t, "TodaysReward");
 		popup.tomorrowsRewardText = Fb.Text(t, "TomorrowsReward");
-		GameObject coinIcon = Engine.MakePrefab(Fb.Shown(null, "CoinsIcon"));
-		GameObject grubIcon = Engine.MakePrefab(Fb.Shown(null, "GrubsIcon"));
+		GameObject coinIcon = Engine.MakePrefab(Shown(null, "CoinsIcon"));
+		GameObject grubIcon = Engine.MakePrefab(Shown(null, "GrubsIcon"));
 		GameObject[][] days = new GameObject[7][];
 		for (int day = 0; day < 7; day++)
 		{
@@ -264,7 +264,7 @@ public static partial class Scenes
 		popup.bodyText = Fb.Text(popup.transform, "Body");
 		popup.iconBG = Make("IconBG");
 		popup.iconBG.transform.parent = popup.transform;
-		popup.sprite = Fb.Shown(popup.iconBG.transform, "Thumbnail").GetComponent<Sprite>();
+		popup.sprite = Shown(popup.iconBG.transform, "Thumbnail").GetComponent<Sprite>();
 		popup.thumbnailMaterials = thumbnails;
 		// The page's sale is FacebookManager's: the flash sale manager only answers the popup's buttons (disabled, it
 		// runs no sale of its own on entering the menus).
@@ -303,16 +303,16 @@ public static partial class Scenes
 		invite.AddComponent<UIListItemContainer>();
 		FacebookInvitePane pane = invite.AddComponent<FacebookInvitePane>();
 		pane.name = Fb.Text(invite.transform, "Name");
-		pane.thumbnail = Fb.Shown(invite.transform, "Picture").GetComponent<Sprite>();
-		pane.objectsToDeactivate = new[] { Fb.Shown(invite.transform, "Highlight") };
+		pane.thumbnail = Shown(invite.transform, "Picture").GetComponent<Sprite>();
+		pane.objectsToDeactivate = new[] { Shown(invite.transform, "Highlight") };
 		Fb.Button(invite.transform, "InviteButton", pane, "OnInviteButtonClicked");
 		display.invitePane = Engine.MakePrefab(invite);
 		display.leaderboardLoadingPane = Make("LeaderboardLoading");
 		display.leaderboardLoadingPane.transform.parent = t;
 		display.inviteLoadingPane = Make("InvitesLoading");
 		display.inviteLoadingPane.transform.parent = t;
-		display.FriendsButtonDark = Fb.Shown(t, "FriendsButtonDark").GetComponent<Sprite>();
-		display.WorldwideButtonDark = Fb.Shown(t, "WorldwideButtonDark").GetComponent<Sprite>();
+		display.FriendsButtonDark = Shown(t, "FriendsButtonDark").GetComponent<Sprite>();
+		display.WorldwideButtonDark = Shown(t, "WorldwideButtonDark").GetComponent<Sprite>();
 		display.rankingsScrollList = Fb.List(t, "Rankings");
 		display.invitesScrollList = Fb.List(t, "Invites");
 		Fb.Buttons(display, "FriendsButton", "OnFriendsButtonClicked", "WorldwideButton", "OnWorldWideButtonClicked", "LeaderboardUpButton", "OnScrollUpButtonClicked", "LeaderboardDownButton", "OnScrollDownButtonClicked");
@@ -325,7 +325,7 @@ public static partial class Scenes
 		GameObject popup = Make("SupplyDropPopup");
 		popup.transform.parent = parent;
 		SupplyDropPopup script = popup.AddComponent<SupplyDropPopup>();
-		Fb.Shown(popup.transform, "SupplyDropCrate");
+		Shown(popup.transform, "SupplyDropCrate");
 		for (int i = 0; i < 2; i++)
 		{
 			SupplyDropSlot slot = popup.AddComponent<SupplyDropSlot>();
@@ -338,10 +338,10 @@ public static partial class Scenes
 			slot.SlotItemPosition.parent = popup.transform;
 			slot.RewardText = Fb.Text(popup.transform, "Reward" + (i + 1));
 			slot.thumbnailMaterials = thumbnails;
-			slot.thumbnailBox = Engine.MakePrefab(Fb.Shown(null, "Thumbnail"));
+			slot.thumbnailBox = Engine.MakePrefab(Shown(null, "Thumbnail"));
 			for (int j = 0; i == 0 && j < 4; j++)
 			{
-				SupplyDropSlotItem item = Fb.Shown(slot.SlotItemPosition, (j < 2 ? "Coins" : "Grubs") + j).AddComponent<SupplyDropSlotItem>();
+				SupplyDropSlotItem item = Shown(slot.SlotItemPosition, (j < 2 ? "Coins" : "Grubs") + j).AddComponent<SupplyDropSlotItem>();
 				item.genericType = SupplyDropSlotItem.ItemType.Currency;
 				item.currencyType = j < 2 ? SupplyDropSlotItem.CurrencyType.Coins : SupplyDropSlotItem.CurrencyType.Grubs;
 				item.currencyAmount = new[] { 500, 2000, 5, 20 }[j];
@@ -360,7 +360,7 @@ public static partial class Scenes
 		GameObject gift = Make("GiftPane");
 		FacebookGiftPane pane = gift.AddComponent<FacebookGiftPane>();
 		pane.name = Fb.Text(gift.transform, "From");
-		pane.thumbnail = Fb.Shown(gift.transform, "Picture").GetComponent<Sprite>();
+		pane.thumbnail = Shown(gift.transform, "Picture").GetComponent<Sprite>();
 		Fb.Button(gift.transform, "OpenGiftButton", pane, "OnClicked");
 		inbox.giftPane = Engine.MakePrefab(gift);
 		inbox.supplyDropPopup = supplyDrop;
@@ -382,7 +382,7 @@ public static partial class Scenes
 		Transform t = row.transform;
 		pane.nameText = Fb.Text(t, "Name");
 		pane.statusText = Fb.Text(t, "Status");
-		pane.thumbnailSprite = Fb.Shown(t, "Thumbnail").GetComponent<Sprite>();
+		pane.thumbnailSprite = Shown(t, "Thumbnail").GetComponent<Sprite>();
 		pane.thumbnailMaterials = thumbnails;
 		pane.quantityRoot = Make("Quantity");
 		pane.quantityRoot.transform.parent = t;
@@ -402,7 +402,7 @@ public static partial class Scenes
 		pane.equipDisplay = Make("EquipDisplay");
 		pane.equipDisplay.transform.parent = t;
 		pane.equipText = Fb.Text(Fb.Button(pane.equipDisplay.transform, "EquipButton", pane, "OnCoinBuyButtonClicked").transform, "Equip");
-		pane.equipCheck = Fb.Shown(pane.equipDisplay.transform, "Check").GetComponent<Sprite>();
+		pane.equipCheck = Shown(pane.equipDisplay.transform, "Check").GetComponent<Sprite>();
 		pane.fbCreditsDisplay = Make("CreditsDisplay");
 		pane.fbCreditsDisplay.transform.parent = t;
 		pane.FBCreditsCostText = Fb.Text(Fb.Button(pane.fbCreditsDisplay.transform, "CreditsBuyButton", pane, "OnCoinBuyButtonClicked").transform, "Credits");
@@ -437,16 +437,6 @@ public static partial class Scenes
 			label.transform.parent = parent;
 			label.Text = text;
 			return label;
-		}
-
-		// A sprite drawn by a renderer (what the code shows, hides or scales by its renderer).
-		public static GameObject Shown(Transform parent, string name)
-		{
-			GameObject go = Make(name);
-			go.transform.parent = parent;
-			go.AddComponent<MeshRenderer>();
-			go.AddComponent<Sprite>();
-			return go;
 		}
 
 		public static UIButton Button(Transform parent, string name, MonoBehaviour target, string method)

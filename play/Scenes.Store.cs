@@ -86,7 +86,7 @@ public static partial class Scenes
 			item.Cost = coins;
 			item.GrubCost = grubs;
 			item.SupplyDropWeight = Mathf.Max(1f, coins / 1000f);
-			item.Icon = Icon(row.transform, id + ".Icon");
+			item.Icon = Shown(row.transform, id + ".Icon");
 			item.DescriptionText = Label(row.transform, id, itemName);
 			item.PriceText = Label(Button(row.transform, id + ".Coins", item, "buyItemWithCoins").transform, id + ".Price", "");
 			item.GrubPriceText = Label(grubs > 0 ? Button(row.transform, id + ".Grubs", item, "buyItemWithGrubs").transform : Part(row.transform, id + ".NoGrubs").transform, id + ".GrubPrice", "");
@@ -135,7 +135,7 @@ public static partial class Scenes
 				MoreCoinsItem item = row.AddComponent<MoreCoinsItem>();
 				item.Type = type;
 				item.currencyType = id.Contains("Grub") || type == MoreCoinsItem.PurchaseType.Cloner1 ? MoreCoinsItem.CurrencyType.Grubs : MoreCoinsItem.CurrencyType.Coins;
-				item.Icon = Icon(row.transform, id + ".Icon");
+				item.Icon = Shown(row.transform, id + ".Icon");
 				item.DescriptionText = Label(row.transform, id, (string)CoinRows[i + 1]);
 				item.priceDisplay = Label(buy.transform, id + ".Price", (string)CoinRows[i + 2]);
 				item.buyButton = buy.gameObject;
@@ -226,7 +226,7 @@ public static partial class Scenes
 			popup.tomorrowsRewardIconPosRef = Part(t, "TomorrowsRewardIcon");
 			popup.todaysRewardText = Label(t, "TodaysReward", "");
 			popup.tomorrowsRewardText = Label(t, "TomorrowsReward", "");
-			GameObject[] icons = { Icon(t, "CoinsIcon"), Icon(t, "GrubsIcon") };
+			GameObject[] icons = { Shown(t, "CoinsIcon"), Shown(t, "GrubsIcon") };
 			GameObject[][] days = new GameObject[7][];
 			for (int day = 0; day < 7; day++)
 			{
@@ -258,7 +258,7 @@ public static partial class Scenes
 		{
 			GameObject popup = Part(store.transform, "SupplyDropPopup");
 			SupplyDropPopup script = popup.AddComponent<SupplyDropPopup>();
-			Icon(popup.transform, "SupplyDropCrate");
+			Shown(popup.transform, "SupplyDropCrate");
 			for (int i = 0; i < 2; i++)
 			{
 				SupplyDropSlot slot = popup.AddComponent<SupplyDropSlot>();
@@ -272,7 +272,7 @@ public static partial class Scenes
 				slot.StoreScrollList = store.ScrollList;
 				for (int j = 0; i == 0 && j < 4; j++)
 				{
-					SupplyDropSlotItem item = Icon(slot.SlotItemPosition, (j < 2 ? "Coins" : "Grubs") + j).AddComponent<SupplyDropSlotItem>();
+					SupplyDropSlotItem item = Shown(slot.SlotItemPosition, (j < 2 ? "Coins" : "Grubs") + j).AddComponent<SupplyDropSlotItem>();
 					item.genericType = SupplyDropSlotItem.ItemType.Currency;
 					item.currencyType = j < 2 ? SupplyDropSlotItem.CurrencyType.Coins : SupplyDropSlotItem.CurrencyType.Grubs;
 					item.currencyAmount = new[] { 500, 2000, 1, 3 }[j];
@@ -331,15 +331,6 @@ public static partial class Scenes
 			button.scriptWithMethodToInvoke = script;
 			button.methodToInvoke = method;
 			return button;
-		}
-
-		// An item's icon: a sprite the store, the flash sale and the supply drop clone
-		static GameObject Icon(Transform parent, string name)
-		{
-			GameObject icon = Part(parent, name);
-			icon.AddComponent<MeshRenderer>();
-			icon.AddComponent<Sprite>();
-			return icon;
 		}
 
 		// "NewZealand" -> "New Zealand" (a capital after a small letter starts a word)

@@ -122,6 +122,17 @@ public static partial class Scenes
 		return manager.AddComponent<UIPanelManager>();
 	}
 
+	// A sprite drawn by a renderer (what the code shows, hides or scales by its renderer; the store's item icons, which the
+	// flash sale and the supply drop clone).
+	static GameObject Shown(Transform parent, string name)
+	{
+		GameObject go = Make(name);
+		go.transform.parent = parent;
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<Sprite>();
+		return go;
+	}
+
 	static GameObject Make(string name, string tag = "Untagged")
 	{
 		GameObject go = new GameObject(name);
