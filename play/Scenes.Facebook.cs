@@ -87,12 +87,12 @@ public static partial class Scenes
 		mainMenu.uiPanelManager = manager;
 		mainMenu.MusicSources = MenuSources(music);
 		Transform p = mainMenu.transform;
-		mainMenu.TopBG = Fb.Child(p, "TopBG", 0f, 3f);
-		mainMenu.BottomBG = Fb.Child(p, "BottomBG", 0f, -3f);
-		mainMenu.LogoGameObject = Fb.Child(p, "Logo", 0f, 3f);
+		mainMenu.TopBG = MenuParts.Child(p, "TopBG", 0f, 3f);
+		mainMenu.BottomBG = MenuParts.Child(p, "BottomBG", 0f, -3f);
+		mainMenu.LogoGameObject = MenuParts.Child(p, "Logo", 0f, 3f);
 		Fb.Text(mainMenu.LogoGameObject.transform, "Title").gameObject.AddComponent<SpriteTextLocalization>().key = "MainMenu.Title";
-		mainMenu.ZennoroGameObject = Fb.Child(p, "Zennoro", 1f, 0f);
-		mainMenu.BearGameObject = Fb.Child(p, "Bear", -1f, 0f);
+		mainMenu.ZennoroGameObject = MenuParts.Child(p, "Zennoro", 1f, 0f);
+		mainMenu.BearGameObject = MenuParts.Child(p, "Bear", -1f, 0f);
 		string[] buttons = { "Play", "OnPlayPressed", "PlayNow", "OnPlayNowPressed", "Objectives", "OnAchievementsPressed", "Options", "OnOptionsPressed",
 			"Stats", "OnStatsPressed", "MoreGames", "OnMoreGamesPressed" };
 		for (int i = 0; i < buttons.Length; i += 2)
@@ -108,10 +108,10 @@ public static partial class Scenes
 			"HighestScoreText", "LevelSelect.HighScore", "LongestRunText", "Generic.LongestRun", "MostCoinsText", "Stats.MostCoins",
 			"TotalGamesText", "Stats.TotalGames", "TotalDistanceText", "Stats.TotalDistance", "TotalCoinsText", "Stats.TotalCoins",
 			"NextLevelDistanceText", "Stats.NextLevel");
-		stats.TopBGGameObject = Fb.Child(stats.transform, "TopBG", 0f, 4f);
-		stats.GreenHillGameObject = Fb.Child(stats.TopBGGameObject.transform, "GreenHill", 30f, -6f);
-		stats.LevelMeterMask = Fb.Child(stats.GreenHillGameObject.transform, "LevelMeterMask");
-		stats.ZennoroGameObject = Fb.Child(stats.transform, "Zennoro");
+		stats.TopBGGameObject = MenuParts.Child(stats.transform, "TopBG", 0f, 4f);
+		stats.GreenHillGameObject = MenuParts.Child(stats.TopBGGameObject.transform, "GreenHill", 30f, -6f);
+		stats.LevelMeterMask = MenuParts.Child(stats.GreenHillGameObject.transform, "LevelMeterMask");
+		stats.ZennoroGameObject = MenuParts.Child(stats.transform, "Zennoro");
 		stats.GameCenterButton = MenuParts.GameCenterButton(stats.transform, stats, "OnGameCenterPressed");
 		Fb.Button(stats.transform, "Back", stats, "OnBackPressed");
 		FacebookObjectivesPanel objectives = Script<FacebookObjectivesPanel>(panels, "ObjectivesPanel");
@@ -172,13 +172,13 @@ public static partial class Scenes
 		gameOver.gameObject.AddComponent<AudioSource>().clip = Clip("GameOverMusic", 20f);
 		MenuParts.Texts(gameOver, p, "CurrentScoreText", "GameOver.Score", "CurrentDistanceText", "GameOver.Distance", "LevelText", "Generic.Level",
 			"NextLevelDistanceText", "Stats.NextLevel", "CurrentCoinsText", "Generic.Coins", "TotalCoinsText", "Stats.TotalCoins");
-		gameOver.GreenHillGameObject = Fb.Child(p, "GreenHill", 0f, -2f);
+		gameOver.GreenHillGameObject = MenuParts.Child(p, "GreenHill", 0f, -2f);
 		gameOver.HillPath = gameOver.GreenHillGameObject.AddComponent<iTweenPath>();
 		gameOver.HillPath.pathName = "FacebookHillPath";
 		for (int i = 0; i < 5; i++)
 			gameOver.HillPath.nodes.Add(new Vector3(-2f + i, -3f + i * 0.5f, 0f));
-		gameOver.LevelMeterMask = Fb.Child(gameOver.GreenHillGameObject.transform, "LevelMeterMask");
-		gameOver.ZennoroGameObject = Fb.Child(p, "Zennoro");
+		gameOver.LevelMeterMask = MenuParts.Child(gameOver.GreenHillGameObject.transform, "LevelMeterMask");
+		gameOver.ZennoroGameObject = MenuParts.Child(p, "Zennoro");
 		gameOver.VoRecapGood = new[] { Clip("VoRecapGood", 2f) };
 		gameOver.VoRecapBad = new[] { Clip("VoRecapBad", 2f) };
 		gameOver.GameCenterButton = MenuParts.GameCenterButton(p, gameOver, "OnGameCenterPressed");
@@ -423,14 +423,6 @@ public static partial class Scenes
 	// The pieces the Facebook scenes are made of.
 	static class Fb
 	{
-		public static GameObject Child(Transform parent, string name, float x = 0f, float y = 0f)
-		{
-			GameObject go = Make(name);
-			go.transform.parent = parent;
-			go.transform.localPosition = new Vector3(x, y, 0f);
-			return go;
-		}
-
 		public static SpriteText Text(Transform parent, string name, string text = "")
 		{
 			SpriteText label = Make(name).AddComponent<SpriteText>();

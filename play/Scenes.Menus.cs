@@ -375,7 +375,7 @@ public static partial class Scenes
 			}
 		}
 
-		static GameObject Child(Transform parent, string name, float x = 0f, float y = 0f, float z = 0f)
+		internal static GameObject Child(Transform parent, string name, float x = 0f, float y = 0f, float z = 0f)
 		{
 			GameObject go = Make(name);
 			go.transform.parent = parent;
