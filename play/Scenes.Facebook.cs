@@ -104,10 +104,7 @@ public static partial class Scenes
 		FacebookGameOver(Script<FacebookGameOverPanel>(panels, "GameOverPanel"), manager, music);
 		FacebookStatsPanel stats = Script<FacebookStatsPanel>(panels, "StatsPanel");
 		stats.uiPanelManager = manager;
-		MenuParts.Texts(stats, stats.transform, "CurrentCoinsText", "Generic.Coins", "CurrentGrubsText", "Generic.Grubs", "MultiplierText", "Generic.Level",
-			"HighestScoreText", "LevelSelect.HighScore", "LongestRunText", "Generic.LongestRun", "MostCoinsText", "Stats.MostCoins",
-			"TotalGamesText", "Stats.TotalGames", "TotalDistanceText", "Stats.TotalDistance", "TotalCoinsText", "Stats.TotalCoins",
-			"NextLevelDistanceText", "Stats.NextLevel");
+		MenuParts.Texts(stats, stats.transform, MenuParts.StatsTexts);
 		stats.TopBGGameObject = MenuParts.Child(stats.transform, "TopBG", 0f, 4f);
 		stats.GreenHillGameObject = MenuParts.Child(stats.TopBGGameObject.transform, "GreenHill", 30f, -6f);
 		stats.LevelMeterMask = MenuParts.Child(stats.GreenHillGameObject.transform, "LevelMeterMask");
@@ -170,13 +167,9 @@ public static partial class Scenes
 		gameOver.MusicMgr = music.GetComponent<MusicManager>();
 		gameOver.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
 		gameOver.gameObject.AddComponent<AudioSource>().clip = Clip("GameOverMusic", 20f);
-		MenuParts.Texts(gameOver, p, "CurrentScoreText", "GameOver.Score", "CurrentDistanceText", "GameOver.Distance", "LevelText", "Generic.Level",
-			"NextLevelDistanceText", "Stats.NextLevel", "CurrentCoinsText", "Generic.Coins", "TotalCoinsText", "Stats.TotalCoins");
-		gameOver.GreenHillGameObject = MenuParts.Child(p, "GreenHill", 0f, -2f);
-		gameOver.HillPath = gameOver.GreenHillGameObject.AddComponent<iTweenPath>();
-		gameOver.HillPath.pathName = "FacebookHillPath";
-		for (int i = 0; i < 5; i++)
-			gameOver.HillPath.nodes.Add(new Vector3(-2f + i, -3f + i * 0.5f, 0f));
+		MenuParts.Texts(gameOver, p, MenuParts.GameOverTexts);
+		gameOver.HillPath = MenuParts.HillPath(p, "FacebookHillPath");
+		gameOver.GreenHillGameObject = gameOver.HillPath.gameObject;
 		gameOver.LevelMeterMask = MenuParts.Child(gameOver.GreenHillGameObject.transform, "LevelMeterMask");
 		gameOver.ZennoroGameObject = MenuParts.Child(p, "Zennoro");
 		gameOver.VoRecapGood = new[] { Clip("VoRecapGood", 2f) };

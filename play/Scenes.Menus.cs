@@ -18,6 +18,19 @@ public static partial class Scenes
 	{
 		// The panels the scene had active when it loaded: they get Awake, OnEnable and Start, then the panel manager hides them.
 		static readonly string[] StartedPanels = { "OptionsPanel", "StatsPanel", "ObjectivesPanel", "ObjectivesEarnedPanel", "GameOverPanel" };
+		// The texts of the stats and the results panels (both builds'), for Texts: each a field and its caption's key.
+		internal static readonly string[] StatsTexts =
+		{
+			"CurrentCoinsText", "Generic.Coins", "CurrentGrubsText", "Generic.Grubs", "MultiplierText", "Generic.Level",
+			"HighestScoreText", "LevelSelect.HighScore", "LongestRunText", "Generic.LongestRun", "MostCoinsText", "Stats.MostCoins",
+			"TotalGamesText", "Stats.TotalGames", "TotalDistanceText", "Stats.TotalDistance", "TotalCoinsText", "Stats.TotalCoins",
+			"NextLevelDistanceText", "Stats.NextLevel"
+		};
+		internal static readonly string[] GameOverTexts =
+		{
+			"CurrentScoreText", "GameOver.Score", "CurrentDistanceText", "GameOver.Distance", "LevelText", "Generic.Level",
+			"NextLevelDistanceText", "Stats.NextLevel", "CurrentCoinsText", "Generic.Coins", "TotalCoinsText", "Stats.TotalCoins"
+		};
 
 		public static void Build(Transform panels, GameObject music)
 		{
@@ -233,10 +246,7 @@ public static partial class Scenes
 		static void Stats(StatsPanel stats)
 		{
 			Transform p = stats.transform;
-			Texts(stats, p, "CurrentCoinsText", "Generic.Coins", "CurrentGrubsText", "Generic.Grubs", "MultiplierText", "Generic.Level",
-				"HighestScoreText", "LevelSelect.HighScore", "LongestRunText", "Generic.LongestRun", "MostCoinsText", "Stats.MostCoins",
-				"TotalGamesText", "Stats.TotalGames", "TotalDistanceText", "Stats.TotalDistance", "TotalCoinsText", "Stats.TotalCoins",
-				"NextLevelDistanceText", "Stats.NextLevel");
+			Texts(stats, p, StatsTexts);
 			stats.TopBGGameObject = Child(p, "TopBG", 0f, 4f);
 			stats.GreenHillGameObject = Child(stats.TopBGGameObject.transform, "GreenHill", 30f, -6f);
 			stats.LevelMeterMask = Child(stats.GreenHillGameObject.transform, "LevelMeterMask");
@@ -269,13 +279,9 @@ public static partial class Scenes
 			gameOver.MenuMusicLoop = music.GetComponent<AudioMenuMusicLoop>();
 			gameOver.mainMenuPanel = mainMenu;
 			gameOver.gameObject.AddComponent<AudioSource>();
-			Texts(gameOver, p, "CurrentScoreText", "GameOver.Score", "CurrentDistanceText", "GameOver.Distance", "LevelText", "Generic.Level",
-				"NextLevelDistanceText", "Stats.NextLevel", "CurrentCoinsText", "Generic.Coins", "TotalCoinsText", "Stats.TotalCoins");
-			gameOver.GreenHillGameObject = Child(p, "GreenHill", 0f, -2f);
-			gameOver.HillPath = gameOver.GreenHillGameObject.AddComponent<iTweenPath>();
-			gameOver.HillPath.pathName = "HillPath";
-			for (int i = 0; i < 5; i++)
-				gameOver.HillPath.nodes.Add(new Vector3(-2f + i, -3f + i * 0.5f, 0f));
+			Texts(gameOver, p, GameOverTexts);
+			gameOver.HillPath = HillPath(p, "HillPath");
+			gameOver.GreenHillGameObject = gameOver.HillPath.gameObject;
 			gameOver.LevelMeterMask = Child(gameOver.GreenHillGameObject.transform, "LevelMeterMask");
 			gameOver.ZennoroGameObject = Child(p, "Zennoro");
 			gameOver.VoRecapGood = new[] { Clip("VoRecapGood", 2f) };
@@ -285,6 +291,16 @@ public static partial class Scenes
 			string[] buttons = { "Back", "OnBackPressed", "FreeCoins", "OnFreeCoinsPressed", "Store", "OnStorePressed" };
 			for (int i = 0; i < buttons.Length; i += 2)
 				Button(p, buttons[i], gameOver, buttons[i + 1], i == 0 ? "Generic.Back" : "GameOver." + buttons[i], -2f + i, -4f);
+		}
+
+		// The results' green hill, with the path (of that name) its level marker climbs.
+		internal static iTweenPath HillPath(Transform panel, string pathName)
+		{
+			iTweenPath path = Child(panel, "GreenHill", 0f, -2f).AddComponent<iTweenPath>();
+			path.pathName = pathName;
+			for (int i = 0; i < 5; i++)
+				path.nodes.Add(new Vector3(-2f + i, -3f + i * 0.5f, 0f));
+			return path;
 		}
 
 		// The objectives list's row, an asset: title, description (shrunk to fit) and the two icons, not earned and earned.
