@@ -215,37 +215,13 @@ public static partial class Scenes
 	{
 		DailyRewardsPopup popup = Make("DailyRewardsPopup").AddComponent<DailyRewardsPopup>();
 		Transform t = popup.transform;
-		popup.minWaitHours = 16;
-		popup.maxWaitHours = 32;
 		popup.todaysRewardIconPosRef = Make("TodaysRewardIcon");
 		popup.todaysRewardIconPosRef.transform.parent = t;
 		popup.tomorrowsRewardIconPosRef = Make("TomorrowsRewardIcon");
 		popup.tomorrowsRewardIconPosRef.transform.parent = t;
 		popup.todaysRewardText = Fb.Text(t, "TodaysReward");
 		popup.tomorrowsRewardText = Fb.Text(t, "TomorrowsReward");
-		GameObject coinIcon = Engine.MakePrefab(Shown(null, "CoinsIcon"));
-		GameObject grubIcon = Engine.MakePrefab(Shown(null, "GrubsIcon"));
-		GameObject[][] days = new GameObject[7][];
-		for (int day = 0; day < 7; day++)
-		{
-			days[day] = new GameObject[2];
-			for (int i = 0; i < 2; i++)
-			{
-				CurrencyReward reward = Make("Day" + (day + 1) + (i == 0 ? "Coins" : "Grubs")).AddComponent<CurrencyReward>();
-				reward.transform.parent = t;
-				reward.currency = i == 0 ? MoreCoinsItem.CurrencyType.Coins : MoreCoinsItem.CurrencyType.Grubs;
-				reward.amount = i == 0 ? 250 * (day + 1) : day + 1;
-				reward.icon = i == 0 ? coinIcon : grubIcon;
-				days[day][i] = reward.gameObject;
-			}
-		}
-		popup.dayOneRewards = days[0];
-		popup.dayTwoRewards = days[1];
-		popup.dayThreeRewards = days[2];
-		popup.dayFourRewards = days[3];
-		popup.dayFiveRewards = days[4];
-		popup.daySixRewards = days[5];
-		popup.daySevenRewards = days[6];
+		RewardDays(popup, Engine.MakePrefab(Shown(null, "CoinsIcon")), Engine.MakePrefab(Shown(null, "GrubsIcon")));
 		Fb.Button(t, "CollectButton", popup, "hidePopup");
 		return popup.gameObject;
 	}

@@ -220,33 +220,11 @@ public static partial class Scenes
 		{
 			DailyRewardsPopup popup = new GameObject("DailyRewardsPopup").AddComponent<DailyRewardsPopup>();
 			Transform t = popup.transform;
-			popup.minWaitHours = 16;
-			popup.maxWaitHours = 32;
 			popup.todaysRewardIconPosRef = Part(t, "TodaysRewardIcon");
 			popup.tomorrowsRewardIconPosRef = Part(t, "TomorrowsRewardIcon");
 			popup.todaysRewardText = Label(t, "TodaysReward", "");
 			popup.tomorrowsRewardText = Label(t, "TomorrowsReward", "");
-			GameObject[] icons = { Shown(t, "CoinsIcon"), Shown(t, "GrubsIcon") };
-			GameObject[][] days = new GameObject[7][];
-			for (int day = 0; day < 7; day++)
-			{
-				days[day] = new GameObject[2];
-				for (int i = 0; i < 2; i++)
-				{
-					CurrencyReward reward = Part(t, "Day" + (day + 1) + (i == 0 ? "Coins" : "Grubs")).AddComponent<CurrencyReward>();
-					reward.currency = (MoreCoinsItem.CurrencyType)i;
-					reward.amount = i == 0 ? 250 * (day + 1) : day + 1;
-					reward.icon = icons[i];
-					days[day][i] = reward.gameObject;
-				}
-			}
-			popup.dayOneRewards = days[0];
-			popup.dayTwoRewards = days[1];
-			popup.dayThreeRewards = days[2];
-			popup.dayFourRewards = days[3];
-			popup.dayFiveRewards = days[4];
-			popup.daySixRewards = days[5];
-			popup.daySevenRewards = days[6];
+			RewardDays(popup, Shown(t, "CoinsIcon"), Shown(t, "GrubsIcon"));
 			Button(t, "DailyReward.Collect", popup, "hidePopup");
 			t.localPosition = new Vector3(1000f, 0f, -10f);
 		}

@@ -122,6 +122,35 @@ public static partial class Scenes
 		return manager.AddComponent<UIPanelManager>();
 	}
 
+	// The daily rewards popup's wait (16 to 32 hours) and its seven days (both builds'): each a coins and a grubs reward,
+	// children of the popup named as the save and the game server keep them, shown with those icons.
+	static void RewardDays(DailyRewardsPopup popup, GameObject coinIcon, GameObject grubIcon)
+	{
+		popup.minWaitHours = 16;
+		popup.maxWaitHours = 32;
+		GameObject[][] days = new GameObject[7][];
+		for (int day = 0; day < 7; day++)
+		{
+			days[day] = new GameObject[2];
+			for (int i = 0; i < 2; i++)
+			{
+				CurrencyReward reward = Make("Day" + (day + 1) + (i == 0 ? "Coins" : "Grubs")).AddComponent<CurrencyReward>();
+				reward.transform.parent = popup.transform;
+				reward.currency = i == 0 ? MoreCoinsItem.CurrencyType.Coins : MoreCoinsItem.CurrencyType.Grubs;
+				reward.amount = i == 0 ? 250 * (day + 1) : day + 1;
+				reward.icon = i == 0 ? coinIcon : grubIcon;
+				days[day][i] = reward.gameObject;
+			}
+		}
+		popup.dayOneRewards = days[0];
+		popup.dayTwoRewards = days[1];
+		popup.dayThreeRewards = days[2];
+		popup.dayFourRewards = days[3];
+		popup.dayFiveRewards = days[4];
+		popup.daySixRewards = days[5];
+		popup.daySevenRewards = days[6];
+	}
+
 	// A sprite drawn by a renderer (what the code shows, hides or scales by its renderer; the store's item icons, which the
 	// flash sale and the supply drop clone).
 	static GameObject Shown(Transform parent, string name)
