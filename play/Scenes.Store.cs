@@ -239,24 +239,9 @@ public static partial class Scenes
 			Shown(popup.transform, "SupplyDropCrate");
 			for (int i = 0; i < 2; i++)
 			{
-				SupplyDropSlot slot = popup.AddComponent<SupplyDropSlot>();
-				slot.Type = i == 0 ? SupplyDropSlot.SlotType.Currency : SupplyDropSlot.SlotType.StoreItems;
-				slot.spinSpeed = 0.5f;
-				slot.spinDecrement = 0.1f;
-				slot.timeAfterTapUntilStop = 0.5f;
-				slot.waitTimeBeforeSlowdown = 0.5f;
-				slot.SlotItemPosition = Part(popup.transform, "Slot" + (i + 1)).transform;
+				SupplyDropSlot slot = SpinningSlot(popup, i, SupplyDropSlot.SlotType.StoreItems, new[] { 500, 2000, 1, 3 });
 				slot.RewardText = Label(popup.transform, "SupplyDrop.Reward" + (i + 1), "");
 				slot.StoreScrollList = store.ScrollList;
-				for (int j = 0; i == 0 && j < 4; j++)
-				{
-					SupplyDropSlotItem item = Shown(slot.SlotItemPosition, (j < 2 ? "Coins" : "Grubs") + j).AddComponent<SupplyDropSlotItem>();
-					item.genericType = SupplyDropSlotItem.ItemType.Currency;
-					item.currencyType = j < 2 ? SupplyDropSlotItem.CurrencyType.Coins : SupplyDropSlotItem.CurrencyType.Grubs;
-					item.currencyAmount = new[] { 500, 2000, 1, 3 }[j];
-					item.Icon = item.gameObject;
-					slot.slotItemList.Add(item.gameObject);
-				}
 			}
 			Button(popup.transform, "SupplyDrop.Stop", script, "OnCancelSupplyDropPopupPressed");
 			popup.transform.localPosition = new Vector3(1000f, 1000f, 1000f);

@@ -151,6 +151,30 @@ public static partial class Scenes
 		popup.daySevenRewards = days[6];
 	}
 
+	// Supply drop slot i (0 or 1) on its popup, with its place, spinning as both builds' slots do: the first shows coins and
+	// grubs (the four amounts), the second the store's items (of that type).
+	static SupplyDropSlot SpinningSlot(GameObject popup, int i, SupplyDropSlot.SlotType items, int[] amounts)
+	{
+		SupplyDropSlot slot = popup.AddComponent<SupplyDropSlot>();
+		slot.Type = i == 0 ? SupplyDropSlot.SlotType.Currency : items;
+		slot.spinSpeed = 0.5f;
+		slot.spinDecrement = 0.1f;
+		slot.timeAfterTapUntilStop = 0.5f;
+		slot.waitTimeBeforeSlowdown = 0.5f;
+		slot.SlotItemPosition = Make("Slot" + (i + 1)).transform;
+		slot.SlotItemPosition.parent = popup.transform;
+		for (int j = 0; i == 0 && j < 4; j++)
+		{
+			SupplyDropSlotItem item = Shown(slot.SlotItemPosition, (j < 2 ? "Coins" : "Grubs") + j).AddComponent<SupplyDropSlotItem>();
+			item.genericType = SupplyDropSlotItem.ItemType.Currency;
+			item.currencyType = j < 2 ? SupplyDropSlotItem.CurrencyType.Coins : SupplyDropSlotItem.CurrencyType.Grubs;
+			item.currencyAmount = amounts[j];
+			item.Icon = item.gameObject;
+			slot.slotItemList.Add(item.gameObject);
+		}
+		return slot;
+	}
+
 	// A sprite drawn by a renderer (what the code shows, hides or scales by its renderer; the store's item icons, which the
 	// flash sale and the supply drop clone).
 	static GameObject Shown(Transform parent, string name)
