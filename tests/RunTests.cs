@@ -246,6 +246,7 @@ public class RunTests : EngineTest
 	[InlineData(StoreItem.Gear.HikingBoots, "Trip", Adventurer.MovementState.Running)]
 	[InlineData(StoreItem.Gear.RocketShoes, "Gap", Adventurer.MovementState.Jumping)]
 	[InlineData(StoreItem.Gear.SquirrelSuit, "Trip", Adventurer.MovementState.Tripping)]
+	[InlineData(StoreItem.Gear.MiningCart, "StageChange", Adventurer.MovementState.MiningCart)]
 	public void GearChangesTheRun(StoreItem.Gear gear, string kind, Adventurer.MovementState after)
 	{
 		GameState.Instance.SetGearAtIndex(0, gear);
@@ -257,6 +258,50 @@ public class RunTests : EngineTest
 		Assert.Equal(after, State);
 		Assert.Equal(rocket ? 1 : 0, GameState.Instance.DoubleJumpCount);
 		Assert.Equal(gear == StoreItem.Gear.SquirrelSuit, GameObject.Find("Eagle") != null);
+	}
+
+	[Theory]
+	[InlineData(StoreItem.Gear.Kayak, Adventurer.MovementState.Kayak)]
+	[InlineData(StoreItem.Gear.Rib, Adventurer.MovementState.Rib)]
+	public void AKayakOrARibCarriesTheRunnerDownTheRiver(StoreItem.Gear gear, Adventurer.MovementState state)
+	{
+		GameState.Instance.SetGearAtIndex(0, gear);
+		GameWorld world = Start();
+		Place(world.RiverStartCaches[0], 1f);
+		Type("wait 1.8");
+
+		Assert.Equal(state, State);
+	}
+
+	[Fact]
+	public void TheGPSShowsTheTurnsAndTheMarathonNumberScoresTheDistanceMarkers()
+	{
+		UnityEngine.Random.seed = 5;
+		GameState.Instance.SetGearAtIndex(0, StoreItem.Gear.GPS);
+		GameState.Instance.SetGearAtIndex(1, StoreItem.Gear.MarathonNumber);
+		Start();
+		string shown = "";
+		while (GameState.Instance.CurrentDistance < 255)
+		{
+			Drive(0.1f);
+			shown += Type("screen");
+		}
+
+		Assert.Contains("  GPSArrow", shown);
+		Assert.Contains("  ItemUsedText: 750 POINTS", shown);
+	}
+
+	[Fact]
+	public void AFlareCallsTheChopperWhenTheVideoOfferIsDeclined()
+	{
+		UnityEngine.Random.seed = 15;
+		GameState.Instance.SetGearAtIndex(0, StoreItem.Gear.Flare);
+		Start();
+		Assert.True(Until(() => VungleManager.instance.KeepRunningNotification.transform.position.z < 0f, 15f));
+		string shown = Type("tap NoThanksButton", "wait 0.5", "screen");
+
+		Assert.Contains("  ItemUsedText: FLARE ACTIVATED!", shown);
+		Assert.True(Until(() => State == Adventurer.MovementState.Running, 5f));
 	}
 
 	[Theory]

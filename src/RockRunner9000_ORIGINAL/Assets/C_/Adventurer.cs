@@ -2717,6 +2717,7 @@ public class Adventurer : MonoBehaviour
     private void OnKeepRunningTimeElapsed()
     {
         Debug.Log("Adventurer::OnKeepRunningTimeElapsed");
+        Time.timeScale = 1.0f;
         OnDeath();
     }
 
