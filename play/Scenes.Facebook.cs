@@ -82,7 +82,9 @@ public static partial class Scenes
 		Transform panels = manager.transform;
 		GameObject music = GameObject.FindGameObjectWithTag("AudioListener");
 		GameWorld world = RunWorld();
-		FacebookHud(Script<FacebookGameplayPanel>(panels, "GameplayPanel"), manager, world);
+		FacebookGameplayPanel hud = Script<FacebookGameplayPanel>(panels, "GameplayPanel");
+		hud.uiPanelManager = manager;
+		RunHud(hud, world, "OnPausePressed");
 		FacebookMainMenuPanel mainMenu = Script<FacebookMainMenuPanel>(panels, "MainMenuPanel");
 		mainMenu.uiPanelManager = manager;
 		mainMenu.MusicSources = MenuSources(music);
@@ -119,44 +121,6 @@ public static partial class Scenes
 		Fb.Button(objectives.transform, "Back", objectives, "OnBackPressed");
 		FacebookPause(Script<FacebookPausePanel>(panels, "PausePanel"), manager);
 		Fb.PanelsAtLoad.Add(panels, true);
-	}
-
-	// The run's HUD in this build: score, coins and the coin meter, tutorial, distance markers, boosts, icons, pause.
-	static void FacebookHud(FacebookGameplayPanel hud, UIPanelManager manager, GameWorld world)
-	{
-		Transform t = hud.transform;
-		hud.uiPanelManager = manager;
-		hud.ScoreText = Fb.Text(t, "ScoreText");
-		hud.CoinText = Fb.Text(t, "CoinText");
-		hud.LevelText = Fb.Text(t, "LevelText");
-		hud.RadialMeterGameObject = Node("RadialMeter", t);
-		hud.MeterLevelGameObjects = new GameObject[4];
-		for (int i = 0; i < 4; i++)
-			hud.MeterLevelGameObjects[i] = Node("MeterLevel" + i, hud.RadialMeterGameObject.transform);
-		hud.MaskAnimation = Clips(Node("Mask", hud.RadialMeterGameObject.transform), "Mask");
-		hud.MeterParticles = Node("MeterParticles", t).AddComponent<ParticleSystem>();
-		hud.TutorialGameObjects = new GameObject[5];
-		for (int i = 0; i < 5; i++)
-		{
-			hud.TutorialGameObjects[i] = Fb.Text(t, "Tutorial" + i).gameObject;
-			hud.TutorialGameObjects[i].AddComponent<SpriteTextLocalization>().key = "Tutorial." + i;
-		}
-		hud.TutorialArrow = Node("TutorialArrow", t);
-		hud.DistanceMarkerTransform = Node("DistanceMarker", t).transform;
-		hud.DistanceMarkerText = Fb.Text(hud.DistanceMarkerTransform, "DistanceMarkerText");
-		hud.DistanceMarkerTransform.localPosition = new Vector3(0f, 3f, 0f);
-		hud.PauseCountdownText = Fb.Text(t, "PauseCountdownText");
-		hud.PauseButton = Fb.Button(t, "PauseButton", hud, "OnPausePressed").gameObject;
-		hud.SuperBoost = Fb.Button(t, "HeadStartButton", hud, "OnSuperBoostPressed").gameObject;
-		hud.MegaBoost = Fb.Button(t, "SuperHeadStartButton", hud, "OnMegaBoostPressed").gameObject;
-		hud.ItemUsedTitleText = Fb.Text(t, "ItemUsedTitleText");
-		hud.ItemUsedText = Fb.Text(t, "ItemUsedText");
-		foreach (string icon in new[] { "HelicopterIcon", "HelicopterPlusIcon", "HelicopterPulse", "IconRun", "IconSlide", "IconJump", "IconDeath",
-			"ZenModeGameObject", "coinCounterBG", "HatchetIcon", "SoAIcon", "HerculesIcon", "TreasureArrowLeft", "TreasureArrowRight", "GPSArrowLeft", "GPSArrowRight" })
-			typeof(FacebookGameplayPanel).GetField(icon).SetValue(hud, Node(icon, t));
-		hud.chopper = world.adventurer.chopper;
-		hud.WorldCameraGameObject = world.CameraTransform.gameObject;
-		hud.GUICamera = GameObject.Find("GUICamera").GetComponent<Camera>();
 	}
 
 	// The results screen: its texts, the hill path its level marker climbs, its buttons.

@@ -29,39 +29,17 @@ public static partial class Scenes
 	static partial void World(Transform panels, GameObject music)
 	{
 		GameWorld world = RunWorld();
-		Adventurer runner = world.adventurer;
 		// The HUD was active when the scene loaded (its Start takes the game's state before the first run starts).
 		Transform hud = panels.Find("GameplayPanel");
 		hud.gameObject.SetActive(true);
 		Make("RunPanelsStarted").AddComponent<PanelsStarted>().panels = new[] { hud.gameObject };
 		GameplayPanel gameplay = hud.gameObject.AddComponent<GameplayPanel>();
-		gameplay.ScoreText = Text(hud, "ScoreText", "");
-		gameplay.CoinText = Text(hud, "CoinText", "");
-		gameplay.LevelText = Text(hud, "LevelText", "");
+		RunHud(gameplay, world, "OnBackPressed");
 		gameplay.LevelTextBG = Node("LevelTextBG", hud);
-		gameplay.RadialMeterGameObject = Node("RadialMeter", hud);
-		gameplay.MeterLevelGameObjects = new GameObject[4];
+		// The coin meter, the swipe arrow and the icons carry a short text, for screen to show them when they are up.
 		for (int i = 0; i < 4; i++)
-			gameplay.MeterLevelGameObjects[i] = Text(gameplay.RadialMeterGameObject.transform, "MeterLevel" + i, "[coin meter " + i + "]").gameObject;
-		gameplay.MaskAnimation = Clips(Node("Mask", gameplay.RadialMeterGameObject.transform), "Mask");
-		gameplay.MeterParticles = Node("MeterParticles", hud).AddComponent<ParticleSystem>();
-		gameplay.TutorialGameObjects = new GameObject[5];
-		for (int i = 0; i < 5; i++)
-		{
-			gameplay.TutorialGameObjects[i] = Text(hud, "Tutorial" + i, "").gameObject;
-			gameplay.TutorialGameObjects[i].AddComponent<SpriteTextLocalization>().key = "Tutorial." + i;
-		}
-		gameplay.TutorialArrow = Text(hud, "TutorialArrow", "[swipe arrow]").gameObject;
-		gameplay.DistanceMarkerTransform = Node("DistanceMarker", hud).transform;
-		gameplay.DistanceMarkerTransform.localPosition = new Vector3(0f, 3f, 0f);
-		gameplay.DistanceMarkerText = Text(gameplay.DistanceMarkerTransform, "DistanceMarkerText", "");
-		gameplay.PauseCountdownText = Text(hud, "PauseCountdownText", "");
-		gameplay.PauseButton = Button(hud, "PauseButton", gameplay, "OnBackPressed").gameObject;
-		gameplay.SuperBoost = Button(hud, "HeadStartButton", gameplay, "OnSuperBoostPressed").gameObject;
-		gameplay.MegaBoost = Button(hud, "SuperHeadStartButton", gameplay, "OnMegaBoostPressed").gameObject;
-		gameplay.ItemUsedTitleText = Text(hud, "ItemUsedTitleText", "");
-		gameplay.ItemUsedText = Text(hud, "ItemUsedText", "");
-		// The icons carry a short text, for screen to show them when they are up.
+			gameplay.MeterLevelGameObjects[i].AddComponent<SpriteText>().Text = "[coin meter " + i + "]";
+		gameplay.TutorialArrow.AddComponent<SpriteText>().Text = "[swipe arrow]";
 		string[] icons =
 		{
 			"HelicopterIcon", "[chopper]", "HelicopterPlusIcon", "[super chopper]", "HelicopterPulse", "[chopper flying over]", "IconRun", "[running]",
@@ -70,10 +48,7 @@ public static partial class Scenes
 			"TreasureArrowRight", "[treasure to the right]", "GPSArrowLeft", "[GPS: left]", "GPSArrowRight", "[GPS: right]"
 		};
 		for (int i = 0; i < icons.Length; i += 2)
-			typeof(GameplayPanel).GetField(icons[i]).SetValue(gameplay, Text(hud, icons[i], icons[i + 1]).gameObject);
-		gameplay.chopper = runner.chopper;
-		gameplay.WorldCameraGameObject = world.CameraTransform.gameObject;
-		gameplay.GUICamera = GameObject.Find("GUICamera").GetComponent<Camera>();
+			((GameObject)typeof(GameplayPanel).GetField(icons[i]).GetValue(gameplay)).AddComponent<SpriteText>().Text = icons[i + 1];
 
 		Transform pause = panels.Find("PausePanel");
 		PausePanel pausePanel = pause.gameObject.AddComponent<PausePanel>();
@@ -101,6 +76,45 @@ public static partial class Scenes
 		vungle.KeepRunningMeterFill = Node("KeepRunningMeterFill", vungle.KeepRunningNotification.transform);
 		Button(vungle.KeepRunningNotification.transform, "KeepRunningButton", vungle, "AcceptKeepRunningNotification");
 		Button(vungle.KeepRunningNotification.transform, "NoThanksButton", vungle, "DeclineKeepRunningNotification");
+	}
+
+	// The run's HUD, both builds' (their panels' scripts, GameplayPanel and FacebookGameplayPanel, have these fields): score,
+	// coins and the coin meter, tutorial, distance marker, boosts, icons, and the pause button, which calls pauseMethod.
+	static void RunHud(MonoBehaviour panel, GameWorld world, string pauseMethod)
+	{
+		dynamic hud = panel;
+		Transform t = panel.transform;
+		hud.ScoreText = Text(t, "ScoreText", "");
+		hud.CoinText = Text(t, "CoinText", "");
+		hud.LevelText = Text(t, "LevelText", "");
+		hud.RadialMeterGameObject = Node("RadialMeter", t);
+		hud.MeterLevelGameObjects = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+			hud.MeterLevelGameObjects[i] = Node("MeterLevel" + i, hud.RadialMeterGameObject.transform);
+		hud.MaskAnimation = Clips(Node("Mask", hud.RadialMeterGameObject.transform), "Mask");
+		hud.MeterParticles = Node("MeterParticles", t).AddComponent<ParticleSystem>();
+		hud.TutorialGameObjects = new GameObject[5];
+		for (int i = 0; i < 5; i++)
+		{
+			hud.TutorialGameObjects[i] = Text(t, "Tutorial" + i, "").gameObject;
+			hud.TutorialGameObjects[i].AddComponent<SpriteTextLocalization>().key = "Tutorial." + i;
+		}
+		hud.TutorialArrow = Node("TutorialArrow", t);
+		hud.DistanceMarkerTransform = Node("DistanceMarker", t).transform;
+		hud.DistanceMarkerTransform.localPosition = new Vector3(0f, 3f, 0f);
+		hud.DistanceMarkerText = Text(hud.DistanceMarkerTransform, "DistanceMarkerText", "");
+		hud.PauseCountdownText = Text(t, "PauseCountdownText", "");
+		hud.PauseButton = Button(t, "PauseButton", panel, pauseMethod).gameObject;
+		hud.SuperBoost = Button(t, "HeadStartButton", panel, "OnSuperBoostPressed").gameObject;
+		hud.MegaBoost = Button(t, "SuperHeadStartButton", panel, "OnMegaBoostPressed").gameObject;
+		hud.ItemUsedTitleText = Text(t, "ItemUsedTitleText", "");
+		hud.ItemUsedText = Text(t, "ItemUsedText", "");
+		foreach (string icon in new[] { "HelicopterIcon", "HelicopterPlusIcon", "HelicopterPulse", "IconRun", "IconSlide", "IconJump", "IconDeath",
+			"ZenModeGameObject", "coinCounterBG", "HatchetIcon", "SoAIcon", "HerculesIcon", "TreasureArrowLeft", "TreasureArrowRight", "GPSArrowLeft", "GPSArrowRight" })
+			panel.GetType().GetField(icon).SetValue(panel, Node(icon, t));
+		hud.chopper = world.adventurer.chopper;
+		hud.WorldCameraGameObject = world.CameraTransform.gameObject;
+		hud.GUICamera = GameObject.Find("GUICamera").GetComponent<Camera>();
 	}
 
 	// The run's world, without the build's panels (the Facebook build's gameplay scene builds it too): GameWorld, the runner,
