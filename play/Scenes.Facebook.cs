@@ -71,7 +71,7 @@ public static partial class Scenes
 		invites.scrollingList = Fb.List(invites.transform, "FriendList");
 		Fb.Buttons(invites, "CloseButton", "OnCloseButtonClicked", "SendInvitesButton", "OnInviteButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
 		FacebookStore(panels.Find("FacebookStorePanel"), supplyDrop, thumbnails);
-		Fb.PanelsAtLoad.Add(panels, false);
+		PanelsStarted.Add(panels.gameObject, panels.GetComponent<UIPanelManager>(), false, System.Array.ConvertAll(FacebookPanels, name => panels.Find(name).gameObject));
 	}
 
 	// The gameplay scene of the Facebook build's data bundle, loaded into the page's scene (its music is there): the run's
@@ -120,7 +120,7 @@ public static partial class Scenes
 		objectives.GameCenterButton = MenuParts.GameCenterButton(objectives.transform, objectives, "OnGameCenterPressed");
 		Fb.Button(objectives.transform, "Back", objectives, "OnBackPressed");
 		FacebookPause(Script<FacebookPausePanel>(panels, "PausePanel"), manager);
-		Fb.PanelsAtLoad.Add(panels, true);
+		PanelsStarted.Add(panels.gameObject, manager, true, System.Array.ConvertAll(FacebookGamePanels, name => panels.Find(name).gameObject));
 	}
 
 	// The results screen: its texts, the hill path its level marker climbs, its buttons.
@@ -407,33 +407,6 @@ public static partial class Scenes
 			pane.checkMark = Shown(go.transform, "CheckMark");
 			Button(go.transform, "CheckButton", pane, "OnCheckButtonClicked");
 			return Engine.MakePrefab(go);
-		}
-
-		// EZ GUI's panels are all active in a scene file, so that their scripts start; at the end of the first frame
-		// (every script started) the panel manager keeps only its current panel, or none.
-		public class PanelsAtLoad : MonoBehaviour
-		{
-			public UIPanelManager manager;
-			public bool keepCurrent;
-
-			public static void Add(Transform panels, bool keepCurrent)
-			{
-				PanelsAtLoad put = panels.gameObject.AddComponent<PanelsAtLoad>();
-				put.manager = panels.GetComponent<UIPanelManager>();
-				put.keepCurrent = keepCurrent;
-				foreach (Transform panel in panels)
-					panel.gameObject.SetActive(true);
-			}
-
-			void LateUpdate()
-			{
-				foreach (Transform panel in manager.transform)
-					if (!keepCurrent || manager.CurrentPanel == null || panel != manager.CurrentPanel.transform)
-						panel.gameObject.SetActive(false);
-				if (!keepCurrent)
-					manager.DismissImmediate();
-				Destroy(this);
-			}
 		}
 	}
 }

@@ -65,10 +65,7 @@ public static partial class Scenes
 			Gamepad(objectives.transform, false, "GooglePlay", "Back");
 			Gamepad(earned.transform, false, "Next");
 			Gamepad(panels.Find("GameOverPanel"), false, "Back", "FreeCoins", "Store", "Tweet");
-			GameObject[] started = Array.ConvertAll(StartedPanels, name => panels.Find(name).gameObject);
-			foreach (GameObject panel in started)
-				panel.SetActive(true);
-			Make("PanelsStarted").AddComponent<PanelsStarted>().panels = started;
+			PanelsStarted.Add(Make("PanelsStarted"), panels.GetComponent<UIPanelManager>(), true, Array.ConvertAll(StartedPanels, name => panels.Find(name).gameObject));
 		}
 
 		// The title screen: backgrounds and characters that slide in, the menu buttons, the App Key icon.
@@ -460,17 +457,36 @@ public static partial class Scenes
 		}
 	}
 
-	// EZ GUI's panel manager, once the scene has started, hides the panels that it does not show.
+	// EZ GUI's panels that a scene file held active, so that their scripts start: at the end of the first frame (every
+	// script started) their panel manager keeps only its current one (keepCurrent), or none.
 	public class PanelsStarted : MonoBehaviour
 	{
+		public UIPanelManager manager;
 		public GameObject[] panels;
+		public bool keepCurrent;
+
+		// The panels are active from here; this script on host (the manager, or an object of its own) puts them away.
+		public static void Add(GameObject host, UIPanelManager manager, bool keepCurrent, GameObject[] panels)
+		{
+			foreach (GameObject panel in panels)
+				panel.SetActive(true);
+			PanelsStarted started = host.AddComponent<PanelsStarted>();
+			started.manager = manager;
+			started.keepCurrent = keepCurrent;
+			started.panels = panels;
+		}
 
 		void LateUpdate()
 		{
 			foreach (GameObject panel in panels)
-				if (UIPanelManager.instance.CurrentPanel == null || panel != UIPanelManager.instance.CurrentPanel.gameObject)
+				if (!keepCurrent || manager.CurrentPanel == null || panel != manager.CurrentPanel.gameObject)
 					panel.SetActive(false);
-			Destroy(gameObject);
+			if (!keepCurrent)
+				manager.DismissImmediate();
+			if (gameObject == manager.gameObject)
+				Destroy(this);
+			else
+				Destroy(gameObject);
 		}
 	}
 

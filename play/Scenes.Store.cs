@@ -22,8 +22,7 @@ public static partial class Scenes
 			SupplyDrop(store);
 			// Active in the scene at its load, dismissed after its first frame: MoreCoinsPanel initializes in that first
 			// OnEnable/OnDisable
-			panels.Find("MoreCoinsPanel").gameObject.SetActive(true);
-			new GameObject("StorePanelsStarted").AddComponent<PanelsStarted>().panels = new[] { panels.Find("MoreCoinsPanel").gameObject };
+			PanelsStarted.Add(new GameObject("StorePanelsStarted"), panels.GetComponent<UIPanelManager>(), true, new[] { panels.Find("MoreCoinsPanel").gameObject });
 		}
 
 		// Character names, then each gear's coin price (in StoreItem.Gear order, from CoinCounter); grub prices are a thousandth.

@@ -31,8 +31,7 @@ public static partial class Scenes
 		GameWorld world = RunWorld();
 		// The HUD was active when the scene loaded (its Start takes the game's state before the first run starts).
 		Transform hud = panels.Find("GameplayPanel");
-		hud.gameObject.SetActive(true);
-		Make("RunPanelsStarted").AddComponent<PanelsStarted>().panels = new[] { hud.gameObject };
+		PanelsStarted.Add(Make("RunPanelsStarted"), panels.GetComponent<UIPanelManager>(), true, new[] { hud.gameObject });
 		GameplayPanel gameplay = hud.gameObject.AddComponent<GameplayPanel>();
 		RunHud(gameplay, world, "OnBackPressed");
 		gameplay.LevelTextBG = Node("LevelTextBG", hud);
