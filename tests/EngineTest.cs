@@ -8,6 +8,9 @@ public abstract class EngineTest : IDisposable
 {
 	readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 	readonly TextWriter stdout = Console.Out;
+	readonly GameConsole console = new GameConsole();
+	// Where a test that reads what the game prints points the console (Console.SetOut).
+	protected readonly StringWriter output = new StringWriter();
 
 	protected EngineTest()
 	{
@@ -16,6 +19,15 @@ public abstract class EngineTest : IDisposable
 		// The game's popup queue is static: a popup another test left showing would hold this test's back.
 		PopupQueue.clearQueue();
 		PopupQueue.FireEventPopupRemoved();
+	}
+
+	// The console's commands, one after another; what they printed to output.
+	protected string Type(params string[] commands)
+	{
+		int from = output.GetStringBuilder().Length;
+		foreach (string command in commands)
+			console.Execute(command);
+		return output.ToString().Substring(from);
 	}
 
 	public void Dispose()

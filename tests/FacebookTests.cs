@@ -9,7 +9,6 @@ using Xunit;
 public class FacebookTests : EngineTest, IDisposable
 {
 	readonly List<string> pageCalls = new List<string>();
-	readonly GameConsole console = new GameConsole();
 
 	public FacebookTests()
 	{
@@ -48,12 +47,6 @@ public class FacebookTests : EngineTest, IDisposable
 		Engine.Run(1f);
 	}
 
-	void Play(params string[] commands)
-	{
-		foreach (string command in commands)
-			console.Execute(command);
-	}
-
 	[Fact]
 	public void BootLoadsTheGameplaySceneAndDecodesTheProfileIntoTheSave()
 	{
@@ -86,7 +79,7 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal(new[] { "Max Berg", "Alex Rivera", "Jo Chen", "Sam Walker" }, Ranking());
 		Assert.Equal("103,400", FriendsDisplay.Instance.rankingsScrollList.GetItem(0).gameObject.GetComponent<FriendPane>().scoreText.Text);
 		Assert.Equal(new long[] { 0, 1830, 620, 3950 }, GameWorld.Instance.FriendScores.ConvertAll(f => f.score));
-		Play("tap WorldwideButton", "wait 0.2");
+		Type("tap WorldwideButton", "wait 0.2");
 		Assert.Equal(new[] { "Kim Novak", "Max Berg", "Alex Rivera", "Jo Chen", "Sam Walker" }, Ranking());
 		Assert.Equal("PlayerPane(Clone)", FriendsDisplay.Instance.rankingsScrollList.GetItem(4).gameObject.name);
 	}
@@ -104,7 +97,7 @@ public class FacebookTests : EngineTest, IDisposable
 	public void InvitesGoToThePageFromTheColumnAndTheMultiSelectPanel()
 	{
 		Boot();
-		Play("tap InviteButton", "tap InviteFriendsButton", "tap SelectAllButton", "tap SendInvitesButton");
+		Type("tap InviteButton", "tap InviteFriendsButton", "tap SelectAllButton", "tap SendInvitesButton");
 		Assert.Equal(new[] { "sendInviteToFriend(200001)", "inviteFriendIds(200001,200002,200003)" }, pageCalls);
 	}
 
@@ -112,10 +105,10 @@ public class FacebookTests : EngineTest, IDisposable
 	public void GiftsSentToFriendsReachTheirInboxesAndTheyAreNoLongerGiftable()
 	{
 		Boot();
-		Play("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2", "tap CheckButton", "tap SendGiftsButton", "wait 0.2");
+		Type("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2", "tap CheckButton", "tap SendGiftsButton", "wait 0.2");
 		Assert.Equal("sendGiftsToFriendIds(100004)", pageCalls[0]);
 		Assert.Equal("100004", GameServer.Gift("3")["recipient_id"]);
-		Play("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2");
+		Type("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2");
 		Assert.Equal(2, FacebookSendGiftsPanel.Instance.scrollingList.GetItem(0).gameObject.transform.childCount);
 	}
 
@@ -123,11 +116,11 @@ public class FacebookTests : EngineTest, IDisposable
 	public void AGiftOpenedSpinsTheSupplyDropAndIsMarkedUsedOnTheServer()
 	{
 		Boot();
-		Play("tap InboxButton", "wait 0.2", "tap OpenGiftButton", "wait 0.2");
+		Type("tap InboxButton", "wait 0.2", "tap OpenGiftButton", "wait 0.2");
 		Assert.Equal(new Vector3(0f, 0f, -25f), SupplyDropPopup.Instance.transform.localPosition);
 		Assert.Equal("1", GameServer.Gift("2")["used"]);
 		Assert.Equal("0", GameServer.Gift("1")["used"]);
-		Play("tap StopButton", "wait 5");
+		Type("tap StopButton", "wait 5");
 		Assert.Equal(new Vector3(1000f, 1000f, 1000f), SupplyDropPopup.Instance.transform.localPosition);
 	}
 
@@ -135,17 +128,17 @@ public class FacebookTests : EngineTest, IDisposable
 	public void AStorePurchaseGoesThroughTheServerAndTheGearBoughtIsWorn()
 	{
 		Boot();
-		Play("tap StoreButton", "tap GearButton", "tap CoinCounter/CoinsBuyButton", "wait 0.2");
+		Type("tap StoreButton", "tap GearButton", "tap CoinCounter/CoinsBuyButton", "wait 0.2");
 		Assert.Equal(0, GameState.Instance.Coins);
 		Assert.Equal("0", GameServer.Record("100001", "coins"));
 		Assert.True(GameState.Instance.GetBool(GameState.SaveKey.GearCoinCounter));
 		Assert.Equal(StoreItem.Gear.CoinCounter, GameState.Instance.GetGearAtIndex(0));
 		Assert.Equal("Equipped!", FacebookStorePanel.Instance.scrollList.GetItem(0).gameObject.GetComponent<FacebookStorePane>().equipText.Text);
-		Play("tap UtilitiesButton", "tap Hatchet/CoinsBuyButton", "wait 0.2");
+		Type("tap UtilitiesButton", "tap Hatchet/CoinsBuyButton", "wait 0.2");
 		Assert.Equal(0, GameState.Instance.HatchetCount);
 		Assert.Equal("NOT ENOUGH", GameObject.Find("OkayButtonDialog").GetComponent<OkayButtonDialog>().heading.Text);
 		Assert.Equal("FacebookCredits", FacebookStorePanel.Instance.categoryText.Text);
-		Play("tap OkayButton", "tap UtilitiesButton", "tap Hatchet/GrubsBuyButton", "wait 0.2");
+		Type("tap OkayButton", "tap UtilitiesButton", "tap Hatchet/GrubsBuyButton", "wait 0.2");
 		Assert.Equal(1, GameState.Instance.HatchetCount);
 		Assert.Equal(8, GameState.Instance.GrubCount);
 	}
@@ -154,7 +147,7 @@ public class FacebookTests : EngineTest, IDisposable
 	public void AFacebookCreditsPurchaseIsAnsweredUnsuccessfulAndGrantsNothing()
 	{
 		Boot();
-		Play("tap StoreButton", "tap FacebookCreditsButton", "tap 1,000Coins/CreditsBuyButton", "wait 0.2", "tap Rib/CreditsBuyButton", "wait 0.2");
+		Type("tap StoreButton", "tap FacebookCreditsButton", "tap 1,000Coins/CreditsBuyButton", "wait 0.2", "tap Rib/CreditsBuyButton", "wait 0.2");
 		Assert.Equal(new[] { "requestFacebookCoinPurchase(0)", "requestFacebookCoinPurchase(53)" }, pageCalls);
 		Assert.Equal(5000, GameState.Instance.Coins);
 		Assert.False(GameState.Instance.GetBool(GameState.SaveKey.GearRib));
@@ -168,7 +161,7 @@ public class FacebookTests : EngineTest, IDisposable
 		Boot();
 		GameState.Instance.SetInt(GameState.SaveKey.MegaCoinLevel, 3);
 		FacebookManager.Instance.storeItems.Find(i => i.saveKey == GameState.SaveKey.BoostLevel).isHidden = true;
-		Play("tap StoreButton");
+		Type("tap StoreButton");
 		UIScrollList rows = FacebookStorePanel.Instance.scrollList;
 		Assert.Equal(3, rows.Count);
 		FacebookStorePane megaCoin = rows.GetItem(0).gameObject.GetComponent<FacebookStorePane>();
@@ -182,7 +175,7 @@ public class FacebookTests : EngineTest, IDisposable
 		Boot();
 		Assert.Equal("Day2Grubs", GameServer.Record("100001", "todaysReward"));
 		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("DailyRewardsPopup").transform.localPosition);
-		Play("tap CollectButton");
+		Type("tap CollectButton");
 		Assert.True(GameState.Instance.Coins > 5000 || GameState.Instance.GrubCount > 10);
 		StoreItemInfo sale = FacebookManager.Instance.flashSaleItem;
 		Assert.True(sale.isFlashSaleCandidate);
@@ -208,17 +201,17 @@ public class FacebookTests : EngineTest, IDisposable
 	public void TheSoundButtonMutesAndUnmutesAndTheInfoButtonRollsTheCredits()
 	{
 		Boot();
-		Play("tap SoundButton");
+		Type("tap SoundButton");
 		Assert.Equal(0f, GameState.Instance.MusicVolume);
 		Assert.Equal(0f, AudioListener.volume);
 		Assert.Equal(Vector3.one, GameObject.Find("SoundDisabled").transform.localScale);
-		Play("tap SoundButton");
+		Type("tap SoundButton");
 		Assert.Equal(1f, GameState.Instance.SoundVolume);
-		Play("tap InfoButton", "wait 0.1");
+		Type("tap InfoButton", "wait 0.1");
 		Transform scroller = GameObject.Find("CreditsScreen").transform.Find("Scroller");
 		Assert.Equal(10, scroller.childCount);
 		Assert.Equal("Design and Programming", scroller.GetChild(2).GetComponent<SpriteText>().Text);
-		Play("tap CloseCreditsButton");
+		Type("tap CloseCreditsButton");
 		Assert.Null(GameObject.Find("CreditsScreen"));
 	}
 
@@ -226,11 +219,11 @@ public class FacebookTests : EngineTest, IDisposable
 	public void ARunShowsTheGearBoxesAndEndsInTheResultsWhichSaveTheProgressToTheServer()
 	{
 		Boot();
-		Play("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 1");
+		Type("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 1");
 		Assert.Equal("GameplayPanel", UIPanelManager.instance.CurrentPanel.name);
 		Assert.True(FacebookManager.Instance.IsRunActive);
 		Assert.True(GameObject.Find("GameplayGearBoxes").activeInHierarchy);
-		Play("wait 20");
+		Type("wait 20");
 		Assert.Equal("GameOverPanel", UIPanelManager.instance.CurrentPanel.name);
 		Assert.False(FacebookManager.Instance.IsRunActive);
 		Assert.True(GameState.Instance.LongestRun > 0);

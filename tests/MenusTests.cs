@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -7,8 +6,6 @@ using Xunit;
 // The phone build's menus, played from the start through the console (each Start is a fresh launch on the same data).
 public class MenusTests : EngineTest
 {
-	StringWriter output;
-
 	string Start(params string[] commands)
 	{
 		return Start(RuntimePlatform.Android, commands);
@@ -19,21 +16,11 @@ public class MenusTests : EngineTest
 	{
 		Engine.Reset();
 		Application.platform = platform;
-		output = new StringWriter();
+		int from = output.GetStringBuilder().Length;
 		Console.SetOut(output);
 		Engine.LoadScene(Scenes.Game);
 		Engine.Frame();
 		Type(commands);
-		return output.ToString();
-	}
-
-	// What the commands printed.
-	string Type(params string[] commands)
-	{
-		int from = output.GetStringBuilder().Length;
-		GameConsole console = new GameConsole();
-		foreach (string command in commands)
-			console.Execute(command);
 		return output.ToString().Substring(from);
 	}
 

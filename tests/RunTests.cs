@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -8,8 +7,6 @@ using Xunit;
 // swipes, taps and waits, as a player would.
 public class RunTests : EngineTest
 {
-	readonly StringWriter output = new StringWriter();
-	readonly GameConsole console = new GameConsole();
 	PlatformPiece swipedAt;
 	int swipedFrame;
 
@@ -23,15 +20,6 @@ public class RunTests : EngineTest
 		Engine.LoadScene(Scenes.Game);
 		Type("wait 1", "tap OnPlayNowPressed", "wait 4.5");
 		return GameWorld.Instance;
-	}
-
-	// What the commands printed.
-	string Type(params string[] commands)
-	{
-		int from = output.GetStringBuilder().Length;
-		foreach (string command in commands)
-			console.Execute(command);
-		return output.ToString().Substring(from);
 	}
 
 	static Adventurer.MovementState State

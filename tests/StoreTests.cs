@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +16,7 @@ public class StoreTests : EngineTest, IDisposable
 
 	public StoreTests()
 	{
+		Console.SetOut(output);
 		// Sales last (and the daily sale windows open for) two seconds, so no sale starts by the clock
 		FlashSale.StartingLength = new[] { 2f / 3600f };
 	}
@@ -35,22 +35,11 @@ public class StoreTests : EngineTest, IDisposable
 		Engine.Frame();
 	}
 
-	// The console's commands, one a line; what they printed.
-	protected static string Play(params string[] commands)
-	{
-		StringWriter output = new StringWriter();
-		TextWriter stdout = Console.Out;
-		Console.SetOut(output);
-		new GameConsole().Run(new StringReader(string.Join("\n", commands)), false);
-		Console.SetOut(stdout);
-		return output.ToString();
-	}
-
 	[Fact]
 	public void GearIsBoughtWithCoinsAndEquippedAndTooDearCharactersBringInMoreCoins()
 	{
 		Load(12000, 3);
-		string shown = Play("tap OnStorePressed", "tap HikingBoots.Coins", "tap Amelia.Grubs", "tap Store", "screen");
+		string shown = Type("tap OnStorePressed", "tap HikingBoots.Coins", "tap Amelia.Grubs", "tap Store", "screen");
 		Assert.Equal(2000, GameState.Instance.Coins);
 		Assert.Equal(StoreItem.Gear.HikingBoots, GameState.Instance.GetGearAtIndex(0));
 		Assert.Contains("Panel: MoreCoinsPanel", shown);
@@ -59,7 +48,7 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Contains("  Coins: 2,000", shown);
 		Assert.Contains("  HikingBoots.Owned: OWNED", shown);
 		Assert.DoesNotContain("HikingBoots.Price", shown);
-		Play("tap Back", "tap Gear", "wait 0.1");
+		Type("tap Back", "tap Gear", "wait 0.1");
 		Assert.Equal("HikingBoots", UIPanelManager.instance.CurrentPanel.GetComponent<StorePanel>().ScrollList.SnappedItem.gameObject.name);
 	}
 
@@ -67,7 +56,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void APackFailsUnpaidAndOnlyACompletedPurchaseGrantsItsCoins()
 	{
 		Load(0, 0);
-		string shown = Play("tap OnStorePressed", "tap MoreCoins", "wait 0.1", "tap CoinPack1.Buy", "wait 0.1");
+		string shown = Type("tap OnStorePressed", "tap MoreCoins", "wait 0.1", "tap CoinPack1.Buy", "wait 0.1");
 		Assert.Contains("purchase of com.f84games.survivalrun.newcoinpack1 failed: not paid", shown);
 		Assert.Equal(0, GameState.Instance.Coins);
 		GoogleIAB.TestCompletePurchase("com.f84games.survivalrun.newcoinpack1");
@@ -79,7 +68,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void EachFacebookLikeRowGrantsItsCoinsOnceAndAWatchedVideoAGrub()
 	{
 		Load(0, 0);
-		string shown = Play("tap OnStorePressed", "screen", "tap MoreCoins", "wait 0.1", "tap LikeSurvivalRun.Buy", "tap LikeSurvivalRun.Buy",
+		string shown = Type("tap OnStorePressed", "screen", "tap MoreCoins", "wait 0.1", "tap LikeSurvivalRun.Buy", "tap LikeSurvivalRun.Buy",
 			"tap VungleVideoGrubs.Buy", "tap Store", "screen");
 		Assert.Equal(500, GameState.Instance.Coins);
 		Assert.Equal(1, GameState.Instance.GrubCount);
@@ -93,7 +82,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void TheOtherBuildsPayThroughTheirBillingAndOnlyACompletedPaymentCredits()
 	{
 		Load(0, 0, "fortumo");
-		string shown = Play("tap OnStorePressed", "tap MoreCoins", "tap FortumoCoins.Buy", "wait 0.1", "screen");
+		string shown = Type("tap OnStorePressed", "tap MoreCoins", "tap FortumoCoins.Buy", "wait 0.1", "screen");
 		Assert.Contains("[Fortumo] payment for YOUR_COIN_PACK_SERVICE_ID failed: not billed", shown);
 		Assert.DoesNotContain("CoinPack0.Buy", shown);
 		FortumoPay.Fortumo.TestCompletePayment("YOUR_COIN_PACK_SERVICE_ID", "5000");
@@ -101,13 +90,13 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Equal(5000, GameState.Instance.Coins);
 
 		Load(0, 0, "nook");
-		shown = Play("tap OnStorePressed", "tap MoreCoins", "tap Cloner0.Buy", "wait 0.1", "screen");
+		shown = Type("tap OnStorePressed", "tap MoreCoins", "tap Cloner0.Buy", "wait 0.1", "screen");
 		Assert.Contains("[Fortumo] payment for COIN CLONER failed: not billed", shown);
 		Assert.DoesNotContain("FortumoCoins.Buy", shown);
 		Assert.False(GameState.Instance.CoinCounterfeit);
 
 		Load(0, 0, "amazon");
-		shown = Play("tap OnStorePressed", "tap MoreCoins", "wait 0.1", "tap CoinPack0.Buy", "wait 0.1");
+		shown = Type("tap OnStorePressed", "tap MoreCoins", "wait 0.1", "tap CoinPack0.Buy", "wait 0.1");
 		Assert.Contains("[Amazon IAP] purchase of com.f84games.survivalrun.newcoinpack0 failed: not paid", shown);
 		AmazonIAP.TestCompletePurchase("com.f84games.survivalrun.newcoinpack0");
 		Assert.Equal(10000, GameState.Instance.Coins);
@@ -117,7 +106,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void GamepadFocusMovesThroughTheMoreCoinsRowsAndConfirmsOne()
 	{
 		Load(0, 0);
-		string shown = Play("tap OnStorePressed", "tap MoreCoins", "connect icade", "button Down", "button Down", "button Down", "button Up", "button A");
+		string shown = Type("tap OnStorePressed", "tap MoreCoins", "connect icade", "button Down", "button Down", "button Down", "button Up", "button A");
 		Assert.Contains("Gamepad: LikeSurvivalRun (LikeSurvivalRun.Buy)\n", shown.Replace("\r", ""));
 		Assert.Contains("Gamepad: VungleVideoGrubs", shown);
 		Assert.Equal(500, GameState.Instance.Coins);
@@ -149,7 +138,7 @@ public class StoreTests : EngineTest, IDisposable
 		FlashSaleManager manager = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>();
 		FlashSale sale = manager.currentSale;
 		sale.StartSale(manager.StoreScrollList);
-		string shown = Play("tap Play", "screen", "tap FlashSale.Yes", "screen", "tap FlashSale.Buy");
+		string shown = Type("tap Play", "screen", "tap FlashSale.Yes", "screen", "tap FlashSale.Buy");
 		Assert.Contains("Popup: FlashSalePopup", shown);
 		Assert.Contains("  FlashSalePopup.Text: " + sale.saleItemName + " is on sale for only " + sale.saleItemCost.ToString("n0") + " coins!", shown);
 		Assert.Contains("Panel: StorePanel", shown);
@@ -157,10 +146,10 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Equal(100000 - sale.saleItemCost, GameState.Instance.Coins);
 		Assert.True(sale.soldOut || sale.saleItemIsUtility);
 		System.Threading.Thread.Sleep(2100);
-		Play("wait 0.1", "screen");
+		Type("wait 0.1", "screen");
 		Assert.True(sale.expired);
 		Assert.False(sale.gameObject.activeSelf);
-		Assert.DoesNotContain("FlashSale", Play("screen"));
+		Assert.DoesNotContain("FlashSale", Type("screen"));
 	}
 
 	[Fact]
@@ -171,7 +160,7 @@ public class StoreTests : EngineTest, IDisposable
 		GameState.Instance.DRConsecutiveRewards = 2;
 		GameState.Instance.DRNextRewardReference = "Day3Grubs";
 		Load(0, 0);
-		string shown = Play("tap Play", "screen", "tap DailyReward.Collect", "screen");
+		string shown = Type("tap Play", "screen", "tap DailyReward.Collect", "screen");
 		Assert.Contains("Popup: DailyRewardsPopup", shown);
 		Assert.Contains("  TodaysReward: 3 grubs", shown);
 		Assert.Equal(3, GameState.Instance.GrubCount);
@@ -188,7 +177,7 @@ public class StoreTests : EngineTest, IDisposable
 		GameState.Instance.DRConsecutiveRewards = streak;
 		GameState.Instance.DRNextRewardReference = "Day1Coins";
 		Load(0, 0);
-		Play("tap Play", "tap DailyReward.Collect");
+		Type("tap Play", "tap DailyReward.Collect");
 		Assert.Equal(streakAfter, GameState.Instance.DRConsecutiveRewards);
 		Assert.Equal(coins, GameState.Instance.Coins);
 	}
@@ -200,19 +189,19 @@ public class StoreTests : EngineTest, IDisposable
 		Transform slot = UIPanelManager.instance.transform.Find("StorePanel/SupplyDropPopup/Slot1");
 		foreach (SupplyDropSlotItem item in slot.GetComponentsInChildren<SupplyDropSlotItem>(true))
 			item.currencyAmount = item.name == "Coins1" ? 1 : 1000000;
-		string shown = Play("tap OnStorePressed", "tap SupplyDrop.Coins", "wait 1", "tap SupplyDrop.Stop", "wait 2", "screen");
+		string shown = Type("tap OnStorePressed", "tap SupplyDrop.Coins", "wait 1", "tap SupplyDrop.Stop", "wait 2", "screen");
 		Assert.Equal(1, GameState.Instance.Coins);
 		Assert.Equal(1, GameState.Instance.GetInt(GameState.SaveKey.SupplyDropsBought));
 		Assert.Contains("  SupplyDrop.Reward1: You got 1 coins!", shown);
 		Assert.Matches("SupplyDrop.Reward2: You (unlocked|got)", shown);
-		Assert.DoesNotContain("SupplyDrop.Reward", Play("wait 2", "screen"));
+		Assert.DoesNotContain("SupplyDrop.Reward", Type("wait 2", "screen"));
 	}
 
 	[Fact]
 	public void GamepadFocusMovesAlongAStoreRowAndBuysWithTheCurrencyItHolds()
 	{
 		Load(0, 20);
-		string shown = Play("tap OnStorePressed", "connect icade", "button Down", "button Down", "button Right", "button A", "button Down");
+		string shown = Type("tap OnStorePressed", "connect icade", "button Down", "button Down", "button Right", "button A", "button Down");
 		Assert.Contains("Gamepad: Amelia (Amelia.Grubs)", shown);
 		Assert.True(GameState.Instance.GetBool(GameState.SaveKey.Character1));
 		Assert.Equal(10, GameState.Instance.GrubCount);
