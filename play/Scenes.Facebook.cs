@@ -59,17 +59,9 @@ public static partial class Scenes
 		Transform panels = Panels("FacebookPanelManager", FacebookPanels, false).transform;
 		manager.facebookInboxPanel = FacebookInbox(panels.Find("FacebookInboxPanel"), supplyDrop, maskCamera);
 		manager.facebookSendGiftsPanel = Script<FacebookSendGiftsPanel>(panels, "FacebookSendGiftsPanel");
-		FacebookSendGiftsPanel gifts = manager.facebookSendGiftsPanel;
-		gifts.friendPane = Fb.CheckPane();
-		gifts.selectAllCheckMark = Shown(Fb.Button(gifts.transform, "SelectAllButton", gifts, "OnSelectAllClicked").transform, "CheckMark");
-		gifts.scrollingList = Fb.List(gifts.transform, "FriendList");
-		Fb.Buttons(gifts, "CloseButton", "OnCloseButtonClicked", "SendGiftsButton", "OnSendGiftsButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
-		FacebookInvitePanel invites = Script<FacebookInvitePanel>(panels, "FacebookInvitePanel");
-		manager.facebookInvitePanel = invites;
-		invites.friendPane = Fb.CheckPane();
-		invites.selectAllCheckMark = Shown(Fb.Button(invites.transform, "SelectAllButton", invites, "OnSelectAllClicked").transform, "CheckMark");
-		invites.scrollingList = Fb.List(invites.transform, "FriendList");
-		Fb.Buttons(invites, "CloseButton", "OnCloseButtonClicked", "SendInvitesButton", "OnInviteButtonClicked", "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
+		Fb.FriendPicker(manager.facebookSendGiftsPanel, "SendGiftsButton", "OnSendGiftsButtonClicked");
+		manager.facebookInvitePanel = Script<FacebookInvitePanel>(panels, "FacebookInvitePanel");
+		Fb.FriendPicker(manager.facebookInvitePanel, "SendInvitesButton", "OnInviteButtonClicked");
 		FacebookStore(panels.Find("FacebookStorePanel"), supplyDrop, thumbnails);
 		PanelsStarted.Add(panels.gameObject, panels.GetComponent<UIPanelManager>(), false, System.Array.ConvertAll(FacebookPanels, name => panels.Find(name).gameObject));
 	}
@@ -407,6 +399,17 @@ public static partial class Scenes
 			pane.checkMark = Shown(go.transform, "CheckMark");
 			Button(go.transform, "CheckButton", pane, "OnCheckButtonClicked");
 			return Engine.MakePrefab(go);
+		}
+
+		// The invite and send-gifts panels (their scripts have these fields): friends with check boxes in a list, select
+		// all, close, scroll, and the button that sends (send, calling sendMethod).
+		public static void FriendPicker(MonoBehaviour panel, string send, string sendMethod)
+		{
+			dynamic picker = panel;
+			picker.friendPane = CheckPane();
+			picker.selectAllCheckMark = Shown(Button(panel.transform, "SelectAllButton", panel, "OnSelectAllClicked").transform, "CheckMark");
+			picker.scrollingList = List(panel.transform, "FriendList");
+			Buttons(panel, "CloseButton", "OnCloseButtonClicked", send, sendMethod, "ScrollUpButton", "OnScrollUpButtonClicked", "ScrollDownButton", "OnScrollDownButtonClicked");
 		}
 	}
 }
