@@ -292,6 +292,18 @@ public class RunTests : EngineTest
 		Assert.True(Until(() => State == Adventurer.MovementState.Running, 5f));
 	}
 
+	// The phone's tilt steers; while a Moga is connected the game reads its stick instead.
+	[Theory]
+	[InlineData("")]
+	[InlineData("connect moga")]
+	public void TiltOrAMogasStickSteersTheRunner(string controller)
+	{
+		Start();
+		Type(controller, "tilt 0.3", "wait 1");
+
+		Assert.InRange(Adventurer.AdventurerTransform.position.x, 0.5f, 2f);
+	}
+
 	[Theory]
 	[InlineData(PowerUp.Type.MegaCoin)]
 	[InlineData(PowerUp.Type.CoinMagnet)]

@@ -44,9 +44,10 @@ public static class Moga_Input
 		get { return Input.mousePosition; }
 	}
 
+	// The stick's x is the console's tilt (the game reads the stick in place of the accelerometer while a Moga is connected).
 	public static float GetAxis(string axisName)
 	{
-		return Input.GetAxis(axisName);
+		return axisName == "Horizontal" ? Input.acceleration.x : 0f;
 	}
 }
 

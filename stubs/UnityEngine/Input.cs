@@ -67,12 +67,6 @@ namespace UnityEngine
 		public static Vector3 acceleration { get; private set; } = new Vector3(0f, 0f, -1f);
 		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
 
-		// No stick is moved from the console: every axis rests at 0.
-		public static float GetAxis(string axisName)
-		{
-			return 0f;
-		}
-
 		// The stand-in's control surface (console and tests). A key pressed is down for the next frame
 		// processed and up the frame after; mouse states queue up one frame each (down at the start of a
 		// swipe, moved, up), so a touch sequence plays over the frames that follow.
