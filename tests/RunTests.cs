@@ -300,8 +300,11 @@ public class RunTests : EngineTest
 	{
 		Start();
 		Type(controller, "tilt 0.3", "wait 1");
+		float x = Adventurer.AdventurerTransform.position.x;
+		// InputManager keeps the connection in a static field, past this test's world.
+		Type("disconnect moga");
 
-		Assert.InRange(Adventurer.AdventurerTransform.position.x, 0.5f, 2f);
+		Assert.InRange(x, 0.5f, 2f);
 	}
 
 	[Theory]
