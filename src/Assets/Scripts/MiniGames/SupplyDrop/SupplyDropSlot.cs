@@ -542,7 +542,7 @@ public class SupplyDropSlot : MonoBehaviour
 			}
 			else if (script.storeItemInfoReference != null && Type == SlotType.FacebookStoreItems)
 			{
-				totalCost += 1/script.storeItemInfoReference.coinCost;
+				totalCost += 1f/script.storeItemInfoReference.coinCost;
 			}
 			else
 			{
@@ -573,7 +573,7 @@ public class SupplyDropSlot : MonoBehaviour
 			}
 			else if (script.storeItemInfoReference != null && Type == SlotType.FacebookStoreItems)
 			{
-				percent = (((1/script.storeItemInfoReference.coinCost)/totalCost));
+				percent = (((1f/script.storeItemInfoReference.coinCost)/totalCost));
 			}
 			else
 			{
