@@ -510,6 +510,10 @@ public class SupplyDropSlot : MonoBehaviour
 					break;
 			}
 		}
+		if (script.genericType == SupplyDropSlotItem.ItemType.FacebookStoreItem)
+		{
+			RewardText.Text = Localization.instance.Get("SupplyDrop.Received" + script.storeItemInfoReference.itemType).Replace("%N", script.storeItemInfoReference.itemName);
+		}
 	}
 	
 	// Determines the item number dependent on the percentages.
