@@ -72,6 +72,12 @@ public class SupplyDropSlotItem : MonoBehaviour
 		{
 		case ItemType.Currency:
 		{
+			if (GameState.FACEBOOK)
+			{
+				facebookCurrencyTypeToGive = currencyType;
+				facebookCurrencyAmountToGive = currencyAmount;
+				PurchaseNonceCompleted += OnPurchaseNonceCompleted;
+			}
 			if (this.currencyType == CurrencyType.Coins)
 			{
 				GameState.Instance.Coins += currencyAmount;
@@ -110,6 +116,8 @@ public class SupplyDropSlotItem : MonoBehaviour
 			break;
 		case ItemType.FacebookStoreItem:
 		{
+			facebookStoreItemToGive = storeItemInfoReference;
+			FacebookManager.Instance.GetNonce(OnPurchaseItemNonceRetrieved);
 			if (storeItemInfoReference.itemType != StoreItem.ItemType.Utility)
 			{
 				if (!GameState.Instance.GetBool(storeItemInfoReference.saveKey))
