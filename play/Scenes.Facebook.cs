@@ -54,9 +54,9 @@ public static partial class Scenes
 		manager.creditsScreen = FacebookCredits();
 		manager.friendsDisplay = FacebookFriends();
 
-		// The supply drop popup hangs under the manager, whose CloseSupplyDrop its slots reach by SendMessageUpwards.
-		GameObject supplyDrop = FacebookSupplyDrop(go.transform, thumbnails);
 		Transform panels = Panels("FacebookPanelManager", FacebookPanels, false).transform;
+		// The supply drop popup hangs under the inbox panel, whose CloseSupplyDrop its slots reach by SendMessageUpwards.
+		GameObject supplyDrop = FacebookSupplyDrop(panels.Find("FacebookInboxPanel"), thumbnails);
 		manager.facebookInboxPanel = FacebookInbox(panels.Find("FacebookInboxPanel"), supplyDrop, maskCamera);
 		manager.facebookSendGiftsPanel = Script<FacebookSendGiftsPanel>(panels, "FacebookSendGiftsPanel");
 		Fb.FriendPicker(manager.facebookSendGiftsPanel, "SendGiftsButton", "OnSendGiftsButtonClicked");
