@@ -190,11 +190,20 @@ public class GameConsole
 		return ui;
 	}
 
+	// Under an object named ancestor, or under a tile whose own label shows it (a friend's name, spaces removed).
 	static bool Under(GameObject go, string ancestor)
 	{
 		for (Transform t = go.transform.parent; t != null; t = t.parent)
+		{
 			if (t.name == ancestor)
 				return true;
+			for (int i = 0; i < t.childCount; i++)
+			{
+				SpriteText label = t.GetChild(i).GetComponent<SpriteText>();
+				if (label != null && label.Text.Replace(" ", "") == ancestor)
+					return true;
+			}
+		}
 		return false;
 	}
 
