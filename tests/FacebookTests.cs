@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -97,31 +99,43 @@ public class FacebookTests : EngineTest, IDisposable
 	public void InvitesGoToThePageFromTheColumnAndTheMultiSelectPanel()
 	{
 		Boot();
-		Type("tap InviteButton", "tap InviteFriendsButton", "tap SelectAllButton", "tap SendInvitesButton");
-		Assert.Equal(new[] { "sendInviteToFriend(200001)", "inviteFriendIds(200001,200002,200003)" }, pageCalls);
+		Type("tap Dana/InviteButton", "tap InviteFriendsButton", "tap SelectAllButton", "tap SendInvitesButton");
+		Assert.Equal(new[] { "sendInviteToFriend(200002)", "inviteFriendIds(200001,200002,200003)" }, pageCalls);
 	}
 
 	[Fact]
 	public void GiftsSentToFriendsReachTheirInboxesAndTheyAreNoLongerGiftable()
 	{
 		Boot();
-		Type("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2", "tap CheckButton", "tap SendGiftsButton", "wait 0.2");
-		Assert.Equal("sendGiftsToFriendIds(100004)", pageCalls[0]);
-		Assert.Equal("100004", GameServer.Gift("3")["recipient_id"]);
+		Type("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2", "tap JoChen/CheckButton", "tap SendGiftsButton", "wait 0.2");
+		Assert.Equal("sendGiftsToFriendIds(100003)", pageCalls[0]);
+		Assert.Equal("100003", GameServer.Gift("3")["recipient_id"]);
 		Type("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2");
 		Assert.Equal(2, FacebookSendGiftsPanel.Instance.scrollingList.GetItem(0).gameObject.transform.childCount);
 	}
 
+	// The drop's slots stop on coins or grubs and on a store item: what their texts name, the server now keeps.
 	[Fact]
-	public void AGiftOpenedSpinsTheSupplyDropAndIsMarkedUsedOnTheServer()
+	public void AGiftOpenedIsMarkedUsedAndItsSupplyDropGrantsThroughTheServerWhatItsReelsName()
 	{
 		Boot();
 		Type("tap InboxButton", "wait 0.2", "tap OpenGiftButton", "wait 0.2");
-		Assert.Equal(new Vector3(0f, 0f, -25f), SupplyDropPopup.Instance.transform.localPosition);
+		Assert.True(FacebookInboxPanel.Instance.facebookMaskCamera.activeSelf);
 		Assert.Equal("1", GameServer.Gift("2")["used"]);
 		Assert.Equal("0", GameServer.Gift("1")["used"]);
+		string coins = (string)GameServer.Record("100001", "coins"), grubs = (string)GameServer.Record("100001", "grub_count");
 		Type("tap StopButton", "wait 5");
-		Assert.Equal(new Vector3(1000f, 1000f, 1000f), SupplyDropPopup.Instance.transform.localPosition);
+		Assert.False(FacebookInboxPanel.Instance.facebookMaskCamera.activeSelf);
+		SupplyDropSlot[] slots = SupplyDropPopup.Instance.GetComponents<SupplyDropSlot>();
+		SupplyDropSlotItem currency = slots[0].SlotItemPosition.GetComponentInChildren<SupplyDropSlotItem>();
+		Assert.Equal("You got " + currency.currencyAmount + " " + currency.CurrencyString + "!", slots[0].RewardText.Text);
+		bool inCoins = currency.currencyType == SupplyDropSlotItem.CurrencyType.Coins;
+		Assert.Equal(long.Parse(coins) + (inCoins ? currency.currencyAmount : 0), long.Parse((string)GameServer.Record("100001", "coins")));
+		Assert.Equal(long.Parse(grubs) + (inCoins ? 0 : currency.currencyAmount), long.Parse((string)GameServer.Record("100001", "grub_count")));
+		StoreItemInfo item = slots[1].SlotItemPosition.GetComponentInChildren<SupplyDropSlotItem>().storeItemInfoReference;
+		Assert.Contains(item.itemName, slots[1].RewardText.Text);
+		string id = FacebookManager.Instance.GetPurchaseIdFromMapBySaveKey(item.saveKey).ToString();
+		Assert.Contains(id, ((IList)((Hashtable)GameServer.Record("100001", "purchases"))["purchase"]).Cast<Hashtable>().Select(p => (string)p["purchase_id"]));
 	}
 
 	[Fact]
