@@ -307,9 +307,16 @@ public class GameConsole
 				Console.WriteLine("  " + text.name + ": " + text.Text.Replace("\n", " / "));
 	}
 
-	// The game hides things by moving them 1000 units or more away, or by scaling them to nothing.
+	// The game hides things by moving them 1000 units or more away, or by scaling them to nothing; a panel its manager has
+	// dismissed is out of view though its objects stay active.
 	static bool InView(Transform t)
 	{
+		for (Transform panel = t; panel.parent != null; panel = panel.parent)
+		{
+			UIPanelManager manager = panel.parent.GetComponent<UIPanelManager>();
+			if (manager != null && panel.GetComponent<UIPanelBase>() != null && manager.CurrentPanel != panel.GetComponent<UIPanelBase>())
+				return false;
+		}
 		Vector3 p = t.position, s = t.lossyScale;
 		return Mathf.Abs(p.x) < 1000f && Mathf.Abs(p.y) < 1000f && Mathf.Abs(p.z) < 1000f && s.x != 0f && s.y != 0f;
 	}

@@ -109,6 +109,8 @@ public static partial class Scenes
 	}
 
 	// A UIPanelManager with a child panel of each name (a UIPanel; the part that builds the panel adds its game script).
+	// Each asks to be deactivated when dismissed (its scripts show and hide by OnEnable and OnDisable) but the run's HUD,
+	// whose controller handlers work the pause panel brought in over it.
 	static UIPanelManager Panels(string name, string[] panels, bool showFirst)
 	{
 		GameObject manager = Make(name);
@@ -117,6 +119,7 @@ public static partial class Scenes
 			GameObject panel = Make(panels[i]);
 			panel.transform.parent = manager.transform;
 			panel.AddComponent<UIPanel>().index = i;
+			panel.GetComponent<UIPanel>().deactivateAllOnDismiss = panels[i] != "GameplayPanel";
 			panel.SetActive(showFirst && i == 0);
 		}
 		return manager.AddComponent<UIPanelManager>();

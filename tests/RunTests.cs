@@ -377,6 +377,21 @@ public class RunTests : EngineTest
 		Assert.InRange(GameState.Instance.CurrentDistance, 0, 2);
 	}
 
+	// A controller's Start pauses the run and resumes it (the iCade's A too): the run's panel keeps its handlers under the pause panel.
+	[Theory]
+	[InlineData("icade", "A")]
+	[InlineData("moga", "Start")]
+	public void AControllersStartPausesTheRunAndResumesIt(string controller, string resume)
+	{
+		Start();
+		string paused = Type("connect " + controller, "button Start", "screen");
+		string resumed = Type("button " + resume, "screen", "disconnect " + controller);
+
+		Assert.Contains("Panel: PausePanel", paused);
+		Assert.Contains("Panel: GameplayPanel", resumed);
+		Assert.Contains("  PauseCountdownText: 3", resumed);
+	}
+
 	[Fact]
 	public void ASkillzMatchRunsTheSeededTrackAndEndsInItsOwnResults()
 	{

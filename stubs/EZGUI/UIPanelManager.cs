@@ -1,5 +1,6 @@
-// Stand-in for EZ GUI's UIPanelManager (AnBSoft plug-in): shows one of its child panels at a time. BringIn deactivates
-// the current panel and activates the named one (so their scripts get OnDisable/OnEnable) and prints "Panel: NAME".
+// Stand-in for EZ GUI's UIPanelManager (AnBSoft plug-in): shows one of its child panels at a time. BringIn dismisses
+// the current panel (deactivated when it asks to be, so its scripts get OnDisable) and activates the named one (OnEnable)
+// and prints "Panel: NAME".
 using System.Collections;
 using UnityEngine;
 
@@ -59,8 +60,8 @@ public class UIPanelManager : MonoBehaviour
 		panel.gameObject.SetActive(true);
 	}
 
-	// The panel's transition out ends with the next frame: until then its objects stay active (the code that follows a
-	// Dismiss still finds them).
+	// The panel's transition out ends with the next frame: until then its objects stay active even if it asks to be
+	// deactivated (the code that follows a Dismiss still finds them).
 	public void Dismiss()
 	{
 		UIPanelBase panel = curPanel;
@@ -72,13 +73,13 @@ public class UIPanelManager : MonoBehaviour
 	IEnumerator EndTransition(UIPanelBase panel)
 	{
 		yield return null;
-		if (panel != curPanel)
+		if (panel != curPanel && panel.deactivateAllOnDismiss)
 			panel.gameObject.SetActive(false);
 	}
 
 	public void DismissImmediate()
 	{
-		if (curPanel != null)
+		if (curPanel != null && curPanel.deactivateAllOnDismiss)
 			curPanel.gameObject.SetActive(false);
 		curPanel = null;
 	}
