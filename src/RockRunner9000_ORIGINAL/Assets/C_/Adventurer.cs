@@ -2073,7 +2073,7 @@ public class Adventurer : MonoBehaviour
 
     private void OnRightTriggerPressed()
     {
-        if (hasSuperParagliderAvailable || hasSuperParagliderAvailable)
+        if (hasParagliderAvailable || hasSuperParagliderAvailable)
         {
             return;
         }
