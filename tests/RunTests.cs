@@ -167,6 +167,7 @@ public class RunTests : EngineTest
 		Assert.Contains("  CurrentDistanceText: " + GameState.Instance.CurrentDistance + " m", results);
 		Assert.Contains("Track: (the run is over)", results);
 		Assert.True(GameState.Instance.LongestRun > longest);
+		Assert.Contains("StartNewGame", Type("connect icade", "button iCadeAState"));
 	}
 
 	[Fact]

@@ -374,7 +374,7 @@ public class FacebookGameOverPanel : MonoBehaviour
 		{
 			Debug.Log("GameOverPanel.OnControllerButtonDown");
 			uiPanelManager.BringIn("GameplayPanel");
-			mainMenuPanel.OnPlayPressed();
+			mainMenuPanel.OnPlayNowPressed();
 		}
 	}
 

@@ -309,7 +309,7 @@ public class GameOverPanel : MonoBehaviour
         {
             Debug.Log("GameOverPanel.OnControllerButtonDown");
             UIPanelManager.instance.BringIn("GameplayPanel");
-            mainMenuPanel.OnPlayPressed();
+            mainMenuPanel.OnPlayNowPressed();
         }
     }
 
