@@ -11,7 +11,7 @@ using UnityEngine;
 public class GameConsole
 {
 	const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-	const string Help = "commands: tap NAME, swipe left|right|up|down, key KEYCODE, tilt X, connect icade|moga, disconnect icade|moga, "
+	const string Help = "commands: tap NAME, swipe left|right|up|down, key KEYCODE, tilt X [Y], connect icade|moga [pocket], disconnect icade|moga, "
 		+ "button NAME, app pause|resume, skillz start [SEED], wait SECONDS, screen, quit";
 
 	// Reads commands one a line until quit, Application.Quit or the end of input; echo prints each (for piped input).
@@ -70,12 +70,13 @@ public class GameConsole
 				return 2;
 			case "tilt":
 				Reader(command, "Adventurer");
-				if (Number(arg, out number))
-					Input.SetAcceleration(new Vector3(number, Input.acceleration.y, Input.acceleration.z));
+				float y = Input.acceleration.y;
+				if (Number(arg, out number) && (extra == null || Number(extra, out y)))
+					Input.SetAcceleration(new Vector3(number, y, Input.acceleration.z));
 				return 1;
 			case "connect":
 			case "disconnect":
-				Connect(arg.ToLowerInvariant(), command == "connect");
+				Connect(arg.ToLowerInvariant(), command == "connect", extra);
 				return 1;
 			case "button":
 				Reader(command, "InputManager");
@@ -244,13 +245,14 @@ public class GameConsole
 		return 3;
 	}
 
-	static void Connect(string controller, bool connected)
+	// A Moga is a Pro, or a Pocket when model says so.
+	static void Connect(string controller, bool connected, string model)
 	{
 		if (controller == "icade")
 			F84iCadeManager.Connect(connected);
 		else if (controller != "moga")
-			Console.WriteLine("connect: icade or moga");
-		else if (!Moga_ControllerManager.Connect(connected))
+			Console.WriteLine("connect: icade or moga [pocket]");
+		else if (!Moga_ControllerManager.Connect(connected, !"pocket".Equals(model, StringComparison.OrdinalIgnoreCase)))
 			Console.WriteLine("connect: this scene has no MogaControllerManager");
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for Moga_Input and Moga_ControllerManager (PowerA Moga controller SDK): input read from the engine's Input; a Moga Pro connects when the console says so, its buttons pressed as their KeyCodes.
+// Stand-in for Moga_Input and Moga_ControllerManager (PowerA Moga controller SDK): input read from the engine's Input; a Moga Pro (or Pocket) connects when the console says so, its buttons pressed as their KeyCodes.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -44,10 +44,10 @@ public static class Moga_Input
 		get { return Input.mousePosition; }
 	}
 
-	// The stick's x is the console's tilt (the game reads the stick in place of the accelerometer while a Moga is connected).
+	// The stick's x and y are the console's tilt (the game reads the stick in place of the accelerometer while a Moga is connected).
 	public static float GetAxis(string axisName)
 	{
-		return axisName == "Horizontal" ? Input.acceleration.x : 0f;
+		return axisName == "Horizontal" ? Input.acceleration.x : axisName == "Vertical" ? Input.acceleration.y : 0f;
 	}
 }
 
@@ -58,6 +58,7 @@ public class Moga_ControllerManager : MonoBehaviour
 	public static event Action onMogaControllerDisconnected;
 
 	static bool connected;
+	static bool pro;
 
 	public KeyCode p1ButtonA = KeyCode.JoystickButton0;
 	public KeyCode p1ButtonB = KeyCode.JoystickButton1;
@@ -76,7 +77,7 @@ public class Moga_ControllerManager : MonoBehaviour
 
 	public bool isControllerMogaPro()
 	{
-		return true;
+		return pro;
 	}
 
 	static Moga_ControllerManager Find()
@@ -85,12 +86,13 @@ public class Moga_ControllerManager : MonoBehaviour
 		return manager ? manager.GetComponent<Moga_ControllerManager>() : null;
 	}
 
-	// The stand-in's control surface (console `connect moga` / `disconnect moga`, tests); false when
-	// the scene has no MogaControllerManager.
-	public static bool Connect(bool isConnected)
+	// The stand-in's control surface (console `connect moga [pocket]` / `disconnect moga`, tests): a Pro or a Pocket; false
+	// when the scene has no MogaControllerManager.
+	public static bool Connect(bool isConnected, bool isPro)
 	{
 		if (!Find())
 			return false;
+		pro = isPro;
 		if (connected != isConnected)
 		{
 			connected = isConnected;
