@@ -167,6 +167,7 @@ public class RunTests : EngineTest
 		Assert.Contains("  CurrentDistanceText: " + GameState.Instance.CurrentDistance + " m", results);
 		Assert.Contains("Track: (the run is over)", results);
 		Assert.True(GameState.Instance.LongestRun > longest);
+		Assert.Contains("StartNewGame", Type("connect icade", "button iCadeAState"));
 	}
 
 	[Fact]
@@ -375,6 +376,21 @@ public class RunTests : EngineTest
 		string again = Type("tap PauseButton", "tap NewGameButton", "tap QuitYesButton");
 		Assert.Contains("StartNewGame", again);
 		Assert.InRange(GameState.Instance.CurrentDistance, 0, 2);
+	}
+
+	// A controller's Start pauses the run and resumes it (the iCade's A too): the run's panel keeps its handlers under the pause panel.
+	[Theory]
+	[InlineData("icade", "A")]
+	[InlineData("moga", "Start")]
+	public void AControllersStartPausesTheRunAndResumesIt(string controller, string resume)
+	{
+		Start();
+		string paused = Type("connect " + controller, "button Start", "screen");
+		string resumed = Type("button " + resume, "screen", "disconnect " + controller);
+
+		Assert.Contains("Panel: PausePanel", paused);
+		Assert.Contains("Panel: GameplayPanel", resumed);
+		Assert.Contains("  PauseCountdownText: 3", resumed);
 	}
 
 	[Fact]
