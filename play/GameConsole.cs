@@ -319,10 +319,10 @@ public class GameConsole
 	}
 
 	// The game hides things by moving them 1000 units or more away, or by scaling them to nothing; a panel its manager has
-	// dismissed is out of view though its objects stay active.
+	// dismissed is out of view though its objects stay active, but for the supply drop popup on the Facebook inbox, which hides by its place.
 	static bool InView(Transform t)
 	{
-		for (Transform panel = t; panel.parent != null; panel = panel.parent)
+		for (Transform panel = t; panel.parent != null && !panel.GetComponent<SupplyDropPopup>(); panel = panel.parent)
 		{
 			UIPanelManager manager = panel.parent.GetComponent<UIPanelManager>();
 			if (manager != null && panel.GetComponent<UIPanelBase>() != null && manager.CurrentPanel != panel.GetComponent<UIPanelBase>())

@@ -63,7 +63,9 @@ public static partial class Scenes
 		manager.facebookInvitePanel = Script<FacebookInvitePanel>(panels, "FacebookInvitePanel");
 		Fb.FriendPicker(manager.facebookInvitePanel, "SendInvitesButton", "OnInviteButtonClicked");
 		FacebookStore(panels.Find("FacebookStorePanel"), supplyDrop, thumbnails);
-		PanelsStarted.Add(panels.gameObject, panels.GetComponent<UIPanelManager>(), false, System.Array.ConvertAll(FacebookPanels, name => panels.Find(name).gameObject));
+		// The inbox, which is not deactivated when dismissed, stays active from the load: the store brings in its popup too.
+		panels.Find("FacebookInboxPanel").gameObject.SetActive(true);
+		PanelsStarted.Add(panels.gameObject, panels.GetComponent<UIPanelManager>(), false, System.Array.ConvertAll(System.Array.FindAll(FacebookPanels, name => name != "FacebookInboxPanel"), name => panels.Find(name).gameObject));
 	}
 
 	// The gameplay scene of the Facebook build's data bundle, loaded into the page's scene (its music is there): the run's

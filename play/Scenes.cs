@@ -110,7 +110,8 @@ public static partial class Scenes
 
 	// A UIPanelManager with a child panel of each name (a UIPanel; the part that builds the panel adds its game script).
 	// Each asks to be deactivated when dismissed (its scripts show and hide by OnEnable and OnDisable) but the run's HUD,
-	// whose controller handlers work the pause panel brought in over it.
+	// whose controller handlers work the pause panel brought in over it, and the Facebook inbox, whose supply drop popup
+	// the Facebook store brings in too.
 	static UIPanelManager Panels(string name, string[] panels, bool showFirst)
 	{
 		GameObject manager = Make(name);
@@ -119,7 +120,7 @@ public static partial class Scenes
 			GameObject panel = Make(panels[i]);
 			panel.transform.parent = manager.transform;
 			panel.AddComponent<UIPanel>().index = i;
-			panel.GetComponent<UIPanel>().deactivateAllOnDismiss = panels[i] != "GameplayPanel";
+			panel.GetComponent<UIPanel>().deactivateAllOnDismiss = panels[i] != "GameplayPanel" && panels[i] != "FacebookInboxPanel";
 			panel.SetActive(showFirst && i == 0);
 		}
 		return manager.AddComponent<UIPanelManager>();

@@ -155,6 +155,8 @@ public class FacebookTests : EngineTest, IDisposable
 		Type("tap OkayButton", "tap UtilitiesButton", "tap Hatchet/GrubsBuyButton", "wait 0.2");
 		Assert.Equal(1, GameState.Instance.HatchetCount);
 		Assert.Equal(8, GameState.Instance.GrubCount);
+		Type("tap SpecialsButton", "tap SupplyDrop/GrubsBuyButton", "wait 0.2", "tap StopButton", "wait 5");
+		Assert.StartsWith("You got", SupplyDropPopup.Instance.GetComponent<SupplyDropSlot>().RewardText.Text);
 	}
 
 	[Fact]
