@@ -97,7 +97,9 @@ public static partial class Scenes
 		mainMenu.ComingSoon = Fb.Text(p, "ComingSoon", "Coming soon!").gameObject;
 		MenuParts.LevelSelect(Script<LevelSelectPanel>(panels, "LevelSelectPanel"));
 		MenuParts.Options(Script<OptionsPanel>(panels, "OptionsPanel"), music);
-		FacebookGameOver(Script<FacebookGameOverPanel>(panels, "GameOverPanel"), manager, music);
+		FacebookGameOverPanel gameOver = Script<FacebookGameOverPanel>(panels, "GameOverPanel");
+		gameOver.mainMenuPanel = mainMenu;
+		FacebookGameOver(gameOver, manager, music);
 		FacebookStatsPanel stats = Script<FacebookStatsPanel>(panels, "StatsPanel");
 		stats.uiPanelManager = manager;
 		MenuParts.Texts(stats, stats.transform, MenuParts.StatsTexts);

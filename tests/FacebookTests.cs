@@ -245,5 +245,7 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.True(GameState.Instance.LongestRun > 0);
 		Assert.Equal(GameState.Instance.LongestRun.ToString(), GameServer.Record("100001", "longest_run"));
 		Assert.Equal(GameState.Instance.HighestScore.ToString(), GameServer.Record("100001", "score"));
+		Type("connect icade", "button ButtonA");
+		Assert.True(FacebookManager.Instance.IsRunActive);
 	}
 }

@@ -22,7 +22,7 @@ public class FacebookGameOverPanel : MonoBehaviour
     public GameObject GameCenterButton;
     public GameObject TwitterButton;
     public AudioMenuMusicLoop MenuMusicLoop;
-    public MainMenuPanel mainMenuPanel;
+    public FacebookMainMenuPanel mainMenuPanel;
 
     public static Vector3[] PathPoints;
     public static Vector3[] LocalPathPoints;
