@@ -73,6 +73,9 @@ public static partial class Scenes
 		UIPanelManager manager = Panels("PanelManager", FacebookGamePanels, true);
 		Transform panels = manager.transform;
 		GameObject music = GameObject.FindGameObjectWithTag("AudioListener");
+		Make("InputManager").AddComponent<InputManager>();
+		Make("VungleManager").AddComponent<VungleManager>();
+		KeepRunningOffer();
 		GameWorld world = RunWorld();
 		FacebookGameplayPanel hud = Script<FacebookGameplayPanel>(panels, "GameplayPanel");
 		hud.uiPanelManager = manager;

@@ -66,8 +66,12 @@ public static partial class Scenes
 		pausePanel.QuitTextHeader = Text(pausePanel.QuitPopup.transform, "QuitTextHeader", "");
 		Button(pausePanel.QuitPopup.transform, "QuitYesButton", pausePanel, "OnQuitConfirmed");
 		Button(pausePanel.QuitPopup.transform, "QuitNoButton", pausePanel, "OnQuitCancelled");
+		KeepRunningOffer();
+	}
 
-		// The keep-running offer after a death: a video for another go, or no thanks.
+	// The keep-running offer after a death (both builds'): a video for another go, or no thanks.
+	static void KeepRunningOffer()
+	{
 		VungleManager vungle = GameObject.Find("VungleManager").GetComponent<VungleManager>();
 		vungle.KeepRunningNotification = Node("KeepRunningNotification", vungle.transform);
 		vungle.KeepRunningNotification.transform.localPosition = new Vector3(1000f, 1000f, 1000f);

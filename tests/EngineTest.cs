@@ -11,6 +11,8 @@ public abstract class EngineTest : IDisposable
 	readonly GameConsole console = new GameConsole();
 	// Where a test that reads what the game prints points the console (Console.SetOut).
 	protected readonly StringWriter output = new StringWriter();
+	PlatformPiece swipedAt;
+	int swipedFrame;
 
 	protected EngineTest()
 	{
@@ -28,6 +30,35 @@ public abstract class EngineTest : IDisposable
 		foreach (string command in commands)
 			console.Execute(command);
 		return output.ToString().Substring(from);
+	}
+
+	// Plays on for seconds as a player does: a swipe at each turn once inside its trigger, up or down before a wide obstacle.
+	protected void Drive(float seconds)
+	{
+		for (int frame = 0; frame < seconds * 30f; frame++)
+		{
+			Engine.Frame();
+			PlatformPiece piece = GameWorld.Instance.GetNearestPlatformToPlayer();
+			for (int i = 0; piece != null && i < 3; i++, piece = piece.NextPiece)
+			{
+				if (piece.LeftPiece != null || piece.RightPiece != null)
+				{
+					if (piece.transform.position.z < 10f && (piece != swipedAt || Time.frameCount > swipedFrame + 30))
+					{
+						swipedAt = piece;
+						swipedFrame = Time.frameCount;
+						Type(piece.LeftPiece != null ? "swipe left" : "swipe right");
+					}
+					break;
+				}
+				foreach (BoxCollider box in piece.BoxColliders)
+				{
+					Bounds b = box.bounds;
+					if (box.enabled && b.min.x < -2f && b.max.x > 2f && b.min.z > 0.5f && b.min.z < 4f + 6f * GameWorld.SpeedRatio)
+						Type(b.min.y > 0.9f ? "swipe down" : "swipe up");
+				}
+			}
+		}
 	}
 
 	public void Dispose()

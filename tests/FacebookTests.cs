@@ -216,13 +216,16 @@ public class FacebookTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void ARunShowsTheGearBoxesAndEndsInTheResultsWhichSaveTheProgressToTheServer()
+	public void ARunSteeredPastAFriendsMarkerEndsInTheResultsWhichSaveTheProgressToTheServer()
 	{
 		Boot();
 		Type("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 1");
 		Assert.Equal("GameplayPanel", UIPanelManager.instance.CurrentPanel.name);
 		Assert.True(FacebookManager.Instance.IsRunActive);
 		Assert.True(GameObject.Find("GameplayGearBoxes").activeInHierarchy);
+		Drive(40f);
+		// Jo Chen's marker stands at her longest run
+		Assert.True(GameState.Instance.CurrentDistance > 620);
 		Type("wait 20");
 		Assert.Equal("GameOverPanel", UIPanelManager.instance.CurrentPanel.name);
 		Assert.False(FacebookManager.Instance.IsRunActive);

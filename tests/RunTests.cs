@@ -7,9 +7,6 @@ using Xunit;
 // swipes, taps and waits, as a player would.
 public class RunTests : EngineTest
 {
-	PlatformPiece swipedAt;
-	int swipedFrame;
-
 	// A launch with the tutorial done and these counts saved, then "play now" and the intro (the runner is under control).
 	GameWorld Start(params string[] saved)
 	{
@@ -33,35 +30,6 @@ public class RunTests : EngineTest
 		for (int frame = 0; frame < seconds * 30f && !done(); frame++)
 			Engine.Frame();
 		return done();
-	}
-
-	// Plays on for seconds as a player does: a swipe at each turn once inside its trigger, up or down before a wide obstacle.
-	void Drive(float seconds)
-	{
-		for (int frame = 0; frame < seconds * 30f; frame++)
-		{
-			Engine.Frame();
-			PlatformPiece piece = GameWorld.Instance.GetNearestPlatformToPlayer();
-			for (int i = 0; piece != null && i < 3; i++, piece = piece.NextPiece)
-			{
-				if (piece.LeftPiece != null || piece.RightPiece != null)
-				{
-					if (piece.transform.position.z < 10f && (piece != swipedAt || Time.frameCount > swipedFrame + 30))
-					{
-						swipedAt = piece;
-						swipedFrame = Time.frameCount;
-						Type(piece.LeftPiece != null ? "swipe left" : "swipe right");
-					}
-					break;
-				}
-				foreach (BoxCollider box in piece.BoxColliders)
-				{
-					Bounds b = box.bounds;
-					if (box.enabled && b.min.x < -2f && b.max.x > 2f && b.min.z > 0.5f && b.min.z < 4f + 6f * GameWorld.SpeedRatio)
-						Type(b.min.y > 0.9f ? "swipe down" : "swipe up");
-				}
-			}
-		}
 	}
 
 	// A piece from the environment's pool, placed across the run that far ahead.
