@@ -115,6 +115,8 @@ public static partial class Scenes
 		objectives.GameCenterButton = MenuParts.GameCenterButton(objectives.transform, objectives, "OnGameCenterPressed");
 		Fb.Button(objectives.transform, "Back", objectives, "OnBackPressed");
 		FacebookPause(Script<FacebookPausePanel>(panels, "PausePanel"), manager);
+		StoreScene.GearStore(panels.Find("StorePanel"));
+		StoreScene.MoreCoinsStore(panels.Find("MoreCoinsPanel"));
 		PanelsStarted.Add(panels.gameObject, manager, true, System.Array.ConvertAll(FacebookGamePanels, name => panels.Find(name).gameObject));
 	}
 

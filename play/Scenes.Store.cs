@@ -40,7 +40,7 @@ public static partial class Scenes
 			"Level Up", GameState.SaveKey.CurrentLevel, 50000, 25
 		};
 
-		static StorePanel GearStore(Transform panel)
+		internal static StorePanel GearStore(Transform panel)
 		{
 			StorePanel store = panel.gameObject.AddComponent<StorePanel>();
 			store.CoinText = Label(panel, "Coins", "");
@@ -111,7 +111,7 @@ public static partial class Scenes
 			MoreCoinsItem.PurchaseType.FortumoCoins, "Coins on your phone bill", "BUY", MoreCoinsItem.PurchaseType.FortumoGrubs, "Grubs on your phone bill", "BUY"
 		};
 
-		static MoreCoinsPanel MoreCoinsStore(Transform panel)
+		internal static MoreCoinsPanel MoreCoinsStore(Transform panel)
 		{
 			MoreCoinsPanel more = panel.gameObject.AddComponent<MoreCoinsPanel>();
 			more.CoinText = Label(panel, "Coins", "");

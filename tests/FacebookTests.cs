@@ -156,6 +156,16 @@ public class FacebookTests : EngineTest, IDisposable
 	}
 
 	[Fact]
+	public void LevelSelectsGearAndMoreCoinsOpenTheStoresWhoseBackLeadsToLevelSelect()
+	{
+		Boot();
+		Type("tap CollectButton", "tap NoButton", "tap Play", "tap Gear", "tap MoreCoins");
+		Assert.Equal("MoreCoinsPanel", UIPanelManager.instance.CurrentPanel.name);
+		Type("tap Back", "tap Gear", "tap Back");
+		Assert.Equal("LevelSelectPanel", UIPanelManager.instance.CurrentPanel.name);
+	}
+
+	[Fact]
 	public void PowerUpRowsCostTheirNextLevelAndHiddenItemsAreLeftOut()
 	{
 		Boot();
