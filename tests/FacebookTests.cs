@@ -25,11 +25,13 @@ public class FacebookTests : EngineTest, IDisposable
 	// Each boot starts anew, and leaves nothing to other tests: the game's static events and popup queue are emptied.
 	static void Clear()
 	{
+		// The queue hears its popup removed before the events go (a popup left showing would hold the back key).
+		PopupQueue.popupQueue.Clear();
+		PopupQueue.FireEventPopupRemoved();
 		foreach (Type type in typeof(FacebookManager).Assembly.GetTypes())
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType))
 					f.SetValue(null, null);
-		PopupQueue.popupQueue.Clear();
 		Scenes.SetBuild("facebook", false);
 	}
 
