@@ -53,6 +53,9 @@ public static partial class Scenes
 		manager.flashSalePopup = FacebookFlashSale(thumbnails);
 		manager.creditsScreen = FacebookCredits();
 		manager.friendsDisplay = FacebookFriends();
+		manager.sherpaPopup = MenuParts.Sherpa(null);
+		Fb.Button(manager.sherpaPopup.transform, "CancelButton", manager, "OnCancelSherpaPopupPressed");
+		manager.sherpaPopup.transform.position = new Vector3(10000f, 10000f, 10000f);
 
 		// The supply drop popup hangs under the manager, whose CloseSupplyDrop its slots reach by SendMessageUpwards.
 		GameObject supplyDrop = FacebookSupplyDrop(go.transform, thumbnails);

@@ -257,7 +257,13 @@ public static partial class Scenes
 			Button(p, "GooglePlay", stats, "OnGooglePlayServicesPressed", "Generic.GooglePlay", 1f, -4f).gameObject.AddComponent<DisableIf>().iOS = true;
 			Button(p, "Back", stats, "OnBackPressed", "Generic.Back", -2f, -4f);
 			Text(p, "Title", "MainMenu.Stats", 0f, 4.5f);
-			GameObject popup = Child(p, "SherpaPopup", 0f, 0f, -5f);
+			Button(p, "Sherpa", Sherpa(p), "Show", "Stats.Sherpa", 2f, 1f);
+		}
+
+		// The Sherpa's popup (the stats panel's and the Facebook page's): a hint and the player's level going up.
+		internal static SherpaPopup Sherpa(Transform parent)
+		{
+			GameObject popup = Child(parent, "SherpaPopup", 0f, 0f, -5f);
 			SherpaPopup sherpa = popup.AddComponent<SherpaPopup>();
 			sherpa.Sherpa = Child(popup.transform, "Sherpa");
 			sherpa.Sherpa.AddComponent<MeshRenderer>();
@@ -265,7 +271,7 @@ public static partial class Scenes
 			sherpa.SherpaBackground.AddComponent<MeshRenderer>();
 			sherpa.FactText = Text(popup.transform, "FactText", null, 0f, -1f);
 			sherpa.LevelText = Text(popup.transform, "LevelText", null, 0f, 1f);
-			Button(p, "Sherpa", sherpa, "Show", "Stats.Sherpa", 2f, 1f);
+			return sherpa;
 		}
 
 		// The results screen's menu side: its texts, the hill path its level marker climbs, its buttons and sounds.

@@ -168,6 +168,18 @@ public class FacebookTests : EngineTest, IDisposable
 	}
 
 	[Fact]
+	public void ASherpaBoughtShowsTheLevelGoingUpUntilCancelled()
+	{
+		Boot();
+		Type("tap CollectButton", "tap NoButton", "tap StoreButton", "tap SpecialsButton", "tap Sherpa/GrubsBuyButton", "wait 1");
+		SherpaPopup sherpa = FacebookManager.Instance.sherpaPopup;
+		Assert.Equal(new Vector3(0f, 0f, -50f), sherpa.transform.position);
+		Assert.Equal("2", sherpa.LevelText.Text);
+		Type("tap CancelButton");
+		Assert.Equal(new Vector3(10000f, 10000f, 10000f), sherpa.transform.position);
+	}
+
+	[Fact]
 	public void PowerUpRowsCostTheirNextLevelAndHiddenItemsAreLeftOut()
 	{
 		Boot();

@@ -331,6 +331,7 @@ using UnityEngine;
 			GameState.FACEBOOK = true;
 			GameState.StartNewGame += OnStartNewGame;
 			GameState.GameOver += OnGameEnded;
+			FacebookStorePane.LevelBought += BringInSherpaPopup;
 		
 			ShowGameLoadingPane();
 			
