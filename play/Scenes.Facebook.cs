@@ -120,7 +120,8 @@ public static partial class Scenes
 		FacebookPause(Script<FacebookPausePanel>(panels, "PausePanel"), manager);
 		StoreScene.GearStore(panels.Find("StorePanel"));
 		StoreScene.MoreCoinsStore(panels.Find("MoreCoinsPanel"));
-		PanelsStarted.Add(panels.gameObject, manager, true, System.Array.ConvertAll(FacebookGamePanels, name => panels.Find(name).gameObject));
+		// Level select is not among them: its OnEnable enters the menus, where the daily reward would roll over the profile's.
+		PanelsStarted.Add(panels.gameObject, manager, true, System.Array.ConvertAll(System.Array.FindAll(FacebookGamePanels, name => name != "LevelSelectPanel"), name => panels.Find(name).gameObject));
 	}
 
 	// The results screen: its texts, the hill path its level marker climbs, its buttons.

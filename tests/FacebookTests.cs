@@ -200,7 +200,7 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal("Day2Grubs", GameServer.Record("100001", "todaysReward"));
 		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("DailyRewardsPopup").transform.localPosition);
 		Type("tap CollectButton");
-		Assert.True(GameState.Instance.Coins > 5000 || GameState.Instance.GrubCount > 10);
+		Assert.Equal(new long[] { 5000, 12 }, new long[] { GameState.Instance.Coins, GameState.Instance.GrubCount });
 		StoreItemInfo sale = FacebookManager.Instance.flashSaleItem;
 		Assert.True(sale.isFlashSaleCandidate);
 		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("FlashSalePopup").transform.localPosition);
