@@ -494,6 +494,7 @@ using UnityEngine;
 				GameState.Instance.SetLong(GameState.SaveKey.MostCoins, long.Parse(playerInfo["most_coins"].ToString()));
 				GameState.Instance.SetLong(GameState.SaveKey.TotalDistance, long.Parse(playerInfo["total_distance"].ToString()));
 				GameState.Instance.SetLong(GameState.SaveKey.TotalCoins, long.Parse(playerInfo["total_coins"].ToString()));
+				GameState.Instance.SetLong(GameState.SaveKey.DistanceInCurrentLevel, long.Parse(playerInfo["distance_in_current_level"].ToString()));
 				GameState.Instance.SetGearAtIndex(0, (StoreItem.Gear)int.Parse(playerInfo["current_gear_0"].ToString()));
 				GameState.Instance.SetGearAtIndex(1, (StoreItem.Gear)int.Parse(playerInfo["current_gear_1"].ToString()));
 				GameState.Instance.SetInt(GameState.SaveKey.CurrentGear0, int.Parse(playerInfo["current_gear_0"].ToString()));
