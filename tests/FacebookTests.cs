@@ -149,8 +149,8 @@ public class FacebookTests : EngineTest, IDisposable
 	public void AFacebookCreditsPurchaseIsAnsweredUnsuccessfulAndGrantsNothing()
 	{
 		Boot();
-		Type("tap StoreButton", "tap FacebookCreditsButton", "tap 1,000Coins/CreditsBuyButton", "wait 0.2", "tap Rib/CreditsBuyButton", "wait 0.2");
-		Assert.Equal(new[] { "requestFacebookCoinPurchase(0)", "requestFacebookCoinPurchase(53)" }, pageCalls);
+		Type("tap StoreButton", "tap FacebookCreditsButton", "tap 1,000Coins/CreditsBuyButton", "wait 0.2", "tap 50Grubs/CreditsBuyButton", "wait 0.2", "tap Rib/CreditsBuyButton", "wait 0.2");
+		Assert.Equal(new[] { "requestFacebookCoinPurchase(0)", "requestFacebookCoinPurchase(4)", "requestFacebookCoinPurchase(53)" }, pageCalls);
 		Assert.Equal(5000, GameState.Instance.Coins);
 		Assert.False(GameState.Instance.GetBool(GameState.SaveKey.GearRib));
 		Assert.Equal(0, FacebookManager.Instance.TentativeCoinPurchaseAmount);

@@ -115,7 +115,8 @@ public class FacebookStorePanel : MonoBehaviour
 			UIListItemContainer row = (UIListItemContainer)scrollList.CreateItem(storePane);
 			row.name = item.itemName.Replace(" ", "");
 			row.Data = new Dictionary<string, object> {
-				{"purchaseId", (int)item.saveKey},
+				// A coin or grub pack has no save key: its id is its place in the list
+				{"purchaseId", item.saveKey == GameState.SaveKey.ObjectiveNone ? scrollList.Count - 1 : (int)item.saveKey},
 				{"name", item.itemName},
 				{"status", status},
 				{"cost", cost},
