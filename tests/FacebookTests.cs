@@ -179,6 +179,22 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal(new Vector3(10000f, 10000f, 10000f), sherpa.transform.position);
 	}
 
+	// A new browser, without the local save: the server's profile brings back the flag chosen and the way up the level.
+	[Fact]
+	public void TheFlagChosenAndTheLevelProgressComeBackFromTheServerWithoutTheLocalSave()
+	{
+		Boot();
+		Type("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 20", "tap StoreButton", "tap FlagsButton", "tap ItalyFlag/CoinsBuyButton", "wait 0.2", "tap ItalyFlag/EquipButton", "tap CloseButton", "wait 0.2");
+		long distance = GameState.Instance.DistanceInCurrentLevel;
+		Engine.Reset();
+		File.Delete(Path.Combine(Engine.DataFolder, "PlayerPrefs.txt"));
+		Clear();
+		Boot();
+		Assert.True(distance > 0);
+		Assert.Equal(distance, GameState.Instance.DistanceInCurrentLevel);
+		Assert.Equal(GameState.SaveKey.FlagItaly, GameState.Instance.CurrentFlag);
+	}
+
 	[Fact]
 	public void PowerUpRowsCostTheirNextLevelAndHiddenItemsAreLeftOut()
 	{

@@ -189,6 +189,7 @@ public class FacebookStorePanel : MonoBehaviour
 	{
 		GameObject.Find("FacebookPanelManager").GetComponent<UIPanelManager>().Dismiss();
 		FacebookManager.Instance.HideBlackOverlay();
+		GameState.Instance.WriteSaveDataToMemCard();
 	}
 	
 	// A supply drop bought here spins at once
