@@ -53,6 +53,9 @@ public static partial class Scenes
 		manager.flashSalePopup = FacebookFlashSale(thumbnails);
 		manager.creditsScreen = FacebookCredits();
 		manager.friendsDisplay = FacebookFriends();
+		manager.sherpaPopup = MenuParts.Sherpa(null);
+		Fb.Button(manager.sherpaPopup.transform, "CancelButton", manager, "OnCancelSherpaPopupPressed");
+		manager.sherpaPopup.transform.position = new Vector3(10000f, 10000f, 10000f);
 
 		Transform panels = Panels("FacebookPanelManager", FacebookPanels, false).transform;
 		// The supply drop popup hangs under the inbox panel, whose CloseSupplyDrop its slots reach by SendMessageUpwards.
@@ -75,6 +78,9 @@ public static partial class Scenes
 		UIPanelManager manager = Panels("PanelManager", FacebookGamePanels, true);
 		Transform panels = manager.transform;
 		GameObject music = GameObject.FindGameObjectWithTag("AudioListener");
+		Make("InputManager").AddComponent<InputManager>();
+		Make("VungleManager").AddComponent<VungleManager>();
+		KeepRunningOffer();
 		GameWorld world = RunWorld();
 		FacebookGameplayPanel hud = Script<FacebookGameplayPanel>(panels, "GameplayPanel");
 		hud.uiPanelManager = manager;
@@ -116,7 +122,10 @@ public static partial class Scenes
 		objectives.GameCenterButton = MenuParts.GameCenterButton(objectives.transform, objectives, "OnGameCenterPressed");
 		Fb.Button(objectives.transform, "Back", objectives, "OnBackPressed");
 		FacebookPause(Script<FacebookPausePanel>(panels, "PausePanel"), manager);
-		PanelsStarted.Add(panels.gameObject, manager, true, System.Array.ConvertAll(FacebookGamePanels, name => panels.Find(name).gameObject));
+		StoreScene.GearStore(panels.Find("StorePanel"));
+		StoreScene.MoreCoinsStore(panels.Find("MoreCoinsPanel"));
+		// Level select is not among them: its OnEnable enters the menus, where the daily reward would roll over the profile's.
+		PanelsStarted.Add(panels.gameObject, manager, true, System.Array.ConvertAll(System.Array.FindAll(FacebookGamePanels, name => name != "LevelSelectPanel"), name => panels.Find(name).gameObject));
 	}
 
 	// The results screen: its texts, the hill path its level marker climbs, its buttons.

@@ -27,11 +27,13 @@ public class FacebookTests : EngineTest, IDisposable
 	// Each boot starts anew, and leaves nothing to other tests: the game's static events and popup queue are emptied.
 	static void Clear()
 	{
+		// The queue hears its popup removed before the events go (a popup left showing would hold the back key).
+		PopupQueue.popupQueue.Clear();
+		PopupQueue.FireEventPopupRemoved();
 		foreach (Type type in typeof(FacebookManager).Assembly.GetTypes())
 			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType))
 					f.SetValue(null, null);
-		PopupQueue.popupQueue.Clear();
 		Scenes.SetBuild("facebook", false);
 	}
 
@@ -163,12 +165,50 @@ public class FacebookTests : EngineTest, IDisposable
 	public void AFacebookCreditsPurchaseIsAnsweredUnsuccessfulAndGrantsNothing()
 	{
 		Boot();
-		Type("tap StoreButton", "tap FacebookCreditsButton", "tap 1,000Coins/CreditsBuyButton", "wait 0.2", "tap Rib/CreditsBuyButton", "wait 0.2");
-		Assert.Equal(new[] { "requestFacebookCoinPurchase(0)", "requestFacebookCoinPurchase(53)" }, pageCalls);
+		Type("tap StoreButton", "tap FacebookCreditsButton", "tap 1,000Coins/CreditsBuyButton", "wait 0.2", "tap 50Grubs/CreditsBuyButton", "wait 0.2", "tap Rib/CreditsBuyButton", "wait 0.2");
+		Assert.Equal(new[] { "requestFacebookCoinPurchase(0)", "requestFacebookCoinPurchase(4)", "requestFacebookCoinPurchase(53)" }, pageCalls);
 		Assert.Equal(5000, GameState.Instance.Coins);
 		Assert.False(GameState.Instance.GetBool(GameState.SaveKey.GearRib));
 		Assert.Equal(0, FacebookManager.Instance.TentativeCoinPurchaseAmount);
 		Assert.Equal(GameState.SaveKey.ObjectiveNone, FacebookManager.Instance.TentativeItemToBuy);
+	}
+
+	[Fact]
+	public void LevelSelectsGearAndMoreCoinsOpenTheStoresWhoseBackLeadsToLevelSelect()
+	{
+		Boot();
+		Type("tap CollectButton", "tap NoButton", "tap Play", "tap Gear", "tap MoreCoins");
+		Assert.Equal("MoreCoinsPanel", UIPanelManager.instance.CurrentPanel.name);
+		Type("tap Back", "tap Gear", "tap Back");
+		Assert.Equal("LevelSelectPanel", UIPanelManager.instance.CurrentPanel.name);
+	}
+
+	[Fact]
+	public void ASherpaBoughtShowsTheLevelGoingUpUntilCancelled()
+	{
+		Boot();
+		Type("tap CollectButton", "tap NoButton", "tap StoreButton", "tap SpecialsButton", "tap Sherpa/GrubsBuyButton", "wait 1");
+		SherpaPopup sherpa = FacebookManager.Instance.sherpaPopup;
+		Assert.Equal(new Vector3(0f, 0f, -50f), sherpa.transform.position);
+		Assert.Equal("2", sherpa.LevelText.Text);
+		Type("tap CancelButton");
+		Assert.Equal(new Vector3(10000f, 10000f, 10000f), sherpa.transform.position);
+	}
+
+	// A new browser, without the local save: the server's profile brings back the flag chosen and the way up the level.
+	[Fact]
+	public void TheFlagChosenAndTheLevelProgressComeBackFromTheServerWithoutTheLocalSave()
+	{
+		Boot();
+		Type("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 20", "tap StoreButton", "tap FlagsButton", "tap ItalyFlag/CoinsBuyButton", "wait 0.2", "tap ItalyFlag/EquipButton", "tap CloseButton", "wait 0.2");
+		long distance = GameState.Instance.DistanceInCurrentLevel;
+		Engine.Reset();
+		File.Delete(Path.Combine(Engine.DataFolder, "PlayerPrefs.txt"));
+		Clear();
+		Boot();
+		Assert.True(distance > 0);
+		Assert.Equal(distance, GameState.Instance.DistanceInCurrentLevel);
+		Assert.Equal(GameState.SaveKey.FlagItaly, GameState.Instance.CurrentFlag);
 	}
 
 	[Fact]
@@ -192,7 +232,7 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal("Day2Grubs", GameServer.Record("100001", "todaysReward"));
 		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("DailyRewardsPopup").transform.localPosition);
 		Type("tap CollectButton");
-		Assert.True(GameState.Instance.Coins > 5000 || GameState.Instance.GrubCount > 10);
+		Assert.Equal(new long[] { 5000, 12 }, new long[] { GameState.Instance.Coins, GameState.Instance.GrubCount });
 		StoreItemInfo sale = FacebookManager.Instance.flashSaleItem;
 		Assert.True(sale.isFlashSaleCandidate);
 		Assert.Equal(new Vector3(0f, 0f, -20f), GameObject.Find("FlashSalePopup").transform.localPosition);
@@ -232,13 +272,16 @@ public class FacebookTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void ARunShowsTheGearBoxesAndEndsInTheResultsWhichSaveTheProgressToTheServer()
+	public void ARunSteeredPastAFriendsMarkerEndsInTheResultsWhichSaveTheProgressToTheServer()
 	{
 		Boot();
 		Type("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 1");
 		Assert.Equal("GameplayPanel", UIPanelManager.instance.CurrentPanel.name);
 		Assert.True(FacebookManager.Instance.IsRunActive);
 		Assert.True(GameObject.Find("GameplayGearBoxes").activeInHierarchy);
+		Drive(40f);
+		// Jo Chen's marker stands at her longest run
+		Assert.True(GameState.Instance.CurrentDistance > 620);
 		Type("wait 20");
 		Assert.Equal("GameOverPanel", UIPanelManager.instance.CurrentPanel.name);
 		Assert.False(FacebookManager.Instance.IsRunActive);
