@@ -368,6 +368,7 @@ public class RunTests : EngineTest
 		Assert.Contains("Panel: PausePanel", paused);
 		Assert.Contains("  CurrentDistanceText: " + distance + " m", paused);
 		Assert.Contains("  PauseCountdownText: 3", resumed);
+		Assert.DoesNotContain("MeterLevel1", resumed);
 		Assert.Equal(0f, Time.timeScale);
 		Type("wait 3");
 		Assert.Equal(1f, Time.timeScale);

@@ -653,6 +653,7 @@ public class GameplayPanel : MonoBehaviour
 			);
 			
 			RadialMeterGameObject.SetActiveRecursively(true);
+			UpdateMeterLevelImages();
 			maskAnimationState.normalizedTime = (float)currentStageCoinCount / (float)currentCoinCountPerMeter;
 			
 			for (int i = 0; i < GameSource.Length; i++)
