@@ -230,6 +230,16 @@ public class RunTests : EngineTest
 		Assert.True(piece.BrokenObject.activeSelf);
 	}
 
+	[Fact]
+	public void TheLastSpiritOfAdventureTakesItsIconWithIt()
+	{
+		Start("SpiritOfAdventureCount=1");
+		Assert.Contains("  SoAIcon", Type("screen"));
+		Assert.True(Until(() => GameState.Instance.SpiritOfAdventureCount == 0, 15f));
+
+		Assert.DoesNotContain("  SoAIcon", Type("screen"));
+	}
+
 	[Theory]
 	[InlineData(StoreItem.Gear.HikingBoots, "Trip", Adventurer.MovementState.Running)]
 	[InlineData(StoreItem.Gear.RocketShoes, "Gap", Adventurer.MovementState.Jumping)]

@@ -2563,6 +2563,7 @@ public class Adventurer : MonoBehaviour
         {
             Debug.Log("Starting Spirit of Adventure");
             GameState.Instance.SpiritOfAdventureCount--;
+            FireEventUtilityUpdated(StoreItem.Utility.SpiritOfAdventure);
             ResetWorldAndCharacterBeforeRescue();
             adventurerTransform.parent = null;
             adventurerTransform.position = Vector3.zero;
