@@ -61,7 +61,7 @@ public static partial class Scenes
 			Gamepad(mainMenu, false, "BottomBG/Play", "BottomBG/PlayNow", "BottomBG/Objectives", "BottomBG/Options", "BottomBG/Stats", "BottomBG/Store", "BottomBG/MoreGames");
 			Gamepad(panels.Find("LevelSelectPanel"), false, "Play", "Gear", "Back");
 			Gamepad(panels.Find("OptionsPanel"), true);
-			Gamepad(panels.Find("StatsPanel"), false, "Sherpa", "GooglePlay", "Back");
+			Gamepad(panels.Find("StatsPanel"), false, "GooglePlay", "Back");
 			Gamepad(objectives.transform, false, "GooglePlay", "Back");
 			Gamepad(earned.transform, false, "Next");
 			Gamepad(panels.Find("GameOverPanel"), false, "Back", "FreeCoins", "Store", "Tweet");
@@ -239,7 +239,7 @@ public static partial class Scenes
 		}
 
 		// Stats: the lifetime figures with their captions, the level marker on the hill, the Game Center and Google Play
-		// buttons, and the Sherpa, whose hint popup shows the player's level going up.
+		// buttons.
 		static void Stats(StatsPanel stats)
 		{
 			Transform p = stats.transform;
@@ -257,15 +257,6 @@ public static partial class Scenes
 			Button(p, "GooglePlay", stats, "OnGooglePlayServicesPressed", "Generic.GooglePlay", 1f, -4f).gameObject.AddComponent<DisableIf>().iOS = true;
 			Button(p, "Back", stats, "OnBackPressed", "Generic.Back", -2f, -4f);
 			Text(p, "Title", "MainMenu.Stats", 0f, 4.5f);
-			GameObject popup = Child(p, "SherpaPopup", 0f, 0f, -5f);
-			SherpaPopup sherpa = popup.AddComponent<SherpaPopup>();
-			sherpa.Sherpa = Child(popup.transform, "Sherpa");
-			sherpa.Sherpa.AddComponent<MeshRenderer>();
-			sherpa.SherpaBackground = Child(popup.transform, "SherpaBackground");
-			sherpa.SherpaBackground.AddComponent<MeshRenderer>();
-			sherpa.FactText = Text(popup.transform, "FactText", null, 0f, -1f);
-			sherpa.LevelText = Text(popup.transform, "LevelText", null, 0f, 1f);
-			Button(p, "Sherpa", sherpa, "Show", "Stats.Sherpa", 2f, 1f);
 		}
 
 		// The results screen's menu side: its texts, the hill path its level marker climbs, its buttons and sounds.

@@ -291,19 +291,6 @@ public class MenusTests : EngineTest
 	}
 
 	[Fact]
-	public void TheSherpaShowsAHintAndTheLevelGoingUp()
-	{
-		Save("CurrentLevel", 4);
-		string shown = Start("tap Stats", "tap Sherpa");
-		string[] screens = { null, Type("screen"), Type("wait 1", "screen") };
-
-		Assert.Contains("  LevelText: 3", screens[1]);
-		Assert.Contains("  LevelText: 4", screens[2]);
-		Assert.Matches("  FactText: [A-Z][^.]+[.!]", screens[2]);
-		Assert.DoesNotContain("Sherpa.Hint", screens[2]);
-	}
-
-	[Fact]
 	public void LabelsAreLocalizedAndFollowTheLanguage()
 	{
 		string shown = Start("screen");
