@@ -36,8 +36,7 @@ public static partial class Scenes
 			"Hatchet", GameState.SaveKey.HatchetCount, 1000, 1, "Hercules", GameState.SaveKey.HerculesCount, 2500, 2,
 			"Spirit of Adventure", GameState.SaveKey.SpiritOfAdventureCount, 2000, 2, "Rescue Chopper", GameState.SaveKey.ResurrectCount, 1500, 1,
 			"Super Chopper", GameState.SaveKey.SuperChopperCount, 5000, 4, "Head Start", GameState.SaveKey.HeadStartCount, 2000, 2,
-			"Super Head Start", GameState.SaveKey.SuperHeadStartCount, 5000, 4, "Supply Drop", GameState.SaveKey.SupplyDropsBought, 7500, 5,
-			"Level Up", GameState.SaveKey.CurrentLevel, 50000, 25
+			"Super Head Start", GameState.SaveKey.SuperHeadStartCount, 5000, 4, "Supply Drop", GameState.SaveKey.SupplyDropsBought, 7500, 5
 		};
 
 		static StorePanel GearStore(Transform panel)
@@ -56,7 +55,7 @@ public static partial class Scenes
 			for (int i = 0; i < StoreExtras.Length; i += 4)
 			{
 				GameState.SaveKey key = (GameState.SaveKey)StoreExtras[i + 1];
-				StoreItem.ItemType type = key >= GameState.SaveKey.MegaCoinLevel && key <= GameState.SaveKey.CoinValueLevel ? StoreItem.ItemType.PowerUp : key == GameState.SaveKey.SupplyDropsBought ? StoreItem.ItemType.SupplyDrop : key == GameState.SaveKey.CurrentLevel ? StoreItem.ItemType.LevelUp : StoreItem.ItemType.Utility;
+				StoreItem.ItemType type = key >= GameState.SaveKey.MegaCoinLevel && key <= GameState.SaveKey.CoinValueLevel ? StoreItem.ItemType.PowerUp : key == GameState.SaveKey.SupplyDropsBought ? StoreItem.ItemType.SupplyDrop : StoreItem.ItemType.Utility;
 				rows.Add(StoreRow(store.ScrollList, (string)StoreExtras[i], type, key, (int)StoreExtras[i + 2], (int)StoreExtras[i + 3]));
 			}
 			store.ScrollList.sceneItems = rows.ToArray();

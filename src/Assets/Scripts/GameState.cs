@@ -42,7 +42,6 @@ public class GameState : MonoBehaviour
 	}
 	
 	public const int ObjectiveCount = 32;
-	public const int MaxLevel = 75;
 	private const double RibMinigameWaitHours = 24.0;
 	
 	// Build flags, set by the start

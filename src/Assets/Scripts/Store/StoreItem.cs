@@ -92,7 +92,6 @@ public class StoreItem : MonoBehaviour
 			case ItemType.PowerUp:
 				return GameState.Instance.GetInt(SaveKey) >= MeterCosts.Length - 1;
 			case ItemType.Utility:
-			case ItemType.LevelUp:
 			case ItemType.SupplyDrop:
 			case ItemType.Coins:
 			case ItemType.Grubs:
@@ -173,7 +172,7 @@ public class StoreItem : MonoBehaviour
 	{
 		GameState gameState = GameState.Instance;
 		bool boughtWithMoney = Type == ItemType.Coins || Type == ItemType.Grubs || Type == ItemType.FBCreditItemPurchase || Type == ItemType.FBCreditGearPurchase;
-		if(isOwned || (!useCoins && GrubCost <= 0) || (Type == ItemType.LevelUp && gameState.CurrentLevel >= GameState.MaxLevel))
+		if(isOwned || (!useCoins && GrubCost <= 0))
 		{
 			return false;
 		}
@@ -205,9 +204,6 @@ public class StoreItem : MonoBehaviour
 			{
 				gameState.SetIsObjectiveEarned(GameState.SaveKey.Consumables1, true);
 			}
-			break;
-		case ItemType.LevelUp:
-			gameState.CurrentLevel++;
 			break;
 		case ItemType.SupplyDrop:
 			gameState.SetInt(GameState.SaveKey.SupplyDropsBought, gameState.GetInt(GameState.SaveKey.SupplyDropsBought) + 1);
