@@ -138,8 +138,7 @@ public class GameConsole
 		return false;
 	}
 
-	// A native dialog's answer, else the active button of that name (the current panel's first), else the method of that
-	// name on the current panel's scripts or the first active script that has it, called as a button calls it.
+	// A native dialog's answer, else the active button of that name (the current panel's first).
 	static void Tap(string name)
 	{
 		if (NativeDialog.Answer(name))
@@ -161,22 +160,7 @@ public class GameConsole
 				Console.WriteLine("tap: button " + name + " is disabled (or the UI input is locked)");
 			return;
 		}
-		MonoBehaviour script = null;
-		foreach (UIPanelBase panel in CurrentPanels())
-			foreach (MonoBehaviour mb in panel.GetComponents<MonoBehaviour>())
-				if (script == null && Has(mb, name))
-					script = mb;
-		foreach (GameObject go in Engine.Objects)
-			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-				if (script == null && go.activeInHierarchy && mb.enabled && Has(mb, name))
-					script = mb;
-		if (script == null)
-		{
-			Console.WriteLine("tap: no dialog answer, active button or script method named '" + name + "'");
-			return;
-		}
-		Console.WriteLine("tap: " + script.GetType().Name + "." + name + "() on " + script.name);
-		script.Invoke(name, 0f);
+		Console.WriteLine("tap: no dialog answer or active button named '" + name + "'");
 	}
 
 	// The finger is where the button is: on the UI camera (the active orthographic camera drawn last).
@@ -195,15 +179,6 @@ public class GameConsole
 		for (Transform t = go.transform.parent; t != null; t = t.parent)
 			if (t.name == ancestor)
 				return true;
-		return false;
-	}
-
-	static bool Has(MonoBehaviour mb, string method)
-	{
-		for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-			foreach (MethodInfo m in t.GetMethods(Members | BindingFlags.DeclaredOnly))
-				if (m.Name == method && m.GetParameters().Length == 0)
-					return true;
 		return false;
 	}
 

@@ -263,7 +263,7 @@ public class MenusTests : EngineTest
 
 			Assert.Equal(1000L, GameState.Instance.Coins);
 			Assert.Contains("OpenURL: http://www.facebook.com/ExampleRunnerGame", shown);
-			Assert.Contains("tap: no dialog answer, active button or script method named 'LikeSurvivalRun'", shown);
+			Assert.Contains("tap: no dialog answer or active button named 'LikeSurvivalRun'", shown);
 			Assert.DoesNotContain("FreeCoinsTitle", shown);
 			Assert.Contains("  Coins: 1,000", shown);
 		}

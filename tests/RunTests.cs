@@ -18,7 +18,7 @@ public class RunTests : EngineTest
 			PlayerPrefs.SetInt(count.Split('=')[0], int.Parse(count.Split('=')[1]));
 		Console.SetOut(output);
 		Engine.LoadScene(Scenes.Game);
-		Type("wait 1", "tap OnPlayNowPressed", "wait 4.5");
+		Type("wait 1", "tap PlayNow", "wait 4.5");
 		return GameWorld.Instance;
 	}
 
@@ -107,7 +107,7 @@ public class RunTests : EngineTest
 	{
 		Console.SetOut(output);
 		Engine.LoadScene(Scenes.Game);
-		string first = Type("wait 1", "tap OnPlayNowPressed", "wait 4", "screen");
+		string first = Type("wait 1", "tap PlayNow", "wait 4", "screen");
 
 		Assert.Contains("  Tutorial0: Swipe left or right to turn", first);
 		Assert.True(GameState.Instance.IsTutorialActive);

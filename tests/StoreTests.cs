@@ -39,7 +39,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void GearIsBoughtWithCoinsAndEquippedAndTooDearCharactersBringInMoreCoins()
 	{
 		Load(12000, 3);
-		string shown = Type("tap OnStorePressed", "tap HikingBoots.Coins", "tap Amelia.Grubs", "tap Store", "screen");
+		string shown = Type("tap Store", "tap HikingBoots.Coins", "tap Amelia.Grubs", "tap Store", "screen");
 		Assert.Equal(2000, GameState.Instance.Coins);
 		Assert.Equal(StoreItem.Gear.HikingBoots, GameState.Instance.GetGearAtIndex(0));
 		Assert.Contains("Panel: MoreCoinsPanel", shown);
@@ -56,7 +56,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void APackFailsUnpaidAndOnlyACompletedPurchaseGrantsItsCoins()
 	{
 		Load(0, 0);
-		string shown = Type("tap OnStorePressed", "tap MoreCoins", "wait 0.1", "tap CoinPack1.Buy", "wait 0.1");
+		string shown = Type("tap Store", "tap MoreCoins", "wait 0.1", "tap CoinPack1.Buy", "wait 0.1");
 		Assert.Contains("purchase of com.f84games.survivalrun.newcoinpack1 failed: not paid", shown);
 		Assert.Equal(0, GameState.Instance.Coins);
 		GoogleIAB.TestCompletePurchase("com.f84games.survivalrun.newcoinpack1");
@@ -68,12 +68,12 @@ public class StoreTests : EngineTest, IDisposable
 	public void EachFacebookLikeRowGrantsItsCoinsOnceAndAWatchedVideoAGrub()
 	{
 		Load(0, 0);
-		string shown = Type("tap OnStorePressed", "screen", "tap MoreCoins", "wait 0.1", "tap LikeSurvivalRun.Buy", "tap LikeSurvivalRun.Buy",
+		string shown = Type("tap Store", "screen", "tap MoreCoins", "wait 0.1", "tap LikeSurvivalRun.Buy", "tap LikeSurvivalRun.Buy",
 			"tap VungleVideoGrubs.Buy", "tap Store", "screen");
 		Assert.Equal(500, GameState.Instance.Coins);
 		Assert.Equal(1, GameState.Instance.GrubCount);
 		Assert.Contains("OpenURL: http://game-page.example/", shown);
-		Assert.Contains("no dialog answer, active button or script method named 'LikeSurvivalRun.Buy'", shown);
+		Assert.Contains("no dialog answer or active button named 'LikeSurvivalRun.Buy'", shown);
 		Assert.Contains("  MoreCoins.Badge: 3", shown);
 		Assert.Contains("  MoreCoins.Badge: 2", shown);
 	}
@@ -82,7 +82,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void TheOtherBuildsPayThroughTheirBillingAndOnlyACompletedPaymentCredits()
 	{
 		Load(0, 0, "fortumo");
-		string shown = Type("tap OnStorePressed", "tap MoreCoins", "tap FortumoCoins.Buy", "wait 0.1", "screen");
+		string shown = Type("tap Store", "tap MoreCoins", "tap FortumoCoins.Buy", "wait 0.1", "screen");
 		Assert.Contains("[Fortumo] payment for YOUR_COIN_PACK_SERVICE_ID failed: not billed", shown);
 		Assert.DoesNotContain("CoinPack0.Buy", shown);
 		FortumoPay.Fortumo.TestCompletePayment("YOUR_COIN_PACK_SERVICE_ID", "5000");
@@ -90,13 +90,13 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Equal(5000, GameState.Instance.Coins);
 
 		Load(0, 0, "nook");
-		shown = Type("tap OnStorePressed", "tap MoreCoins", "tap Cloner0.Buy", "wait 0.1", "screen");
+		shown = Type("tap Store", "tap MoreCoins", "tap Cloner0.Buy", "wait 0.1", "screen");
 		Assert.Contains("[Fortumo] payment for COIN CLONER failed: not billed", shown);
 		Assert.DoesNotContain("FortumoCoins.Buy", shown);
 		Assert.False(GameState.Instance.CoinCounterfeit);
 
 		Load(0, 0, "amazon");
-		shown = Type("tap OnStorePressed", "tap MoreCoins", "wait 0.1", "tap CoinPack0.Buy", "wait 0.1");
+		shown = Type("tap Store", "tap MoreCoins", "wait 0.1", "tap CoinPack0.Buy", "wait 0.1");
 		Assert.Contains("[Amazon IAP] purchase of com.f84games.survivalrun.newcoinpack0 failed: not paid", shown);
 		AmazonIAP.TestCompletePurchase("com.f84games.survivalrun.newcoinpack0");
 		Assert.Equal(10000, GameState.Instance.Coins);
@@ -106,7 +106,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void GamepadFocusMovesThroughTheMoreCoinsRowsAndConfirmsOne()
 	{
 		Load(0, 0);
-		string shown = Type("tap OnStorePressed", "tap MoreCoins", "connect icade", "button Down", "button Down", "button Down", "button Up", "button A");
+		string shown = Type("tap Store", "tap MoreCoins", "connect icade", "button Down", "button Down", "button Down", "button Up", "button A");
 		Assert.Contains("Gamepad: LikeSurvivalRun (LikeSurvivalRun.Buy)\n", shown.Replace("\r", ""));
 		Assert.Contains("Gamepad: VungleVideoGrubs", shown);
 		Assert.Equal(500, GameState.Instance.Coins);
@@ -189,7 +189,7 @@ public class StoreTests : EngineTest, IDisposable
 		Transform slot = UIPanelManager.instance.transform.Find("StorePanel/SupplyDropPopup/Slot1");
 		foreach (SupplyDropSlotItem item in slot.GetComponentsInChildren<SupplyDropSlotItem>(true))
 			item.currencyAmount = item.name == "Coins1" ? 1 : 1000000;
-		string shown = Type("tap OnStorePressed", "tap SupplyDrop.Coins", "wait 1", "tap SupplyDrop.Stop", "wait 2", "screen");
+		string shown = Type("tap Store", "tap SupplyDrop.Coins", "wait 1", "tap SupplyDrop.Stop", "wait 2", "screen");
 		Assert.Equal(1, GameState.Instance.Coins);
 		Assert.Equal(1, GameState.Instance.GetInt(GameState.SaveKey.SupplyDropsBought));
 		Assert.Contains("  SupplyDrop.Reward1: You got 1 coins!", shown);
@@ -201,7 +201,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void GamepadFocusMovesAlongAStoreRowAndBuysWithTheCurrencyItHolds()
 	{
 		Load(0, 20);
-		string shown = Type("tap OnStorePressed", "connect icade", "button Down", "button Down", "button Right", "button A", "button Down");
+		string shown = Type("tap Store", "connect icade", "button Down", "button Down", "button Right", "button A", "button Down");
 		Assert.Contains("Gamepad: Amelia (Amelia.Grubs)", shown);
 		Assert.True(GameState.Instance.GetBool(GameState.SaveKey.Character1));
 		Assert.Equal(10, GameState.Instance.GrubCount);
