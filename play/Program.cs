@@ -6,11 +6,12 @@ using UnityEngine;
 // The start: builds a build's scene and plays it on typed commands (GameConsole).
 public static class Program
 {
-	const string Usage = "usage: dotnet run --project play [-- [--facebook] [--build nook|amazon|fortumo|ouya] [--platform Android|IPhonePlayer] [--data FOLDER]]";
+	const string Usage = "usage: dotnet run --project play [-- [--facebook] [--build nook|amazon|fortumo|ouya] [--platform Android|IPhonePlayer] [--latest-version VERSION] [--data FOLDER]]";
 
 	public static int Main(string[] args)
 	{
 		bool facebook = false;
+		string latest = "1.4";
 		for (int i = 0; i < args.Length; i++)
 		{
 			string value = i + 1 < args.Length ? args[i + 1] : "";
@@ -22,6 +23,11 @@ public static class Program
 			else if (args[i] == "--platform" && Enum.TryParse(value, true, out platform) && !char.IsDigit(value[0]))
 			{
 				Application.platform = platform;
+				i++;
+			}
+			else if (args[i] == "--latest-version" && value.Length > 0)
+			{
+				latest = value;
 				i++;
 			}
 			else if (args[i] == "--data" && value.Length > 0)
@@ -36,6 +42,7 @@ public static class Program
 			}
 		}
 		Scenes.SetBuild("facebook", facebook);
+		Engine.Hosts["updates.example"] = VersionServer.Start(latest);
 		if (facebook)
 			FacebookPage.Open(Scenes.FacebookPlayer);
 		Engine.LoadScene(facebook ? (Action)Scenes.Facebook : Scenes.Game);

@@ -79,15 +79,16 @@ public class MenusTests : EngineTest
 	}
 
 	[Fact]
-	public void EveryTenthStartChecksTheVersionWhichFailsOfflineAndShowsNothing()
+	public void EveryTenthStartChecksTheVersionAndANewerOneBringsTheUpdateNote()
 	{
+		Engine.Hosts["updates.example"] = VersionServer.Start("1.5");
 		Save("AppStarts", 8);
 		Assert.DoesNotContain("checking version", Start());
 		string shown = Start("wait 1", "screen");
 
 		Assert.Contains("checking version", shown);
-		Assert.Contains("Error trying to get version num", shown);
-		Assert.DoesNotContain("Popup: OkayButtonDialog", shown);
+		Assert.Contains("Popup: OkayButtonDialog", shown);
+		Assert.Contains("  Heading: Update Available", shown);
 	}
 
 	[Fact]

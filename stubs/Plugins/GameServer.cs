@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -20,7 +21,6 @@ public static class GameServer
 	const int CountedPurchases = 12;
 	static readonly object gate = new object();
 	static readonly HashSet<string> nonces = new HashSet<string>();
-	static HttpListener listener;
 	static Hashtable data;
 	static string url;
 
@@ -38,22 +38,28 @@ public static class GameServer
 	{
 		lock (gate)
 		{
-			if (listener == null)
-			{
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-				probe.Stop();
-				listener = new HttpListener();
-				listener.Prefixes.Add(url);
-				listener.Start();
-				new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
-			}
+			if (url == null)
+				url = Listen("GameServer", (path, query) => { lock (gate) return Answer(path, query); });
 			return url + "game/";
 		}
 	}
 
-	static void Serve()
+	// An HTTP server on 127.0.0.1 (a free port) on a thread of its own, answering each GET with answer's bytes for its path
+	// and query (null: 404); returns its URL. The version server's stand-in is one too.
+	public static string Listen(string name, Func<string, NameValueCollection, byte[]> answer)
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string at = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add(at);
+		listener.Start();
+		new Thread(() => Serve(listener, answer)) { IsBackground = true, Name = name }.Start();
+		return at;
+	}
+
+	static void Serve(HttpListener listener, Func<string, NameValueCollection, byte[]> answer)
 	{
 		while (true)
 		{
@@ -61,8 +67,7 @@ public static class GameServer
 			byte[] body;
 			try
 			{
-				lock (gate)
-					body = Answer(context.Request.Url.AbsolutePath, context.Request.QueryString);
+				body = answer(context.Request.Url.AbsolutePath, context.Request.QueryString);
 			}
 			catch (Exception e)
 			{
@@ -122,7 +127,7 @@ public static class GameServer
 		get { return DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); }
 	}
 
-	static byte[] Answer(string path, System.Collections.Specialized.NameValueCollection query)
+	static byte[] Answer(string path, NameValueCollection query)
 	{
 		if (path.StartsWith("/bin/"))
 		{

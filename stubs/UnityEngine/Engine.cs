@@ -36,6 +36,8 @@ namespace UnityEngine
 		public static string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".survivalrun");
 		// Relative WWW URLs ("../php/x.php") resolve against it.
 		public static string BaseUrl;
+		// Hosts the code names that a stand-in answers on this machine (e.g. the version server): host -> its URL here.
+		public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>();
 		// The Facebook page stand-in hooks Application.ExternalCall here.
 		public static Action<string, object[]> OnExternalCall;
 		// Statics of other stand-ins that must be cleared between tests subscribe.

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.WWW (Unity engine): real HTTP GETs, but only to this machine (127.0.0.1/localhost); other hosts fail as offline.
+// Stand-in for UnityEngine.WWW (Unity engine): real HTTP GETs, but only to this machine (127.0.0.1/localhost, or a host
+// Engine.Hosts points there); other hosts fail as offline.
 using System;
 using System.Net.Http;
 using System.Text;
@@ -20,6 +21,9 @@ namespace UnityEngine
 			Uri uri;
 			if (!Uri.TryCreate(url, UriKind.Absolute, out uri) && !string.IsNullOrEmpty(Engine.BaseUrl))
 				Uri.TryCreate(new Uri(Engine.BaseUrl), url, out uri);
+			string local;
+			if (uri != null && Engine.Hosts.TryGetValue(uri.Host, out local))
+				uri = new Uri(new Uri(local), uri.PathAndQuery);
 			if (uri == null || (uri.Scheme != "http" && uri.Scheme != "https"))
 				request = Task.FromResult(Tuple.Create(new byte[0], "Could not resolve host: " + url));
 			else if (uri.Host != "127.0.0.1" && uri.Host != "localhost")
