@@ -6,7 +6,7 @@ using UnityEngine;
 // The start: builds a build's scene and plays it on typed commands (GameConsole).
 public static class Program
 {
-	const string Usage = "usage: dotnet run --project play [-- [--facebook] [--build nook|amazon|fortumo|ouya] [--platform Android|IPhonePlayer] [--latest-version VERSION] [--data FOLDER]]";
+	const string Usage = "usage: dotnet run --project play [-- [--facebook] [--build nook|amazon|fortumo|ouya] [--platform Android|IPhonePlayer] [--language English|French|...] [--latest-version VERSION] [--data FOLDER]]";
 
 	public static int Main(string[] args)
 	{
@@ -16,6 +16,7 @@ public static class Program
 		{
 			string value = i + 1 < args.Length ? args[i + 1] : "";
 			RuntimePlatform platform;
+			SystemLanguage language;
 			if (args[i] == "--facebook")
 				facebook = true;
 			else if (args[i] == "--build" && value != "facebook" && Scenes.SetBuild(value.ToLowerInvariant(), true))
@@ -23,6 +24,11 @@ public static class Program
 			else if (args[i] == "--platform" && Enum.TryParse(value, true, out platform) && !char.IsDigit(value[0]))
 			{
 				Application.platform = platform;
+				i++;
+			}
+			else if (args[i] == "--language" && Enum.TryParse(value, true, out language) && !char.IsDigit(value[0]))
+			{
+				Application.systemLanguage = language;
 				i++;
 			}
 			else if (args[i] == "--latest-version" && value.Length > 0)

@@ -84,7 +84,9 @@ public static partial class Scenes
 		mainMenu.TopBG = MenuParts.Child(p, "TopBG", 0f, 3f);
 		mainMenu.BottomBG = MenuParts.Child(p, "BottomBG", 0f, -3f);
 		mainMenu.LogoGameObject = MenuParts.Child(p, "Logo", 0f, 3f);
-		Fb.Text(mainMenu.LogoGameObject.transform, "Title").gameObject.AddComponent<SpriteTextLocalization>().key = "MainMenu.Title";
+		SpriteText title = Fb.Text(mainMenu.LogoGameObject.transform, "Title");
+		title.gameObject.AddComponent<SpriteTextLocalization>().key = "MainMenu.Title";
+		Localized(mainMenu.LogoGameObject, title);
 		mainMenu.ZennoroGameObject = MenuParts.Child(p, "Zennoro", 1f, 0f);
 		mainMenu.BearGameObject = MenuParts.Child(p, "Bear", -1f, 0f);
 		string[] buttons = { "Play", "OnPlayPressed", "PlayNow", "OnPlayNowPressed", "Objectives", "OnAchievementsPressed", "Options", "OnOptionsPressed",

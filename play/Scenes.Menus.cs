@@ -82,7 +82,7 @@ public static partial class Scenes
 				bg.AddComponent<ClampSpriteHorizontal>();
 			}
 			menu.LogoGameObject = Child(p, "Logo", 0f, 3f);
-			Text(menu.LogoGameObject.transform, "Title", "MainMenu.Title");
+			SpriteText title = Text(menu.LogoGameObject.transform, "Title", "MainMenu.Title");
 			menu.ZennoroGameObject = Child(p, "Zennoro", 1f, 0f);
 			menu.BearGameObject = Child(p, "Bear", -1f, 0f);
 			foreach (GameObject go in new[] { menu.LogoGameObject, menu.ZennoroGameObject, menu.BearGameObject })
@@ -92,6 +92,7 @@ public static partial class Scenes
 				"Stats", "OnStatsPressed", "Store", "OnStorePressed", "MoreGames", "OnMoreGamesPressed" };
 			for (int i = 0; i < buttons.Length; i += 2)
 				Button(menu.BottomBG.transform, buttons[i], menu, buttons[i + 1], "MainMenu." + buttons[i], 0f, 1f - i * 0.25f);
+			Localized(menu.LogoGameObject, new List<SpriteText>(menu.BottomBG.GetComponentsInChildren<SpriteText>()) { title }.ToArray());
 			menu.MoreGames = p.Find("BottomBG/MoreGames").gameObject;
 			menu.MoreGames.AddComponent<DisableIf>().Nook = true;
 			MoveIf move = p.Find("BottomBG/Store").gameObject.AddComponent<MoveIf>();

@@ -83,7 +83,39 @@ public static partial class Scenes
 		manager.TagSets = new[] { "Set1" };
 		manager.Clips = new[] { new ManagedAudioClip(Clip("RunMusic1", 90f), "Set1", 2), new ManagedAudioClip(Clip("RunMusic2", 90f), "Set1", 1) };
 		music.AddComponent<AudioMenuMusicLoop>();
+		Localizer();
 		return music;
+	}
+
+	// The art drawn in another language (blank placeholders): the French title font (its definition and material) for the
+	// labels drawn with the title font, and the French logo. Made before the title screen, so that it is awake when they are.
+	static void Localizer()
+	{
+		ObjectLocalizer localizer = Make("ObjectLocalizer").AddComponent<ObjectLocalizer>();
+		TextAsset french = new TextAsset { name = "TitleFontFrench" };
+		localizer.fontPairs = new[] { new ObjectLocalizer.FontPair { language = "French", key = Art("TitleFont"), fontValue = french, materialValue = Art("TitleFontFrench") } };
+		localizer.materialPairs = new[] { new ObjectLocalizer.MaterialPair { language = "French", key = "Logo", value = Art("LogoFrench") } };
+	}
+
+	// The title screen's logo (art with words on it, which a MaterialLocalizer swaps) and the labels drawn with the title font
+	// (which a FontLocalizer swaps for the language's font).
+	static void Localized(GameObject logo, params SpriteText[] labels)
+	{
+		logo.AddComponent<MeshRenderer>().sharedMaterial = Art("Logo");
+		logo.AddComponent<MaterialLocalizer>().key = "Logo";
+		Material font = GameObject.Find("ObjectLocalizer").GetComponent<ObjectLocalizer>().fontPairs[0].key;
+		foreach (SpriteText label in labels)
+		{
+			label.gameObject.AddComponent<MeshRenderer>().sharedMaterial = font;
+			label.gameObject.AddComponent<FontLocalizer>().key = font;
+		}
+	}
+
+	static Material Art(string name)
+	{
+		Material material = new Material(Shader.Find("Unlit/Transparent"));
+		material.name = name;
+		return material;
 	}
 
 	// A menu panel's MusicSources: the music object's two sources, then room for the Music Player's.

@@ -6,6 +6,9 @@ using Xunit;
 // The phone build's menus, played from the start through the console (each Start is a fresh launch on the same data).
 public class MenusTests : EngineTest
 {
+	// The device's language at the next launch.
+	SystemLanguage language = SystemLanguage.English;
+
 	string Start(params string[] commands)
 	{
 		return Start(RuntimePlatform.Android, commands);
@@ -16,6 +19,7 @@ public class MenusTests : EngineTest
 	{
 		Engine.Reset();
 		Application.platform = platform;
+		Application.systemLanguage = language;
 		int from = output.GetStringBuilder().Length;
 		Console.SetOut(output);
 		Engine.LoadScene(Scenes.Game);
@@ -292,16 +296,19 @@ public class MenusTests : EngineTest
 	}
 
 	[Fact]
-	public void LabelsAreLocalizedAndFollowTheLanguage()
+	public void TheGameStartsInTheDevicesLanguageWithItsFontAndLogo()
 	{
 		string shown = Start("screen");
-		Localization.instance.currentLanguage = "French";
-		string french = Type("screen");
+		language = SystemLanguage.French;
+		string french = Start("screen");
+		Transform menu = UIPanelManager.instance.transform.Find("MainMenuPanel");
 
 		Assert.DoesNotContain("MainMenu.", shown);
 		Assert.Contains("  OptionsLabel: OPTIONS", shown);
 		Assert.Contains("  PlayLabel: JOUER", french);
 		Assert.Contains("  StoreLabel: BOUTIQUE", french);
+		Assert.Equal("TitleFontFrench", menu.Find("BottomBG/Play/PlayLabel").renderer.sharedMaterial.name);
+		Assert.Equal("LogoFrench", menu.Find("Logo").renderer.sharedMaterial.name);
 	}
 
 	[Fact]

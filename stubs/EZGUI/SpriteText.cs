@@ -8,7 +8,6 @@ public class SpriteText : MonoBehaviour
 	public float maxWidth;
 
 	TextAsset font;
-	Material fontMaterial;
 
 	public string Text
 	{
@@ -43,6 +42,6 @@ public class SpriteText : MonoBehaviour
 	public void SetFont(TextAsset newFont, Material fontMat)
 	{
 		font = newFont;
-		fontMaterial = fontMat;
+		renderer.sharedMaterial = fontMat;
 	}
 }

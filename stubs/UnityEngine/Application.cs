@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Application (Unity engine): platform is a setting; URLs, page calls and Quit are printed.
+// Stand-in for UnityEngine.Application (Unity engine): platform and the device's language are settings; URLs, page calls and
+// Quit are printed.
 using System;
 using System.Linq;
 
@@ -6,13 +7,14 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		// The stand-in's control surface: the start sets the platform; the console reads quitRequested.
+		// The stand-in's control surface: the start sets the platform and language; the console reads quitRequested.
 		public static RuntimePlatform platform = RuntimePlatform.Android;
+		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static bool quitRequested;
 
 		static Application()
 		{
-			Engine.OnReset += () => { platform = RuntimePlatform.Android; quitRequested = false; runInBackground = false; };
+			Engine.OnReset += () => { platform = RuntimePlatform.Android; systemLanguage = SystemLanguage.English; quitRequested = false; runInBackground = false; };
 		}
 
 		public static bool isEditor { get { return false; } }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's string table (Data/Localization.txt: a header line "Key", then one column per language,
-/// then one line a key, tab-separated) and the language its texts are shown in.
+/// then one line a key, tab-separated) and the language its texts are shown in (the device's, when the table has it).
 /// A text left empty for a language falls back to English; a missing key reads back as the key itself.
 /// </summary>
 public class Localization : MonoBehaviour
@@ -59,6 +59,7 @@ public class Localization : MonoBehaviour
 		if ( mInstance == null )
 		{
 			mInstance = this;
+			currentLanguage = Application.systemLanguage.ToString();
 		}
 	}
 
