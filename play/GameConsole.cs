@@ -248,6 +248,7 @@ public class GameConsole
 		// The Facebook page's frame around the game: its buttons and the loading pane.
 		foreach (GameObject go in Engine.Objects)
 			if (GameState.FACEBOOK && go.transform.parent == null && go.GetComponents<MonoBehaviour>().Length == 0 && go.activeInHierarchy && InView(go.transform)
+				&& (GameWorld.Instance == null || go.transform != GameWorld.Instance.Origin)
 				&& (go.GetComponentsInChildren<UIButton>().Length > 0 || go.GetComponentsInChildren<SpriteText>().Length > 0))
 				Show("Page", go.transform);
 		VungleManager vungle = VungleManager.instance;
@@ -302,7 +303,9 @@ public class GameConsole
 			return runner == null || piece == null && world != null && !world.MainCamera.gameObject.activeInHierarchy ? "(no run)" : "(none underfoot; runner " + runner.movementState + ")";
 		Vector3 at = Adventurer.AdventurerTransform.position;
 		List<string> lines = new List<string>();
-		float speed = (15f + 20f * GameWorld.SpeedRatio) * (runner.IsInBaseJump ? 1.5f : 1f);
+		// The world moves half as fast again in a base jump or the mining cart (GameWorld's own flags).
+		bool faster = (bool)typeof(GameWorld).GetField("isInBaseJump", Members).GetValue(world) || (bool)typeof(GameWorld).GetField("isInMiningCart", Members).GetValue(world);
+		float speed = (15f + 20f * GameWorld.SpeedRatio) * (faster ? 1.5f : 1f);
 		lines.Add(string.Format(CultureInfo.InvariantCulture, "{0}, {1} m, about {2:0} m/s; runner {3} at x {4:0.0}{5}", world.EnvironmentBeingDisplayed,
 			GameState.Instance.CurrentDistance, speed, runner.movementState, at.x, at.y > 0.05f ? string.Format(CultureInfo.InvariantCulture, ", y {0:0.0}", at.y) : ""));
 		float ahead = piece.ConnectionTransforms[0].position.z;
