@@ -139,8 +139,7 @@ public class GameConsole
 		return false;
 	}
 
-	// A native dialog's answer, else the active button of that name (the current panel's first), else the method of that
-	// name on the current panel's scripts or the first active script that has it, called as a button calls it.
+	// A native dialog's answer, else the active button of that name (the current panel's first).
 	static void Tap(string name)
 	{
 		if (NativeDialog.Answer(name))
@@ -162,22 +161,7 @@ public class GameConsole
 				Console.WriteLine("tap: button " + name + " is disabled (or the UI input is locked)");
 			return;
 		}
-		MonoBehaviour script = null;
-		foreach (UIPanelBase panel in CurrentPanels())
-			foreach (MonoBehaviour mb in panel.GetComponents<MonoBehaviour>())
-				if (script == null && Has(mb, name))
-					script = mb;
-		foreach (GameObject go in Engine.Objects)
-			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-				if (script == null && go.activeInHierarchy && mb.enabled && Has(mb, name))
-					script = mb;
-		if (script == null)
-		{
-			Console.WriteLine("tap: no dialog answer, active button or script method named '" + name + "'");
-			return;
-		}
-		Console.WriteLine("tap: " + script.GetType().Name + "." + name + "() on " + script.name);
-		script.Invoke(name, 0f);
+		Console.WriteLine("tap: no dialog answer or active button named '" + name + "'");
 	}
 
 	// The finger is where the button is: on the UI camera (the active orthographic camera drawn last).
@@ -205,15 +189,6 @@ public class GameConsole
 					return true;
 			}
 		}
-		return false;
-	}
-
-	static bool Has(MonoBehaviour mb, string method)
-	{
-		for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-			foreach (MethodInfo m in t.GetMethods(Members | BindingFlags.DeclaredOnly))
-				if (m.Name == method && m.GetParameters().Length == 0)
-					return true;
 		return false;
 	}
 
@@ -284,6 +259,7 @@ public class GameConsole
 		// The Facebook page's frame around the game: its buttons and the loading pane.
 		foreach (GameObject go in Engine.Objects)
 			if (GameState.FACEBOOK && go.transform.parent == null && go.GetComponents<MonoBehaviour>().Length == 0 && go.activeInHierarchy && InView(go.transform)
+				&& (GameWorld.Instance == null || go.transform != GameWorld.Instance.Origin)
 				&& (go.GetComponentsInChildren<UIButton>().Length > 0 || go.GetComponentsInChildren<SpriteText>().Length > 0))
 				Show("Page", go.transform);
 		VungleManager vungle = VungleManager.instance;
@@ -345,7 +321,9 @@ public class GameConsole
 			return runner == null || piece == null && world != null && !world.MainCamera.gameObject.activeInHierarchy ? "(no run)" : "(none underfoot; runner " + runner.movementState + ")";
 		Vector3 at = Adventurer.AdventurerTransform.position;
 		List<string> lines = new List<string>();
-		float speed = (15f + 20f * GameWorld.SpeedRatio) * (runner.IsInBaseJump ? 1.5f : 1f);
+		// The world moves half as fast again in a base jump or the mining cart (GameWorld's own flags).
+		bool faster = (bool)typeof(GameWorld).GetField("isInBaseJump", Members).GetValue(world) || (bool)typeof(GameWorld).GetField("isInMiningCart", Members).GetValue(world);
+		float speed = (15f + 20f * GameWorld.SpeedRatio) * (faster ? 1.5f : 1f);
 		lines.Add(string.Format(CultureInfo.InvariantCulture, "{0}, {1} m, about {2:0} m/s; runner {3} at x {4:0.0}{5}", world.EnvironmentBeingDisplayed,
 			GameState.Instance.CurrentDistance, speed, runner.movementState, at.x, at.y > 0.05f ? string.Format(CultureInfo.InvariantCulture, ", y {0:0.0}", at.y) : ""));
 		float ahead = piece.ConnectionTransforms[0].position.z;

@@ -6,15 +6,17 @@ using UnityEngine;
 // The start: builds a build's scene and plays it on typed commands (GameConsole).
 public static class Program
 {
-	const string Usage = "usage: dotnet run --project play [-- [--facebook] [--build nook|amazon|fortumo|ouya] [--platform Android|IPhonePlayer] [--data FOLDER]]";
+	const string Usage = "usage: dotnet run --project play [-- [--facebook] [--build nook|amazon|fortumo|ouya] [--platform Android|IPhonePlayer] [--language English|French|...] [--latest-version VERSION] [--data FOLDER]]";
 
 	public static int Main(string[] args)
 	{
 		bool facebook = false;
+		string latest = "1.4";
 		for (int i = 0; i < args.Length; i++)
 		{
 			string value = i + 1 < args.Length ? args[i + 1] : "";
 			RuntimePlatform platform;
+			SystemLanguage language;
 			if (args[i] == "--facebook")
 				facebook = true;
 			else if (args[i] == "--build" && value != "facebook" && Scenes.SetBuild(value.ToLowerInvariant(), true))
@@ -22,6 +24,16 @@ public static class Program
 			else if (args[i] == "--platform" && Enum.TryParse(value, true, out platform) && !char.IsDigit(value[0]))
 			{
 				Application.platform = platform;
+				i++;
+			}
+			else if (args[i] == "--language" && Enum.TryParse(value, true, out language) && !char.IsDigit(value[0]))
+			{
+				Application.systemLanguage = language;
+				i++;
+			}
+			else if (args[i] == "--latest-version" && value.Length > 0)
+			{
+				latest = value;
 				i++;
 			}
 			else if (args[i] == "--data" && value.Length > 0)
@@ -36,6 +48,7 @@ public static class Program
 			}
 		}
 		Scenes.SetBuild("facebook", facebook);
+		Engine.Hosts["updates.example"] = VersionServer.Start(latest);
 		if (facebook)
 			FacebookPage.Open(Scenes.FacebookPlayer);
 		Engine.LoadScene(facebook ? (Action)Scenes.Facebook : Scenes.Game);

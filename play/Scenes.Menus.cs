@@ -61,7 +61,7 @@ public static partial class Scenes
 			Gamepad(mainMenu, false, "BottomBG/Play", "BottomBG/PlayNow", "BottomBG/Objectives", "BottomBG/Options", "BottomBG/Stats", "BottomBG/Store", "BottomBG/MoreGames");
 			Gamepad(panels.Find("LevelSelectPanel"), false, "Play", "Gear", "Back");
 			Gamepad(panels.Find("OptionsPanel"), true);
-			Gamepad(panels.Find("StatsPanel"), false, "Sherpa", "GooglePlay", "Back");
+			Gamepad(panels.Find("StatsPanel"), false, "GooglePlay", "Back");
 			Gamepad(objectives.transform, false, "GooglePlay", "Back");
 			Gamepad(earned.transform, false, "Next");
 			Gamepad(panels.Find("GameOverPanel"), false, "Back", "FreeCoins", "Store", "Tweet");
@@ -82,7 +82,7 @@ public static partial class Scenes
 				bg.AddComponent<ClampSpriteHorizontal>();
 			}
 			menu.LogoGameObject = Child(p, "Logo", 0f, 3f);
-			Text(menu.LogoGameObject.transform, "Title", "MainMenu.Title");
+			SpriteText title = Text(menu.LogoGameObject.transform, "Title", "MainMenu.Title");
 			menu.ZennoroGameObject = Child(p, "Zennoro", 1f, 0f);
 			menu.BearGameObject = Child(p, "Bear", -1f, 0f);
 			foreach (GameObject go in new[] { menu.LogoGameObject, menu.ZennoroGameObject, menu.BearGameObject })
@@ -92,6 +92,7 @@ public static partial class Scenes
 				"Stats", "OnStatsPressed", "Store", "OnStorePressed", "MoreGames", "OnMoreGamesPressed" };
 			for (int i = 0; i < buttons.Length; i += 2)
 				Button(menu.BottomBG.transform, buttons[i], menu, buttons[i + 1], "MainMenu." + buttons[i], 0f, 1f - i * 0.25f);
+			Localized(menu.LogoGameObject, new List<SpriteText>(menu.BottomBG.GetComponentsInChildren<SpriteText>()) { title }.ToArray());
 			menu.MoreGames = p.Find("BottomBG/MoreGames").gameObject;
 			menu.MoreGames.AddComponent<DisableIf>().Nook = true;
 			MoveIf move = p.Find("BottomBG/Store").gameObject.AddComponent<MoveIf>();
@@ -239,7 +240,7 @@ public static partial class Scenes
 		}
 
 		// Stats: the lifetime figures with their captions, the level marker on the hill, the Game Center and Google Play
-		// buttons, and the Sherpa, whose hint popup shows the player's level going up.
+		// buttons.
 		static void Stats(StatsPanel stats)
 		{
 			Transform p = stats.transform;
@@ -257,10 +258,9 @@ public static partial class Scenes
 			Button(p, "GooglePlay", stats, "OnGooglePlayServicesPressed", "Generic.GooglePlay", 1f, -4f).gameObject.AddComponent<DisableIf>().iOS = true;
 			Button(p, "Back", stats, "OnBackPressed", "Generic.Back", -2f, -4f);
 			Text(p, "Title", "MainMenu.Stats", 0f, 4.5f);
-			Button(p, "Sherpa", Sherpa(p), "Show", "Stats.Sherpa", 2f, 1f);
 		}
 
-		// The Sherpa's popup (the stats panel's and the Facebook page's): a hint and the player's level going up.
+		// The Facebook page's Sherpa popup: a hint and the player's level going up.
 		internal static SherpaPopup Sherpa(Transform parent)
 		{
 			GameObject popup = Child(parent, "SherpaPopup", 0f, 0f, -5f);

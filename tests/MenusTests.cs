@@ -6,6 +6,9 @@ using Xunit;
 // The phone build's menus, played from the start through the console (each Start is a fresh launch on the same data).
 public class MenusTests : EngineTest
 {
+	// The device's language at the next launch.
+	SystemLanguage language = SystemLanguage.English;
+
 	string Start(params string[] commands)
 	{
 		return Start(RuntimePlatform.Android, commands);
@@ -16,6 +19,7 @@ public class MenusTests : EngineTest
 	{
 		Engine.Reset();
 		Application.platform = platform;
+		Application.systemLanguage = language;
 		int from = output.GetStringBuilder().Length;
 		Console.SetOut(output);
 		Engine.LoadScene(Scenes.Game);
@@ -79,15 +83,16 @@ public class MenusTests : EngineTest
 	}
 
 	[Fact]
-	public void EveryTenthStartChecksTheVersionWhichFailsOfflineAndShowsNothing()
+	public void EveryTenthStartChecksTheVersionAndANewerOneBringsTheUpdateNote()
 	{
+		Engine.Hosts["updates.example"] = VersionServer.Start("1.5");
 		Save("AppStarts", 8);
 		Assert.DoesNotContain("checking version", Start());
 		string shown = Start("wait 1", "screen");
 
 		Assert.Contains("checking version", shown);
-		Assert.Contains("Error trying to get version num", shown);
-		Assert.DoesNotContain("Popup: OkayButtonDialog", shown);
+		Assert.Contains("Popup: OkayButtonDialog", shown);
+		Assert.Contains("  Heading: Update Available", shown);
 	}
 
 	[Fact]
@@ -263,7 +268,7 @@ public class MenusTests : EngineTest
 
 			Assert.Equal(1000L, GameState.Instance.Coins);
 			Assert.Contains("OpenURL: http://www.facebook.com/ExampleRunnerGame", shown);
-			Assert.Contains("tap: no dialog answer, active button or script method named 'LikeSurvivalRun'", shown);
+			Assert.Contains("tap: no dialog answer or active button named 'LikeSurvivalRun'", shown);
 			Assert.DoesNotContain("FreeCoinsTitle", shown);
 			Assert.Contains("  Coins: 1,000", shown);
 		}
@@ -291,29 +296,19 @@ public class MenusTests : EngineTest
 	}
 
 	[Fact]
-	public void TheSherpaShowsAHintAndTheLevelGoingUp()
-	{
-		Save("CurrentLevel", 4);
-		string shown = Start("tap Stats", "tap Sherpa");
-		string[] screens = { null, Type("screen"), Type("wait 1", "screen") };
-
-		Assert.Contains("  LevelText: 3", screens[1]);
-		Assert.Contains("  LevelText: 4", screens[2]);
-		Assert.Matches("  FactText: [A-Z][^.]+[.!]", screens[2]);
-		Assert.DoesNotContain("Sherpa.Hint", screens[2]);
-	}
-
-	[Fact]
-	public void LabelsAreLocalizedAndFollowTheLanguage()
+	public void TheGameStartsInTheDevicesLanguageWithItsFontAndLogo()
 	{
 		string shown = Start("screen");
-		Localization.instance.currentLanguage = "French";
-		string french = Type("screen");
+		language = SystemLanguage.French;
+		string french = Start("screen");
+		Transform menu = UIPanelManager.instance.transform.Find("MainMenuPanel");
 
 		Assert.DoesNotContain("MainMenu.", shown);
 		Assert.Contains("  OptionsLabel: OPTIONS", shown);
 		Assert.Contains("  PlayLabel: JOUER", french);
 		Assert.Contains("  StoreLabel: BOUTIQUE", french);
+		Assert.Equal("TitleFontFrench", menu.Find("BottomBG/Play/PlayLabel").renderer.sharedMaterial.name);
+		Assert.Equal("LogoFrench", menu.Find("Logo").renderer.sharedMaterial.name);
 	}
 
 	[Fact]

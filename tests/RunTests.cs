@@ -15,7 +15,7 @@ public class RunTests : EngineTest
 			PlayerPrefs.SetInt(count.Split('=')[0], int.Parse(count.Split('=')[1]));
 		Console.SetOut(output);
 		Engine.LoadScene(Scenes.Game);
-		Type("wait 1", "tap OnPlayNowPressed", "wait 4.5");
+		Type("wait 1", "tap PlayNow", "wait 4.5");
 		return GameWorld.Instance;
 	}
 
@@ -75,7 +75,7 @@ public class RunTests : EngineTest
 	{
 		Console.SetOut(output);
 		Engine.LoadScene(Scenes.Game);
-		string first = Type("wait 1", "tap OnPlayNowPressed", "wait 4", "screen");
+		string first = Type("wait 1", "tap PlayNow", "wait 4", "screen");
 
 		Assert.Contains("  Tutorial0: Swipe left or right to turn", first);
 		Assert.True(GameState.Instance.IsTutorialActive);
@@ -197,6 +197,16 @@ public class RunTests : EngineTest
 		Assert.Equal(0, PlayerPrefs.GetInt(consumable));
 		Assert.False(piece.UnbrokenObject.activeSelf);
 		Assert.True(piece.BrokenObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheLastSpiritOfAdventureTakesItsIconWithIt()
+	{
+		Start("SpiritOfAdventureCount=1");
+		Assert.Contains("  SoAIcon", Type("screen"));
+		Assert.True(Until(() => GameState.Instance.SpiritOfAdventureCount == 0, 15f));
+
+		Assert.DoesNotContain("  SoAIcon", Type("screen"));
 	}
 
 	[Theory]
@@ -337,6 +347,7 @@ public class RunTests : EngineTest
 		Assert.Contains("Panel: PausePanel", paused);
 		Assert.Contains("  CurrentDistanceText: " + distance + " m", paused);
 		Assert.Contains("  PauseCountdownText: 3", resumed);
+		Assert.DoesNotContain("MeterLevel1", resumed);
 		Assert.Equal(0f, Time.timeScale);
 		Type("wait 3");
 		Assert.Equal(1f, Time.timeScale);
