@@ -6,7 +6,7 @@ using UnityEngine;
 // The start: builds a build's scene and plays it on typed commands (GameConsole).
 public static class Program
 {
-	const string Usage = "usage: dotnet run --project play [-- [--facebook] [--build nook|amazon|fortumo|ouya] [--platform Android|IPhonePlayer] [--language English|French|...] [--latest-version VERSION] [--data FOLDER]]";
+	const string Usage = "usage: dotnet run --project play [-- [--facebook] [--build nook|amazon|fortumo|ouya] [--platform Android|IPhonePlayer] [--language English|French|German|Spanish] [--latest-version VERSION] [--data FOLDER]]";
 
 	public static int Main(string[] args)
 	{
@@ -48,7 +48,9 @@ public static class Program
 			}
 		}
 		Scenes.SetBuild("facebook", facebook);
-		Engine.Hosts["updates.example"] = VersionServer.Start(latest);
+		// The hosts the title screens ask for the version (by build and platform) are the version server here.
+		foreach (string host in new[] { "updates.example", "studio.example", "game-site.example" })
+			Engine.Hosts[host] = VersionServer.Start(latest);
 		if (facebook)
 			FacebookPage.Open(Scenes.FacebookPlayer);
 		Engine.LoadScene(facebook ? (Action)Scenes.Facebook : Scenes.Game);

@@ -1,6 +1,6 @@
-// Stand-in for the game's version server (updates.example: version/android-version.php, nook-version.php,
-// amazon-version.php, and the Facebook build's endless_runner/php/version.php), which the title screen asks every 10th
-// start: an HTTP server on 127.0.0.1 answering each of them with the latest version it was given.
+// Stand-in for the game's version server (updates.example, studio.example and game-site.example: the *version.php that
+// each build's title screen asks every 10th start, by build and platform): an HTTP server on 127.0.0.1 answering each of
+// them with the latest version it was given.
 using System.Text;
 
 public static class VersionServer

@@ -1,11 +1,9 @@
-// Stand-in for UnityEngine.SystemLanguage (Unity engine): the device's languages, in Unity's order.
+// Stand-in for UnityEngine.SystemLanguage (Unity engine): the device's language; the string table has English and French,
+// and a device in another (German, Spanish) is shown English.
 namespace UnityEngine
 {
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-		Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-		Ukrainian, Vietnamese, Unknown
+		English, French, German, Spanish
 	}
 }
