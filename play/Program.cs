@@ -49,8 +49,9 @@ public static class Program
 		}
 		Scenes.SetBuild("facebook", facebook);
 		// The hosts the title screens ask for the version (by build and platform) are the version server here.
+		string versionServer = VersionServer.Start(latest);
 		foreach (string host in new[] { "updates.example", "studio.example", "game-site.example" })
-			Engine.Hosts[host] = VersionServer.Start(latest);
+			Engine.Hosts[host] = versionServer;
 		if (facebook)
 			FacebookPage.Open(Scenes.FacebookPlayer);
 		Engine.LoadScene(facebook ? (Action)Scenes.Facebook : Scenes.Game);
