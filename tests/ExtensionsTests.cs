@@ -30,5 +30,6 @@ public class ExtensionsTests : EngineTest
 		Assert.Equal(new[] { "b", "c" }, original.RemoveItemFromArray("a"));
 		Assert.Equal(new[] { "a", "b" }, original.RemoveItemFromArray("c"));
 		Assert.Same(original, original.RemoveItemFromArray("z"));
+		Assert.Equal(new[] { "a" }, new[] { "b", "a", "b" }.RemoveItemFromArray("b"));
 	}
 }

@@ -42,6 +42,7 @@ public static class Extensions {
         itemToRemoveFound = true;
       }
     }
+    Array.Resize(ref result, newCurrentIndex);
     return result;
   }
 }
