@@ -27,7 +27,7 @@ public static class Extensions {
   }
 
   public static T[] RemoveItemFromArray<T> (this T[] original, T itemToRemove) {
-    T[] result = new T[original.Length - 1];
+    T[] result = new T[Math.Max(original.Length - 1, 0)];
     int newCurrentIndex = 0;
     bool itemToRemoveFound = false;
     for (int index = 0; index < original.Length; index++) {
