@@ -355,6 +355,7 @@ public class MenusTests : EngineTest
 		Transform logo = GameObject.Find("Logo").transform;
 		Assert.Equal(new Vector3(0.9f, 0.9f, 1f), logo.localScale);
 		Assert.Equal(3.2f, logo.localPosition.y, 3);
+		Assert.Equal(2.5f * 640f / 1136f / 1.5f, UIPanelManager.instance.transform.Find("ObjectivesPanel/Scrollbar").localPosition.x, 3);
 		Type("tap Play");
 		Assert.Equal(0f, UIPanelManager.instance.transform.Find("LevelSelectPanel/Play").localPosition.x);
 	}

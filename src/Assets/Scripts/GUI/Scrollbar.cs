@@ -34,7 +34,7 @@ public class Scrollbar : MonoBehaviour
         this.scrollbarTransform = this.transform;
         float ratio = (float)Screen.width / (float)Screen.height;
         Vector3 localPosition = scrollbarTransform.parent.localPosition;
-        localPosition.x *= ratio / (1.0f / 1.5f); // 3:2 or 1.5
+        localPosition.x *= ratio / 1.5f; // 3:2 or 1.5
         this.initialPosition = localPosition;
         scrollbarTransform.parent.localPosition = localPosition;
     }
