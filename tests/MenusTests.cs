@@ -358,5 +358,6 @@ public class MenusTests : EngineTest
 		Assert.Equal(2.5f * 640f / 1136f / 1.5f, UIPanelManager.instance.transform.Find("ObjectivesPanel/Scrollbar").localPosition.x, 3);
 		Type("tap Play");
 		Assert.Equal(0f, UIPanelManager.instance.transform.Find("LevelSelectPanel/Play").localPosition.x);
+		Assert.Equal(-1.1f, UIPanelManager.instance.transform.Find("LevelSelectPanel/HighScoreLabel").localPosition.x, 3);
 	}
 }

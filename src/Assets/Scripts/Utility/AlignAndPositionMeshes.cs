@@ -39,7 +39,7 @@ public class AlignAndPositionMeshes : MonoBehaviour {
 		rightMeshGameObject.transform.localPosition = rightMeshPosition;
 
 
-		widthOfCombinedMeshes = leftMesh.bounds.size.x + spaceBetweenMeshes * 2.0f + rightMesh.bounds.size.x;
+		widthOfCombinedMeshes = leftMesh.bounds.size.x + spaceBetweenMeshes + rightMesh.bounds.size.x;
 
 		float combinedCenter = leftMeshGameObject.transform.localPosition.x + widthOfCombinedMeshes / 2f;
 
