@@ -316,6 +316,18 @@ public class RunTests : EngineTest
 	}
 
 	[Fact]
+	public void TheMagnetWearsOffOnce()
+	{
+		Start();
+		int disabled = 0;
+		Adventurer.magnetDisabled += () => disabled++;
+		PowerUp.FireEventCollected(PowerUp.Type.CoinMagnet);
+		Type("wait 3");
+
+		Assert.Equal(1, disabled);
+	}
+
+	[Fact]
 	public void EachPieceJoinsThePreviousOnesExitAndAfterATurnTheOnesBehindGoBackToTheirPools()
 	{
 		Start();

@@ -1056,6 +1056,7 @@ public class Adventurer : MonoBehaviour
             float t = magnetFadeTimer / PowerUpFadeTime;
             if (t > 1.0f)
             {
+                isMagnetFading = false;
                 MagnetParticleGameObject.SetActiveRecursively(false);
                 MagnetTriggerGameObject.SetActiveRecursively(false);
                 FireEventMagnetDisabled();
