@@ -328,6 +328,21 @@ public class RunTests : EngineTest
 	}
 
 	[Fact]
+	public void ARescueEndsTheMagnet()
+	{
+		Start("ResurrectCount=1");
+		GameState.Instance.CoinMagnetLevel = 10;
+		bool disabled = false;
+		Adventurer.magnetDisabled += () => disabled = true;
+		PowerUp.FireEventCollected(PowerUp.Type.CoinMagnet);
+		Type("tap DoubleTapButton", "tap DoubleTapButton");
+		Assert.True(Until(() => State == Adventurer.MovementState.Dead, 10f));
+		Assert.True(Until(() => State == Adventurer.MovementState.Running, 5f));
+
+		Assert.True(disabled);
+	}
+
+	[Fact]
 	public void EachPieceJoinsThePreviousOnesExitAndAfterATurnTheOnesBehindGoBackToTheirPools()
 	{
 		Start();

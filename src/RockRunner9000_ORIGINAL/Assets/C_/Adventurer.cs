@@ -886,6 +886,8 @@ public class Adventurer : MonoBehaviour
         MagnetParticleGameObject.transform.localPosition = Vector3.zero;
         MagnetParticleGameObject.SetActiveRecursively(false);
         MagnetTriggerGameObject.SetActiveRecursively(false);
+        magnetAudioSource.Stop();
+        FireEventMagnetDisabled();
 
         BoostParticleGameObject.transform.parent = chest;
         BoostParticleGameObject.transform.localPosition = Vector3.zero;
