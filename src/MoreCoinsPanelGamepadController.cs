@@ -51,6 +51,12 @@ public class MoreCoinsPanelGamepadController : PanelGamepadController
 		MoreCoinsPanel.itemMarkedAsOwned += OnItemMarkedAsOwned;
 	}
 	
+	void OnDestroy()
+	{
+		MoreCoinsPanel.itemRemovedFromList -= OnItemRemovedFromList;
+		MoreCoinsPanel.itemMarkedAsOwned -= OnItemMarkedAsOwned;
+	}
+	
 	protected override void Action()
 	{
 		if(_selectedButton is MoreCoinsPanelButton)

@@ -115,6 +115,18 @@ public class StoreTests : EngineTest, IDisposable
 	}
 
 	[Fact]
+	public void AReloadedSceneLeavesNoOldMoreCoinsGamepadListening()
+	{
+		Func<int> listeners = () => ((Delegate)typeof(MoreCoinsPanel).GetField("itemMarkedAsOwned", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).GetInvocationList().Length;
+		Load(0, 0);
+		Type("tap Store", "tap MoreCoins");
+		int before = listeners();
+		Load(0, 0);
+		Type("tap Store", "tap MoreCoins");
+		Assert.Equal(before, listeners());
+	}
+
+	[Fact]
 	public void AtMostFiveVideoRewardsCountInEighteenHours()
 	{
 		Load(0, 0);
