@@ -106,6 +106,8 @@ public static class Program
 			if (repeats > 0)
 				output.WriteLine("  (the line above " + repeats + " more times)");
 			repeats = 0;
+			output.Write(line.ToString());
+			line.Clear();
 			output.Flush();
 		}
 	}
