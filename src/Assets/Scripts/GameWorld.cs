@@ -3067,7 +3067,7 @@ public class GameWorld : MonoBehaviour
 						state = CollectibleSpawnState.Jumping;
 						break;
 					case PlatformPiece.PlatformType.SlideAndJump:
-						state = ( RandomRange(0,2) % 1 == 0 ) ? CollectibleSpawnState.Jumping : CollectibleSpawnState.Normal;
+						state = ( RandomRange(0,2) % 2 == 0 ) ? CollectibleSpawnState.Jumping : CollectibleSpawnState.Normal;
 						break;
 					case PlatformPiece.PlatformType.LedgeLeft:
 						collectibleSideIndex = 1;
