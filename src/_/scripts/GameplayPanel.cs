@@ -433,7 +433,7 @@ public class GameplayPanel : MonoBehaviour
 	}
 
 	private void ShowTutorial(){
-		if(tutorialIndex == TutorialSlideCount){
+		if(tutorialIndex == TutorialSlideCount - 1){
 			AudioMgr.Instance.PlayAtVolume(VoLetsDoIt, 1f);
 		}else{
 			AudioMgr.Instance.PlayAtVolume(SfxTutorialEcho, 1f);
