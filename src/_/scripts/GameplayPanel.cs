@@ -291,6 +291,11 @@ public class GameplayPanel : MonoBehaviour
 		InputManager.rightTriggerPressed	-= OnRightTriggerPressed;
 	}
 	
+	void OnDestroy()
+	{
+		GameState.StartRibMinigame -= OnStartRibMinigame;
+	}
+	
 	private void OnStartRibMinigame(){
 		gameObject.transform.position = new Vector3(0, -100, -5);
 		CancelInvoke();
