@@ -284,7 +284,7 @@ public class GameOverPanel : MonoBehaviour
                 VoRecapSource.Play();
             }
         }
-        else if (finalT - fromT < .1)
+        else if (levelCounter == 0 && finalT - fromT < .1)
         {
             VoRecapSource.clip = VoRecapBad[UnityEngine.Random.Range(0, VoRecapBad.Length)];
             VoRecapSource.Play();
