@@ -184,6 +184,7 @@ public class Eagle : MonoBehaviour
   {
     isAttachedToPlayer = false;
     targetHeight = OffscreenHeight;
+    CancelInvoke("OnExitSlideBox");
   }
 
   void OnChopperStateChange (Chopper.ChopperState newState)
