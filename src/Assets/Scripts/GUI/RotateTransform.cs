@@ -27,6 +27,7 @@ public class RotateTransform : MonoBehaviour
 	
 	private void Start()
 	{
+		currentTime = Time.realtimeSinceStartup;
 		if(axis==RotationAxis.X)
 		{
 			rotationVector =  new Vector3(1,0,0);
