@@ -38,7 +38,7 @@ public class AlignWithSpriteText : MonoBehaviour {
 					updatedLocalPosition.x = spriteText.gameObject.transform.localPosition.x - _meshRenderer.bounds.extents.x + offset.x;
 					break;
 				case Alignment.RIGHT:
-					updatedLocalPosition.x = _meshRenderer.bounds.max.x + offset.x;
+					updatedLocalPosition.x = spriteText.gameObject.transform.localPosition.x + _meshRenderer.bounds.extents.x + offset.x;
 					break;
 			}
 			base.gameObject.transform.localPosition = updatedLocalPosition;
