@@ -2646,7 +2646,7 @@ public class Adventurer : MonoBehaviour
             }
             F84GameCenterBinding.ReportAchievement("com.f84games.survivalrun.Jump", percent);
             F84GooglePlayGameServices.ReportAchievement("CgkIv7L8yf8bEAIQGQ", percent);
-            if (gameState.TotalJumps > Adventurer.JumpCountObjective)
+            if (gameState.TotalJumps >= Adventurer.JumpCountObjective)
             {
                 gameState.SetIsObjectiveEarned(GameState.SaveKey.Jump, true);
             }
@@ -2658,7 +2658,7 @@ public class Adventurer : MonoBehaviour
             }
             F84GameCenterBinding.ReportAchievement("com.f84games.survivalrun.Slide", percent);
             F84GooglePlayGameServices.ReportAchievement("CgkIv7L8yf8bEAIQGg", percent);
-            if (gameState.TotalSlides > Adventurer.SlideCountObjective)
+            if (gameState.TotalSlides >= Adventurer.SlideCountObjective)
             {
                 gameState.SetIsObjectiveEarned(GameState.SaveKey.Slide, true);
             }
