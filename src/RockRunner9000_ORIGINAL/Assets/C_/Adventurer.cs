@@ -1466,7 +1466,7 @@ public class Adventurer : MonoBehaviour
                 break;
             case "Slide":
                 PlatformPiece platform = GetPlatformPiece(otherCollider);
-                bool hasConsumable = (platform != null) && ((platform.IsTreeObstacle && GameState.Instance.HatchetCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive) || (platform.IsRockArchObstacle && GameState.Instance.HerculesCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive));
+                bool hasConsumable = (platform != null) && F84SkillzManager.instance.consumablesAllowed && ((platform.IsTreeObstacle && GameState.Instance.HatchetCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive) || (platform.IsRockArchObstacle && GameState.Instance.HerculesCount > 0 && !GameState.Instance.ZenModeActive && !GameState.Instance.IsTutorialActive));
                 if (!isAutorunEnabled && !isInMiningCart)
                 {
                     if (!hasConsumable || movementState == MovementState.Sliding)
