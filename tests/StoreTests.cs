@@ -152,6 +152,19 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.DoesNotContain("FlashSale", Type("screen"));
 	}
 
+	// A sale meant to lie just out of reach, after a run that earned more than every discounted price: one of the discounts all the same.
+	[Fact]
+	public void ASaleOutOfReachForAPlayerWhoCanAffordEveryDiscountStillStarts()
+	{
+		Load(0, 1000000);
+		GameState.Instance.CurrentCoins = 1000000;
+		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		sale.chanceOfJustOutOfReach = 100;
+		sale.StartSale(sale.flashSaleManager.StoreScrollList);
+		Assert.True(sale.started);
+		Assert.Contains(GameState.Instance.FSPercentage, FlashSale.PercentDecreaseOptions);
+	}
+
 	[Fact]
 	public void TheDailyRewardShowsOnEnteringTheMenuAndIsGrantedOnDismiss()
 	{

@@ -530,7 +530,7 @@ public class FlashSale : MonoBehaviour {
                 }
             }
             
-            return getRandItem(percentLeftOut);
+            return percentLeftOut.Count > 0 ? getRandItem(percentLeftOut) : getRandItem(PercentDecreaseOptions);
             
         } else
             return getRandItem(PercentDecreaseOptions); // returns one of our options
