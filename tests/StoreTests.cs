@@ -152,6 +152,18 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.DoesNotContain("FlashSale", Type("screen"));
 	}
 
+	// A six-hour sale that started at eight last night ends at two this morning.
+	[Fact]
+	public void ASaleStartedLateInTheEveningEndsAfterMidnight()
+	{
+		Load(0, 0);
+		FlashSale.StartingLength = new[] { 6f };
+		GameState.Instance.FSStartTime = DateTime.Today.AddHours(-4).ToString();
+		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		Assert.Equal(DateTime.Now.Hour < 2, sale.ResumeSale(false, "GearGPS", .5f, false, true, 1));
+		Assert.Equal((DateTime.Today.AddHours(2) - DateTime.Now).Hours, int.Parse(sale.timeLeft.Split(':')[0]));
+	}
+
 	// A sale meant to lie just out of reach, after a run that earned more than every discounted price: one of the discounts all the same.
 	[Fact]
 	public void ASaleOutOfReachForAPlayerWhoCanAffordEveryDiscountStillStarts()

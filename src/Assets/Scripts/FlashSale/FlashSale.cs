@@ -541,7 +541,7 @@ public class FlashSale : MonoBehaviour {
     }
     
     private DateTime determineEndTime() {
-        return new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, _startTime.Hour + (int)saleLength, 0, 0);
+        return new DateTime(_startTime.Year, _startTime.Month, _startTime.Day, _startTime.Hour, 0, 0).AddHours((int)saleLength);
     }
     
     private bool itemIsAllowed(StoreItem _item) {
