@@ -322,14 +322,17 @@ public class DailyRewardsPopup : MonoBehaviour
 		int coinReward = 0;
 		int grubReward = 0;
 		
-		switch(cR.currency)
+		if(cR)
 		{
-			case MoreCoinsItem.CurrencyType.Coins :
-				coinReward = cR.amount;
-				break;
-			case MoreCoinsItem.CurrencyType.Grubs :
-				grubReward = cR.amount;
-				break;
+			switch(cR.currency)
+			{
+				case MoreCoinsItem.CurrencyType.Coins :
+					coinReward = cR.amount;
+					break;
+				case MoreCoinsItem.CurrencyType.Grubs :
+					grubReward = cR.amount;
+					break;
+			}
 		}
 		
 		FacebookManager.Instance.SubmitRegisterRewardsToDatabase(FacebookManager.Instance.FacebookId, nonce, todaysReward.name, tomorrowsReward.name, coinReward, grubReward);
