@@ -91,6 +91,11 @@ public class SupplyDropSlot : MonoBehaviour
 	// called when the gameobject is instantiated 
 	private void Start()
 	{
+		if (FacebookManager.Instance != null)
+		{
+			SupplyDropSlot.MaskLayerNumber = 17;
+		}
+		
 		if (Type == SupplyDropSlot.SlotType.StoreItems && slotItemList.Count == 0)
 		{
 			cloneRelevantStoreItems();
@@ -113,11 +118,6 @@ public class SupplyDropSlot : MonoBehaviour
 		RefreshLayers();
 		determineTotalCost();
 		slotComponents = gameObject.GetComponents<SupplyDropSlot>();
-		
-		if (FacebookManager.Instance != null)
-		{
-			SupplyDropSlot.MaskLayerNumber = 17;
-		}
 	}
 
 	// Called when the gameobject is activated
