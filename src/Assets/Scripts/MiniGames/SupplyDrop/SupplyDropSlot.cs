@@ -96,6 +96,12 @@ public class SupplyDropSlot : MonoBehaviour
 			SupplyDropSlot.MaskLayerNumber = 17;
 		}
 		
+		// If the mask camera was not set in the inspector then find it manually
+		if (maskCameraReference == null)
+		{
+			maskCameraReference = GameObject.Find("MaskCamera").camera;
+		}
+		
 		if (Type == SupplyDropSlot.SlotType.StoreItems && slotItemList.Count == 0)
 		{
 			cloneRelevantStoreItems();
@@ -107,12 +113,6 @@ public class SupplyDropSlot : MonoBehaviour
 		else
 		{
 			setupMaskingForCurrency();
-		}
-		
-		// If the mask camera was not set in the inspector then find it manually
-		if (maskCameraReference == null)
-		{
-			maskCameraReference = GameObject.Find("MaskCamera").camera;
 		}
 		
 		RefreshLayers();
