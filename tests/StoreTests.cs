@@ -164,6 +164,22 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.Equal((DateTime.Today.AddHours(2) - DateTime.Now).Hours, int.Parse(sale.timeLeft.Split(':')[0]));
 	}
 
+	// A grub sale meant to lie just out of reach of the 8 grubs held: its grub price (at most 90), discounted, above 8.
+	[Fact]
+	public void AGrubSaleOutOfReachIsPricedInGrubsAboveThoseHeld()
+	{
+		Load(0, 8);
+		GameState.Instance.CurrentCoins = 1000000;
+		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		sale.chanceOfJustOutOfReach = 100;
+		for (int i = 0; i < 30; i++)
+		{
+			sale.StartSale(sale.flashSaleManager.StoreScrollList);
+			Assert.True(sale.usesPremium);
+			Assert.InRange(sale.saleItemCost, 9, 90);
+		}
+	}
+
 	// A sale meant to lie just out of reach, after a run that earned more than every discounted price: one of the discounts all the same.
 	[Fact]
 	public void ASaleOutOfReachForAPlayerWhoCanAffordEveryDiscountStillStarts()

@@ -524,7 +524,7 @@ public class FlashSale : MonoBehaviour {
                     }
                 }
                 else { // premium
-                if (Mathf.Floor(saleItem.Cost - (PercentDecreaseOptions[i] * saleItem.GrubCost)) > GameState.Instance.GrubCount) {
+                if (Mathf.Floor(saleItem.GrubCost - (PercentDecreaseOptions[i] * saleItem.GrubCost)) > GameState.Instance.GrubCount) {
                         percentLeftOut.Add(PercentDecreaseOptions[i]);
                     }
                 }
@@ -648,7 +648,7 @@ public class FlashSale : MonoBehaviour {
     public int saleItemOldCost {
         get {
             if (!_IAPSale) {
-                return saleItem.Cost;
+                return _usePremium ? saleItem.GrubCost : saleItem.Cost;
             } else {
                 return IAPSaleItem.Amount;
             }
@@ -657,7 +657,7 @@ public class FlashSale : MonoBehaviour {
     public int saleItemCost {
         get {
             if (!_IAPSale) {
-                return Mathf.CeilToInt(saleItem.Cost - saleItem.Cost * percentOff);
+                return Mathf.CeilToInt(saleItemOldCost - saleItemOldCost * percentOff);
             } else {
                 return IAPSaleItem.Amount - Mathf.CeilToInt(IAPSaleItem.Amount * percentOff);
             }
