@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -162,6 +163,22 @@ public class StoreTests : EngineTest, IDisposable
 		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
 		Assert.Equal(DateTime.Now.Hour < 2, sale.ResumeSale(false, "GearGPS", .5f, false, true, 1));
 		Assert.Equal((DateTime.Today.AddHours(2) - DateTime.Now).Hours, int.Parse(sale.timeLeft.Split(':')[0]));
+	}
+
+	// Sales within reach draw every discount, the last (75%) too.
+	[Fact]
+	public void SalesWithinReachDrawTheLargestDiscountToo()
+	{
+		Load(0, 0);
+		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		sale.chanceOfJustOutOfReach = 0;
+		List<float> discounts = new List<float>();
+		for (int i = 0; i < 60; i++)
+		{
+			sale.StartSale(sale.flashSaleManager.StoreScrollList);
+			discounts.Add(GameState.Instance.FSPercentage);
+		}
+		Assert.Contains(.75f, discounts);
 	}
 
 	// A grub sale meant to lie just out of reach of the 8 grubs held: its grub price (at most 90), discounted, above 8.

@@ -619,10 +619,10 @@ public class FlashSale : MonoBehaviour {
     }
     
     private T getRandItem<T>(List<T> list) {
-        return list[(int)((list.Count - 1) * UnityEngine.Random.value)];
+        return list[UnityEngine.Random.Range(0, list.Count)];
     }
     private T getRandItem<T>(T[] array) {
-        return array[(int)((array.Length - 1) * UnityEngine.Random.value)];
+        return array[UnityEngine.Random.Range(0, array.Length)];
     }
     
     public string saleItemName {
