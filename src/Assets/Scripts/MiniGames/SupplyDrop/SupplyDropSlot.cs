@@ -415,7 +415,7 @@ public class SupplyDropSlot : MonoBehaviour
 		    currentSlotItem.SetActiveRecursively(false);
 
 		// Display a new one
-		int randomNumber = Random.Range(0, slotItemList.Count - 1);
+		int randomNumber = Random.Range(0, slotItemList.Count);
 		if (currentSlotItem == slotItemList[randomNumber])
 		{
 			if (randomNumber < slotItemList.Count - 1)
@@ -424,7 +424,7 @@ public class SupplyDropSlot : MonoBehaviour
 			}
 			else
 			{
-				randomNumber = Random.Range(0, slotItemList.Count - 2);
+				randomNumber = Random.Range(0, slotItemList.Count - 1);
 			}
 		}
 
