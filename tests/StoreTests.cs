@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -162,6 +163,63 @@ public class StoreTests : EngineTest, IDisposable
 		Assert.True(sale.expired);
 		Assert.False(sale.gameObject.activeSelf);
 		Assert.DoesNotContain("FlashSale", Type("screen"));
+	}
+
+	// A six-hour sale that started at eight last night ends at two this morning.
+	[Fact]
+	public void ASaleStartedLateInTheEveningEndsAfterMidnight()
+	{
+		Load(0, 0);
+		FlashSale.StartingLength = new[] { 6f };
+		GameState.Instance.FSStartTime = DateTime.Today.AddHours(-4).ToString();
+		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		Assert.Equal(DateTime.Now.Hour < 2, sale.ResumeSale(false, "GearGPS", .5f, false, true, 1));
+		Assert.Equal((DateTime.Today.AddHours(2) - DateTime.Now).Hours, int.Parse(sale.timeLeft.Split(':')[0]));
+	}
+
+	// Sales within reach draw every discount, the last (75%) too.
+	[Fact]
+	public void SalesWithinReachDrawTheLargestDiscountToo()
+	{
+		Load(0, 0);
+		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		sale.chanceOfJustOutOfReach = 0;
+		List<float> discounts = new List<float>();
+		for (int i = 0; i < 60; i++)
+		{
+			sale.StartSale(sale.flashSaleManager.StoreScrollList);
+			discounts.Add(GameState.Instance.FSPercentage);
+		}
+		Assert.Contains(.75f, discounts);
+	}
+
+	// A grub sale meant to lie just out of reach of the 8 grubs held: its grub price (at most 90), discounted, above 8.
+	[Fact]
+	public void AGrubSaleOutOfReachIsPricedInGrubsAboveThoseHeld()
+	{
+		Load(0, 8);
+		GameState.Instance.CurrentCoins = 1000000;
+		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		sale.chanceOfJustOutOfReach = 100;
+		for (int i = 0; i < 30; i++)
+		{
+			sale.StartSale(sale.flashSaleManager.StoreScrollList);
+			Assert.True(sale.usesPremium);
+			Assert.InRange(sale.saleItemCost, 9, 90);
+		}
+	}
+
+	// A sale meant to lie just out of reach, after a run that earned more than every discounted price: one of the discounts all the same.
+	[Fact]
+	public void ASaleOutOfReachForAPlayerWhoCanAffordEveryDiscountStillStarts()
+	{
+		Load(0, 1000000);
+		GameState.Instance.CurrentCoins = 1000000;
+		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		sale.chanceOfJustOutOfReach = 100;
+		sale.StartSale(sale.flashSaleManager.StoreScrollList);
+		Assert.True(sale.started);
+		Assert.Contains(GameState.Instance.FSPercentage, FlashSale.PercentDecreaseOptions);
 	}
 
 	[Fact]

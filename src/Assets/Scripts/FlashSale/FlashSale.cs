@@ -524,13 +524,13 @@ public class FlashSale : MonoBehaviour {
                     }
                 }
                 else { // premium
-                if (Mathf.Floor(saleItem.Cost - (PercentDecreaseOptions[i] * saleItem.GrubCost)) > GameState.Instance.GrubCount) {
+                if (Mathf.Floor(saleItem.GrubCost - (PercentDecreaseOptions[i] * saleItem.GrubCost)) > GameState.Instance.GrubCount) {
                         percentLeftOut.Add(PercentDecreaseOptions[i]);
                     }
                 }
             }
             
-            return getRandItem(percentLeftOut);
+            return percentLeftOut.Count > 0 ? getRandItem(percentLeftOut) : getRandItem(PercentDecreaseOptions);
             
         } else
             return getRandItem(PercentDecreaseOptions); // returns one of our options
@@ -541,7 +541,7 @@ public class FlashSale : MonoBehaviour {
     }
     
     private DateTime determineEndTime() {
-        return new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, _startTime.Hour + (int)saleLength, 0, 0);
+        return new DateTime(_startTime.Year, _startTime.Month, _startTime.Day, _startTime.Hour, 0, 0).AddHours((int)saleLength);
     }
     
     private bool itemIsAllowed(StoreItem _item) {
@@ -619,10 +619,10 @@ public class FlashSale : MonoBehaviour {
     }
     
     private T getRandItem<T>(List<T> list) {
-        return list[(int)((list.Count - 1) * UnityEngine.Random.value)];
+        return list[UnityEngine.Random.Range(0, list.Count)];
     }
     private T getRandItem<T>(T[] array) {
-        return array[(int)((array.Length - 1) * UnityEngine.Random.value)];
+        return array[UnityEngine.Random.Range(0, array.Length)];
     }
     
     public string saleItemName {
@@ -648,7 +648,7 @@ public class FlashSale : MonoBehaviour {
     public int saleItemOldCost {
         get {
             if (!_IAPSale) {
-                return saleItem.Cost;
+                return _usePremium ? saleItem.GrubCost : saleItem.Cost;
             } else {
                 return IAPSaleItem.Amount;
             }
@@ -657,7 +657,7 @@ public class FlashSale : MonoBehaviour {
     public int saleItemCost {
         get {
             if (!_IAPSale) {
-                return Mathf.CeilToInt(saleItem.Cost - saleItem.Cost * percentOff);
+                return Mathf.CeilToInt(saleItemOldCost - saleItemOldCost * percentOff);
             } else {
                 return IAPSaleItem.Amount - Mathf.CeilToInt(IAPSaleItem.Amount * percentOff);
             }

@@ -91,6 +91,17 @@ public class SupplyDropSlot : MonoBehaviour
 	// called when the gameobject is instantiated 
 	private void Start()
 	{
+		if (FacebookManager.Instance != null)
+		{
+			SupplyDropSlot.MaskLayerNumber = 17;
+		}
+		
+		// If the mask camera was not set in the inspector then find it manually
+		if (maskCameraReference == null)
+		{
+			maskCameraReference = GameObject.Find("MaskCamera").camera;
+		}
+		
 		if (Type == SupplyDropSlot.SlotType.StoreItems && slotItemList.Count == 0)
 		{
 			cloneRelevantStoreItems();
@@ -104,20 +115,9 @@ public class SupplyDropSlot : MonoBehaviour
 			setupMaskingForCurrency();
 		}
 		
-		// If the mask camera was not set in the inspector then find it manually
-		if (maskCameraReference == null)
-		{
-			maskCameraReference = GameObject.Find("MaskCamera").camera;
-		}
-		
 		RefreshLayers();
 		determineTotalCost();
 		slotComponents = gameObject.GetComponents<SupplyDropSlot>();
-		
-		if (FacebookManager.Instance != null)
-		{
-			SupplyDropSlot.MaskLayerNumber = 17;
-		}
 	}
 
 	// Called when the gameobject is activated
@@ -415,7 +415,7 @@ public class SupplyDropSlot : MonoBehaviour
 		    currentSlotItem.SetActiveRecursively(false);
 
 		// Display a new one
-		int randomNumber = Random.Range(0, slotItemList.Count - 1);
+		int randomNumber = Random.Range(0, slotItemList.Count);
 		if (currentSlotItem == slotItemList[randomNumber])
 		{
 			if (randomNumber < slotItemList.Count - 1)
@@ -424,7 +424,7 @@ public class SupplyDropSlot : MonoBehaviour
 			}
 			else
 			{
-				randomNumber = Random.Range(0, slotItemList.Count - 2);
+				randomNumber = Random.Range(0, slotItemList.Count - 1);
 			}
 		}
 
