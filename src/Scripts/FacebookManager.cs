@@ -881,7 +881,7 @@ using UnityEngine;
 			RC4 rc4 = new RC4(encryptedKey, data);
 			string encryptedData = RC4.StrToHexStr(rc4.EnDeCrypt());
 			
-			inboxRequest = new WWW(FacebookManager.GetInboxContentsUrl);
+			inboxRequest = new WWW(FacebookManager.GetInboxContentsUrl + "?d=" + encryptedData);
 				
 			yield return inboxRequest;
 			if(inboxRequest.error != null) {

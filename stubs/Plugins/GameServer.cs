@@ -29,7 +29,7 @@ public static class GameServer
 		Engine.OnReset += () => { lock (gate) { data = null; Session = null; nonces.Clear(); } };
 	}
 
-	// The player the page has logged in (the PHP session): whose inbox get_inbox_contents.php returns.
+	// The player the page has logged in (the PHP session): whose gifts use_gift.php marks used and the page sends.
 	public static string Session { get; private set; }
 
 	// The stand-in's control surface: starts the server on a free port (once a process) and returns the URL the web
@@ -169,7 +169,7 @@ public static class GameServer
 		case "get_inbox_contents.php":
 			ArrayList inbox = new ArrayList();
 			foreach (Hashtable gift in (IList)Data()["gifts"])
-				if ((string)gift["recipient_id"] == Session && (string)gift["used"] == "0")
+				if ((string)gift["recipient_id"] == (string)d["facebookId"] && (string)gift["used"] == "0")
 					inbox.Add(gift);
 			text = MiniJSON.jsonEncode(inbox);
 			break;
