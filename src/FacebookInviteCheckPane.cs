@@ -47,6 +47,7 @@ public class FacebookInviteCheckPane : MonoBehaviour
 	
 	public void AssignInfo(InvitePanelInfo info)
 	{
+		invitePanelInfo = info;
 		userId = info.id;
 		SetName(info.name);
 		SetPicUrl(info.picUrl);

@@ -116,6 +116,14 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal(2, FacebookSendGiftsPanel.Instance.scrollingList.GetItem(0).gameObject.transform.childCount);
 	}
 
+	[Fact]
+	public void TheSendGiftsPanelFindsAFriendsPaneByTheirId()
+	{
+		Boot();
+		Type("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2");
+		Assert.Equal("100003", FacebookSendGiftsPanel.Instance.GetPaneByFriendId("100003").GetComponent<FacebookInviteCheckPane>().userId);
+	}
+
 	// The drop's slots stop on coins or grubs and on a store item: what their texts name, the server now keeps.
 	[Fact]
 	public void AGiftOpenedIsMarkedUsedAndItsSupplyDropGrantsThroughTheServerWhatItsReelsName()
