@@ -88,6 +88,15 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal("PlayerPane(Clone)", FriendsDisplay.Instance.rankingsScrollList.GetItem(4).gameObject.name);
 	}
 
+	// A row added this frame has no friend info yet: a lookup passes over it.
+	[Fact]
+	public void ALookupPassesOverALeaderboardRowNotYetFilled()
+	{
+		Boot();
+		FriendsDisplay.Instance.AddFriendPane(new FacebookFriendInfo { facebookId = "100005", name = "Kim Novak" });
+		Assert.Null(FriendsDisplay.Instance.GetFriendPaneByUserId("100006"));
+	}
+
 	List<string> Ranking()
 	{
 		List<string> names = new List<string>();

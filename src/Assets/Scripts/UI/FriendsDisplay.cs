@@ -121,6 +121,8 @@ public class FriendsDisplay : MonoBehaviour {
 			Debug.Log(go);
 			Debug.Log(pane);
 			
+			if ( pane == null ) continue; // not a friend pane
+			if ( pane.friendInfo == null ) continue; // bad data
 			if ( pane.friendInfo.facebookId == facebookId ) {
 				return pane;
 			}
