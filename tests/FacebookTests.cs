@@ -288,6 +288,20 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Null(GameObject.Find("CreditsScreen"));
 	}
 
+	// After the intro the head start buttons shown are the ones flagged available (the space key takes the flagged one).
+	[Theory]
+	[InlineData(1, true)]
+	public void TheHeadStartsOwnedAreFlaggedAvailableAfterTheIntro(int headStarts, bool headStartAvailable)
+	{
+		Boot();
+		GameState.Instance.IsTutorialActive = false;
+		GameState.Instance.HeadStartCount = headStarts;
+		GameState.Instance.SuperHeadStartCount = 1;
+		Type("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 4.5");
+		Assert.True(FacebookGameplayPanel.Instance.IsMegaBoostAvailableNow);
+		Assert.Equal(headStartAvailable, FacebookGameplayPanel.Instance.IsSuperBoostAvailableNow);
+	}
+
 	[Fact]
 	public void ARunSteeredPastAFriendsMarkerEndsInTheResultsWhichSaveTheProgressToTheServer()
 	{

@@ -576,7 +576,7 @@ public class FacebookGameplayPanel : MonoBehaviour
                 SuperBoost.transform.position = new Vector3(-2, 10, 0);
                 MegaBoost.transform.position = new Vector3(2, 10, 0);
                 isMegaBoostAvailableNow = true;
-                isSuperBoostAvailableNow = false;
+                isSuperBoostAvailableNow = true;
 
             }
             else if (gameState.HeadStartCount > 0 && !gameState.ZenModeActive)
