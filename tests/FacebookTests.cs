@@ -288,9 +288,10 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Null(GameObject.Find("CreditsScreen"));
 	}
 
-	// After the intro the head start buttons shown are the ones flagged available (the space key takes the flagged one).
+	// After the intro the head start buttons shown are the ones flagged available.
 	[Theory]
 	[InlineData(1, true)]
+	[InlineData(0, false)]
 	public void TheHeadStartsOwnedAreFlaggedAvailableAfterTheIntro(int headStarts, bool headStartAvailable)
 	{
 		Boot();

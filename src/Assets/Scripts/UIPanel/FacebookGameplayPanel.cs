@@ -591,7 +591,7 @@ public class FacebookGameplayPanel : MonoBehaviour
                 MegaBoost.SetActiveRecursively(true);
                 MegaBoost.transform.position = new Vector3(0, 10, 0);
                 isMegaBoostAvailableNow = true;
-                isSuperBoostAvailableNow = true;
+                isSuperBoostAvailableNow = false;
             }
             Invoke("HideBoostButtons", 5);
             chopper.OnRefuelComplete();
