@@ -51,7 +51,8 @@ public class FacebookInviteCheckPane : MonoBehaviour
 		userId = info.id;
 		SetName(info.name);
 		SetPicUrl(info.picUrl);
-		StartCoroutine(RequestSquarePicTexture(this.picUrl));
+		if(picUrl != string.Empty)
+			StartCoroutine(RequestSquarePicTexture(this.picUrl));
 	}
 	
 	public void OnEnable()
