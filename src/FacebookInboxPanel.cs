@@ -70,7 +70,7 @@ public class FacebookInboxPanel : MonoBehaviour
 			
 			if(!component)
 				continue;
-			storedGiftInfos.Add(component.GiftInfo);
+			storedGiftInfos.Insert(0, component.GiftInfo);
 		}
 		
 		ClearPanes();
