@@ -41,6 +41,10 @@ public class FacebookInvitePanel : MonoBehaviour
 		UpdateSelectAllCheckMark();
 	}
 	
+	void OnDestroy () {
+		CheckMarkUpdated -= OnCheckMarkUpdated;
+	}
+	
 	IEnumerator WaitOneFrame()
 	{
 		yield return null;
