@@ -69,7 +69,13 @@ public class FacebookSendGiftsPanel : MonoBehaviour
 		instance = this;
 		StartCoroutine(WaitOneFrame());
 		uiPanelManager = GameObject.Find("FacebookPanelManager").GetComponent<UIPanelManager>() as UIPanelManager;
+		CheckMarkUpdated += OnCheckMarkUpdated;
 		UpdateSelectAllCheckMark();
+	}
+	
+	void OnDestroy ()
+	{
+		CheckMarkUpdated -= OnCheckMarkUpdated;
 	}
 	
 	IEnumerator WaitOneFrame()
