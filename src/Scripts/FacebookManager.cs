@@ -1389,7 +1389,8 @@ using UnityEngine;
 					
 					if(xr.GetAttribute("isFlashSaleCandidate") != null) {
 						item.isFlashSaleCandidate = (int.Parse(xr.GetAttribute("isFlashSaleCandidate")) == 1);							
-						flashSaleCandidates.Add(item);
+						if(item.isFlashSaleCandidate)
+							flashSaleCandidates.Add(item);
 					}
 					storeItems.Add(item);
 				}
