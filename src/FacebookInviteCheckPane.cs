@@ -47,10 +47,12 @@ public class FacebookInviteCheckPane : MonoBehaviour
 	
 	public void AssignInfo(InvitePanelInfo info)
 	{
+		invitePanelInfo = info;
 		userId = info.id;
 		SetName(info.name);
 		SetPicUrl(info.picUrl);
-		StartCoroutine(RequestSquarePicTexture(this.picUrl));
+		if(picUrl != string.Empty)
+			StartCoroutine(RequestSquarePicTexture(this.picUrl));
 	}
 	
 	public void OnEnable()

@@ -88,6 +88,15 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal("PlayerPane(Clone)", FriendsDisplay.Instance.rankingsScrollList.GetItem(4).gameObject.name);
 	}
 
+	// A row added this frame has no friend info yet: a lookup passes over it.
+	[Fact]
+	public void ALookupPassesOverALeaderboardRowNotYetFilled()
+	{
+		Boot();
+		FriendsDisplay.Instance.AddFriendPane(new FacebookFriendInfo { facebookId = "100005", name = "Kim Novak" });
+		Assert.Null(FriendsDisplay.Instance.GetFriendPaneByUserId("100006"));
+	}
+
 	List<string> Ranking()
 	{
 		List<string> names = new List<string>();
@@ -114,6 +123,14 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal("100003", GameServer.Gift("3")["recipient_id"]);
 		Type("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2");
 		Assert.Equal(2, FacebookSendGiftsPanel.Instance.scrollingList.GetItem(0).gameObject.transform.childCount);
+	}
+
+	[Fact]
+	public void TheSendGiftsPanelFindsAFriendsPaneByTheirId()
+	{
+		Boot();
+		Type("tap InboxButton", "wait 0.2", "tap SendGiftsButton", "wait 0.2");
+		Assert.Equal("100003", FacebookSendGiftsPanel.Instance.GetPaneByFriendId("100003").GetComponent<FacebookInviteCheckPane>().userId);
 	}
 
 	// The drop's slots stop on coins or grubs and on a store item: what their texts name, the server now keeps.
@@ -269,6 +286,21 @@ public class FacebookTests : EngineTest, IDisposable
 		Assert.Equal("Design and Programming", scroller.GetChild(2).GetComponent<SpriteText>().Text);
 		Type("tap CloseCreditsButton");
 		Assert.Null(GameObject.Find("CreditsScreen"));
+	}
+
+	// After the intro the head start buttons shown are the ones flagged available.
+	[Theory]
+	[InlineData(1, true)]
+	[InlineData(0, false)]
+	public void TheHeadStartsOwnedAreFlaggedAvailableAfterTheIntro(int headStarts, bool headStartAvailable)
+	{
+		Boot();
+		GameState.Instance.IsTutorialActive = false;
+		GameState.Instance.HeadStartCount = headStarts;
+		GameState.Instance.SuperHeadStartCount = 1;
+		Type("tap CollectButton", "tap NoButton", "tap Play", "tap Play", "wait 4.5");
+		Assert.True(FacebookGameplayPanel.Instance.IsMegaBoostAvailableNow);
+		Assert.Equal(headStartAvailable, FacebookGameplayPanel.Instance.IsSuperBoostAvailableNow);
 	}
 
 	[Fact]

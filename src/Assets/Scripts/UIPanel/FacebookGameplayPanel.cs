@@ -576,7 +576,7 @@ public class FacebookGameplayPanel : MonoBehaviour
                 SuperBoost.transform.position = new Vector3(-2, 10, 0);
                 MegaBoost.transform.position = new Vector3(2, 10, 0);
                 isMegaBoostAvailableNow = true;
-                isSuperBoostAvailableNow = false;
+                isSuperBoostAvailableNow = true;
 
             }
             else if (gameState.HeadStartCount > 0 && !gameState.ZenModeActive)
@@ -591,7 +591,7 @@ public class FacebookGameplayPanel : MonoBehaviour
                 MegaBoost.SetActiveRecursively(true);
                 MegaBoost.transform.position = new Vector3(0, 10, 0);
                 isMegaBoostAvailableNow = true;
-                isSuperBoostAvailableNow = true;
+                isSuperBoostAvailableNow = false;
             }
             Invoke("HideBoostButtons", 5);
             chopper.OnRefuelComplete();
