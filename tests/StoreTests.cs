@@ -36,6 +36,12 @@ public class StoreTests : EngineTest, IDisposable
 		Engine.Frame();
 	}
 
+	// The flash sale the loaded scene's manager runs.
+	static FlashSale Sale()
+	{
+		return GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+	}
+
 	[Fact]
 	public void GearIsBoughtWithCoinsAndEquippedAndTooDearCharactersBringInMoreCoins()
 	{
@@ -172,7 +178,7 @@ public class StoreTests : EngineTest, IDisposable
 		Load(0, 0);
 		FlashSale.StartingLength = new[] { 6f };
 		GameState.Instance.FSStartTime = DateTime.Today.AddHours(-4).ToString();
-		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		FlashSale sale = Sale();
 		Assert.Equal(DateTime.Now.Hour < 2, sale.ResumeSale(false, "GearGPS", .5f, false, true, 1));
 		Assert.Equal((DateTime.Today.AddHours(2) - DateTime.Now).Hours, int.Parse(sale.timeLeft.Split(':')[0]));
 	}
@@ -182,7 +188,7 @@ public class StoreTests : EngineTest, IDisposable
 	public void SalesWithinReachDrawTheLargestDiscountToo()
 	{
 		Load(0, 0);
-		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		FlashSale sale = Sale();
 		sale.chanceOfJustOutOfReach = 0;
 		List<float> discounts = new List<float>();
 		for (int i = 0; i < 60; i++)
@@ -199,7 +205,7 @@ public class StoreTests : EngineTest, IDisposable
 	{
 		Load(0, 8);
 		GameState.Instance.CurrentCoins = 1000000;
-		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		FlashSale sale = Sale();
 		sale.chanceOfJustOutOfReach = 100;
 		for (int i = 0; i < 30; i++)
 		{
@@ -215,7 +221,7 @@ public class StoreTests : EngineTest, IDisposable
 	{
 		Load(0, 1000000);
 		GameState.Instance.CurrentCoins = 1000000;
-		FlashSale sale = GameObject.Find("FlashSaleManager").GetComponent<FlashSaleManager>().currentSale;
+		FlashSale sale = Sale();
 		sale.chanceOfJustOutOfReach = 100;
 		sale.StartSale(sale.flashSaleManager.StoreScrollList);
 		Assert.True(sale.started);
