@@ -3621,7 +3621,7 @@ public class GameWorld : MonoBehaviour
 				currentPiece.BoxColliders.Length == 0 )
 			{
 				result = true;
-				GameObject powerUp = (GameObject)Instantiate( GoldenGrubPrefab ) as GameObject;
+				GameObject powerUp = Instantiate( GoldenGrubPrefab ) as GameObject;
 				powerUp.transform.parent = currentPiece.ConnectionTransforms[0];
 				currentPiece.AttachedPowerUp = powerUp.GetComponent<PowerUp>();	
 				
@@ -3806,7 +3806,7 @@ public class GameWorld : MonoBehaviour
 	
 	private void SpawnDistanceMarker( string title, PlatformPiece currentPiece )
 	{
-		GameObject marker = (GameObject)Instantiate( HighScoreMarkerPrefab ) as GameObject;
+		GameObject marker = Instantiate( HighScoreMarkerPrefab ) as GameObject;
 		ScoreMarker markerScript = marker.GetComponent<ScoreMarker>();
 		markerScript.ScoreText.Text = title;
 		currentPiece.AddDistanceMarker( marker );
