@@ -1776,8 +1776,7 @@ public class GameWorld : MonoBehaviour
 		
 		acceleration = (currentSpeed-currentMaxSpeed) * 0.5f;
 
-		Vector3 cameraPosition = initialCameraLocalPosition;
-		CameraTransform.localPosition = cameraPosition;
+		CameraTransform.localPosition = initialCameraLocalPosition;
 	}
 		
 	private void OnBoostDisabled()
@@ -3984,8 +3983,7 @@ public class GameWorld : MonoBehaviour
 			if( isInBaseJump )
 			{
 				// Move World to push the dude back to the center
-				Vector3 temp = new Vector3( 0.0f, 0.0f, safePlatform.transform.position.z );
-				worldTransform.position -= temp;
+				worldTransform.position -= new Vector3( 0.0f, 0.0f, safePlatform.transform.position.z );
 			}
 			else
 			{
