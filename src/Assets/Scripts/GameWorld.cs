@@ -1632,9 +1632,9 @@ public class GameWorld : MonoBehaviour
 		}
 		
 		// Trapped Animal Escapes
-		float volume = UnityEngine.Random.Range(0.0f, 1.0f );
+		float escapeChance = UnityEngine.Random.Range(0.0f, 1.0f );
 				
-		if (volume < 0.2f)
+		if (escapeChance < 0.2f)
 		{
 			AudioMgr.Instance.PlayVO(VoBearEscape);
 		}
