@@ -158,7 +158,7 @@ public static partial class Scenes
 		world.WaterTransforms[0].position = new Vector3(0f, -0.5f, 0f);
 		world.WaterTransforms[1].position = new Vector3(0f, -0.5f, 100f);
 		world.EnvironmentColors = new[] { new Color(0.5f, 0.7f, 0.5f), new Color(0.9f, 0.8f, 0.6f), new Color(0.3f, 0.6f, 0.4f), new Color(0.8f, 0.9f, 1f), new Color(0.4f, 0.5f, 0.3f) };
-		world.FloorTextures = new Texture[5];
+		world.FloorTextures = new Texture[Environments.Length];
 		world.FloorTextures[0] = Texture("ForestFloor");
 		world.AnimalsTransform = Node("Animals", null).transform;
 		GameObject bear = Node("Bear", world.AnimalsTransform);
