@@ -1632,9 +1632,9 @@ public class GameWorld : MonoBehaviour
 		}
 		
 		// Trapped Animal Escapes
-		float volume = UnityEngine.Random.Range(0.0f, 1.0f );
+		float escapeChance = UnityEngine.Random.Range(0.0f, 1.0f );
 				
-		if (volume < 0.2f)
+		if (escapeChance < 0.2f)
 		{
 			AudioMgr.Instance.PlayVO(VoBearEscape);
 		}
@@ -1776,8 +1776,7 @@ public class GameWorld : MonoBehaviour
 		
 		acceleration = (currentSpeed-currentMaxSpeed) * 0.5f;
 
-		Vector3 cameraPosition = initialCameraLocalPosition;
-		CameraTransform.localPosition = cameraPosition;
+		CameraTransform.localPosition = initialCameraLocalPosition;
 	}
 		
 	private void OnBoostDisabled()
@@ -3621,7 +3620,7 @@ public class GameWorld : MonoBehaviour
 				currentPiece.BoxColliders.Length == 0 )
 			{
 				result = true;
-				GameObject powerUp = (GameObject)Instantiate( GoldenGrubPrefab ) as GameObject;
+				GameObject powerUp = Instantiate( GoldenGrubPrefab ) as GameObject;
 				powerUp.transform.parent = currentPiece.ConnectionTransforms[0];
 				currentPiece.AttachedPowerUp = powerUp.GetComponent<PowerUp>();	
 				
@@ -3806,7 +3805,7 @@ public class GameWorld : MonoBehaviour
 	
 	private void SpawnDistanceMarker( string title, PlatformPiece currentPiece )
 	{
-		GameObject marker = (GameObject)Instantiate( HighScoreMarkerPrefab ) as GameObject;
+		GameObject marker = Instantiate( HighScoreMarkerPrefab ) as GameObject;
 		ScoreMarker markerScript = marker.GetComponent<ScoreMarker>();
 		markerScript.ScoreText.Text = title;
 		currentPiece.AddDistanceMarker( marker );
@@ -3984,8 +3983,7 @@ public class GameWorld : MonoBehaviour
 			if( isInBaseJump )
 			{
 				// Move World to push the dude back to the center
-				Vector3 temp = new Vector3( 0.0f, 0.0f, safePlatform.transform.position.z );
-				worldTransform.position -= temp;
+				worldTransform.position -= new Vector3( 0.0f, 0.0f, safePlatform.transform.position.z );
 			}
 			else
 			{
