@@ -205,16 +205,16 @@ public class CacheBaker : MonoBehaviour {
 
         //Since theme does not matter for jungle waterfall, we just initialize it in one spot
         //instead of an array
-        GameObject JxcacheObj = new GameObject();
-        JxcacheObj.transform.parent = loader.transform;
-        JxcacheObj.name = "Cache-" + JungleWaterfallPrefab.name;
-        JungleWaterfallCache = JxcacheObj.AddComponent<PrefabCache>();
+        GameObject jungleWaterfallCacheObj = new GameObject();
+        jungleWaterfallCacheObj.transform.parent = loader.transform;
+        jungleWaterfallCacheObj.name = "Cache-" + JungleWaterfallPrefab.name;
+        JungleWaterfallCache = jungleWaterfallCacheObj.AddComponent<PrefabCache>();
         JungleWaterfallCache.Initialize(JungleWaterfallPrefab, 2, true);
 
-        GameObject PcacheObj = new GameObject();
-        PcacheObj.transform.parent = loader.transform;
-        PcacheObj.name = "Cache-" + PatagoniaPillarPrefab.name;
-        PatagoniaPillarCache = PcacheObj.AddComponent<PrefabCache>();
+        GameObject patagoniaPillarCacheObj = new GameObject();
+        patagoniaPillarCacheObj.transform.parent = loader.transform;
+        patagoniaPillarCacheObj.name = "Cache-" + PatagoniaPillarPrefab.name;
+        PatagoniaPillarCache = patagoniaPillarCacheObj.AddComponent<PrefabCache>();
         PatagoniaPillarCache.Initialize(PatagoniaPillarPrefab, 4, true);
     }
     void AssignCaches()
