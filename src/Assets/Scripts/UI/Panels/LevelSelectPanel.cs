@@ -33,8 +33,8 @@ public class LevelSelectPanel : MonoBehaviour {
 		
 		initialGearPosition = GearTransform.localPosition;
 		
-		MusicMgr = GameObject.FindGameObjectWithTag("AudioListener").GetComponent<MusicManager>() as MusicManager;
-		MenuSource = GameObject.FindGameObjectWithTag("AudioListener").GetComponent<AudioSource>() as AudioSource;
+		MusicMgr = GameObject.FindGameObjectWithTag("AudioListener").GetComponent<MusicManager>();
+		MenuSource = GameObject.FindGameObjectWithTag("AudioListener").GetComponent<AudioSource>();
 		ScrollList.AddItemSnappedDelegate(OnItemSnapped);
     }
 	

@@ -29,8 +29,8 @@ public class MainMenuPanel : MonoBehaviour {
 	void Awake()
 	{
 		Time.timeScale = 0.0f;		
-		MusicMgr = GameObject.FindGameObjectWithTag("AudioListener").GetComponent<MusicManager>() as MusicManager;
-		MenuSource = GameObject.FindGameObjectWithTag("AudioListener").GetComponent<AudioSource>() as AudioSource;
+		MusicMgr = GameObject.FindGameObjectWithTag("AudioListener").GetComponent<MusicManager>();
+		MenuSource = GameObject.FindGameObjectWithTag("AudioListener").GetComponent<AudioSource>();
 
 		MenuSource.playOnAwake = false;
 		MenuSource.ignoreListenerVolume = true;
