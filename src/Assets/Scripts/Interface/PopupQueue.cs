@@ -62,7 +62,7 @@ public class PopupQueue : MonoBehaviour
 		PopupRemoved += onPopupRemoved;
 		
 		//Get the next popup that was in the queue. Don't dequeue it until the popup is closed.
-		Popup currentPopupInQueue = (Popup)popupQueue.Peek();
+		Popup currentPopupInQueue = popupQueue.Peek();
 
 		//Call the popup's method responsibly for displaying it.
 		currentPopupInQueue.scriptWithMethodToInvoke.SendMessage(currentPopupInQueue.methodName, currentPopupInQueue.args);	
