@@ -13,11 +13,11 @@ public class ObjectivesPanel : MonoBehaviour
 	{
 		if(!isInitialized) return;
 		
-		for(int i = 0; i < 32; i++)
+		for(int i = 0; i < GameState.ObjectiveCount; i++)
 		{
 			GameObject go = Instantiate(ItemPrefab) as GameObject;
 			ObjectiveItem itemScript = go.GetComponent<ObjectiveItem>();
-			GameState.SaveKey objective = (GameState.SaveKey)(29 + i);
+			GameState.SaveKey objective = GameState.SaveKey.ObjectiveOne + i;
 			itemScript.TitleText.Text = GameState.Instance.GetObjectiveTitle(objective);
             itemScript.DescriptionText.Text = GameState.Instance.GetObjectiveDescription(objective);
 			
