@@ -82,8 +82,7 @@ public class CreditsScreen : MonoBehaviour
 	            if(reader.LocalName == "title")  
 				{
 					CreditsTitle title = new CreditsTitle();
-					string currName = reader.GetAttribute("value");
-					title.name = currName;
+					title.name = reader.GetAttribute("value");
 					
 					Debug.Log(title.name);
 					
