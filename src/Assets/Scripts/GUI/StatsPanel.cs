@@ -94,11 +94,11 @@ public class StatsPanel : MonoBehaviour
 		{
 			lerpAmount = 1f;
 		}
-		Vector3 localMelsavelPos = iTween.PointOnPath(GameOverPanel.LocalPathPoints, lerpAmount);
+		Vector3 localZennoroPos = iTween.PointOnPath(GameOverPanel.LocalPathPoints, lerpAmount);
 		
-		Vector3 melsavelPos = GreenHillGameObject.transform.localToWorldMatrix.MultiplyPoint3x4(localMelsavelPos);
-		melsavelPos.x -= 30f;
-		ZennoroGameObject.transform.position = melsavelPos;
+		Vector3 zennoroPos = GreenHillGameObject.transform.localToWorldMatrix.MultiplyPoint3x4(localZennoroPos);
+		zennoroPos.x -= 30f;
+		ZennoroGameObject.transform.position = zennoroPos;
 		Vector3 pos = ZennoroGameObject.transform.position;
 		pos.y += 0.05f;
 		ZennoroGameObject.transform.position = pos;
