@@ -216,11 +216,11 @@ public class iTween : MonoBehaviour
 		string message = args[key] as string;
 		if (message == null)
 			return;
-		GameObject to = receiver as GameObject ?? gameObject;
+		GameObject target = receiver as GameObject ?? gameObject;
 		if (arg != null)
-			to.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		else
-			to.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage(message, SendMessageOptions.DontRequireReceiver);
 	}
 
 	void Update()
