@@ -54,8 +54,8 @@ public class MoreCoinsCounter : MonoBehaviour
 		countText.Text = numFree.ToString();
 
 		// hide this entire counter in the case that nothing needs attention
-		Vector3 test = gameObject.transform.localPosition;
-		test.z = (numFree == 0)?1000:(-0.5f);
-		gameObject.transform.localPosition = test;
+		Vector3 pos = gameObject.transform.localPosition;
+		pos.z = (numFree == 0)?1000:(-0.5f);
+		gameObject.transform.localPosition = pos;
 	}
 }
