@@ -327,10 +327,10 @@ public class FlashSale : MonoBehaviour {
             int length = flashSaleManager.IAPScrollList.sceneItems.Length;
         
             for (int i = 0; i < length; i++) {
-                MoreCoinsItem StoreItem = flashSaleManager.IAPScrollList.sceneItems[i].GetComponent<MoreCoinsItem>();
+                MoreCoinsItem moreCoinsItem = flashSaleManager.IAPScrollList.sceneItems[i].GetComponent<MoreCoinsItem>();
 
-                if (StoreItem && StoreItem.ProductID == lookupString) {
-                    IAPSaleItem = StoreItem;
+                if (moreCoinsItem && moreCoinsItem.ProductID == lookupString) {
+                    IAPSaleItem = moreCoinsItem;
 
                     return true;
                 }
