@@ -443,9 +443,7 @@ public class FlashSale : MonoBehaviour {
                 validCoinsObjects.Add(MoreCoinsItem);
             }
         }
-        MoreCoinsItem selectedMoreCoinsItem = getRandItem(validCoinsObjects);
-
-        return selectedMoreCoinsItem;
+        return getRandItem(validCoinsObjects);
         
     }
     
