@@ -288,7 +288,7 @@ public static partial class Scenes
 		static UIButton Button(Transform parent, string name, MonoBehaviour script, string method)
 		{
 			GameObject go = Part(parent, name);
-			UIButton button = parent.GetComponent<UIListItemContainer>() ? go.AddComponent<UIButtonForScrollList>() : (UIButton)go.AddComponent<UIActionBtn>();
+			UIButton button = parent.GetComponent<UIListItemContainer>() ? go.AddComponent<UIButtonForScrollList>() : go.AddComponent<UIActionBtn>();
 			button.scriptWithMethodToInvoke = script;
 			button.methodToInvoke = method;
 			return button;
