@@ -22,7 +22,7 @@ public class FacebookObjectivesPanel : MonoBehaviour
 		for(int i = 0; i < 32; i++)
 		{
 			GameObject item 		= (GameObject)Instantiate(ItemPrefab);
-			ObjectiveItem objItem 	= item.GetComponent<ObjectiveItem>() as ObjectiveItem;
+			ObjectiveItem objItem 	= item.GetComponent<ObjectiveItem>();
 			
 	   		GameState.SaveKey key 	= GameState.SaveKey.ObjectiveOne + i;
 			

@@ -46,7 +46,7 @@ public class FacebookSendGiftsPanel : MonoBehaviour
 			
 			for(int i = 0; i < count; i++)
 			{
-				FacebookInviteCheckPane checkPane = panes[i].GetComponent<FacebookInviteCheckPane>() as FacebookInviteCheckPane;
+				FacebookInviteCheckPane checkPane = panes[i].GetComponent<FacebookInviteCheckPane>();
 				
 				if(!checkPane.IsChecked)
 					return false;
@@ -68,7 +68,7 @@ public class FacebookSendGiftsPanel : MonoBehaviour
 	{
 		instance = this;
 		StartCoroutine(WaitOneFrame());
-		uiPanelManager = GameObject.Find("FacebookPanelManager").GetComponent<UIPanelManager>() as UIPanelManager;
+		uiPanelManager = GameObject.Find("FacebookPanelManager").GetComponent<UIPanelManager>();
 		CheckMarkUpdated += OnCheckMarkUpdated;
 		UpdateSelectAllCheckMark();
 	}
@@ -101,7 +101,7 @@ public class FacebookSendGiftsPanel : MonoBehaviour
 		
 		for(int i = 0; i < count; i++)
 		{
-			FacebookInviteCheckPane checkPane = panes[i].GetComponentInChildren<FacebookInviteCheckPane>() as FacebookInviteCheckPane;
+			FacebookInviteCheckPane checkPane = panes[i].GetComponentInChildren<FacebookInviteCheckPane>();
 			
 			checkPane.IsChecked = true;
 		}			
@@ -113,7 +113,7 @@ public class FacebookSendGiftsPanel : MonoBehaviour
 		
 		for(int i = 0; i < count; i++)
 		{
-			FacebookInviteCheckPane checkPane = panes[i].GetComponentInChildren<FacebookInviteCheckPane>() as FacebookInviteCheckPane;
+			FacebookInviteCheckPane checkPane = panes[i].GetComponentInChildren<FacebookInviteCheckPane>();
 			
 			checkPane.IsChecked = false;
 		}			
@@ -141,7 +141,7 @@ public class FacebookSendGiftsPanel : MonoBehaviour
 		}
 		
 		
-		UIListItemContainer paneRow = currentPaneRow.GetComponent<UIListItemContainer>() as UIListItemContainer;
+		UIListItemContainer paneRow = currentPaneRow.GetComponent<UIListItemContainer>();
 		
 		if(paneRow.GetScrollList() == null)
 		{
@@ -149,7 +149,7 @@ public class FacebookSendGiftsPanel : MonoBehaviour
 		}
 		
 		GameObject pane = (GameObject) Instantiate(friendPane);
-		FacebookInviteCheckPane paneScript = pane.GetComponent<FacebookInviteCheckPane>() as FacebookInviteCheckPane;
+		FacebookInviteCheckPane paneScript = pane.GetComponent<FacebookInviteCheckPane>();
 		paneScript.AssignInfo(info);
 		pane.transform.parent = currentPaneRow.transform;
 		Vector3 localXBasedPos = new Vector3(currentColumn*paneSpacing.x, 0,-1);
@@ -175,7 +175,7 @@ public class FacebookSendGiftsPanel : MonoBehaviour
 		
 		for(int i = 0; i < count; i++)
 		{
-			FacebookInviteCheckPane pane = panes[i].GetComponent<FacebookInviteCheckPane>() as FacebookInviteCheckPane;
+			FacebookInviteCheckPane pane = panes[i].GetComponent<FacebookInviteCheckPane>();
 
 			InvitePanelInfo infoInPane = pane.invitePanelInfo;
 			if(infoInPane.id == id)
@@ -198,7 +198,7 @@ public class FacebookSendGiftsPanel : MonoBehaviour
 		Debug.Log(count);
 		for(int i = 0; i < count; i++)
 		{
-			FacebookInviteCheckPane pane = panes[i].GetComponentInChildren<FacebookInviteCheckPane>() as FacebookInviteCheckPane;
+			FacebookInviteCheckPane pane = panes[i].GetComponentInChildren<FacebookInviteCheckPane>();
 			
 			if(pane.IsChecked){
 				if(numSelected > 0)
