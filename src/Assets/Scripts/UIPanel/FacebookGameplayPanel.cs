@@ -1342,22 +1342,22 @@ public class FacebookGameplayPanel : MonoBehaviour
         ItemUsedText.gameObject.SetActiveRecursively(true);
         ItemUsedText.transform.localScale = Vector3.zero;
 
-        Tween tim_introOut =
+        Tween inTween =
         new Tween(ItemUsedText.transform, 0.25f,
         itemUsedInTweenConfig,
         null);
 
-        Tween tim_introOut2 =
+        Tween outTween =
         new Tween(ItemUsedText.transform, 0.25f,
         itemUsedOutTweenConfig,
         null);
 
         TweenChain chain = new TweenChain();
         chain.append(
-        tim_introOut as AbstractTween)
+        inTween)
                         .appendDelay(1.0f)
-                        .append(tim_introOut2 as AbstractTween);
-        (chain as AbstractTween).play();
+                        .append(outTween);
+        chain.play();
         ItemUsedTitleText.gameObject.SetActiveRecursively(false);
 
     }
