@@ -154,9 +154,9 @@ public class FacebookStatsPanel : MonoBehaviour
 		newPosition.y					+= 0.05f;						
 		ZennoroGameObject.transform.position	= newPosition;
 		
-		AspectRatioScaler isletonScaler = (AspectRatioScaler)ZennoroGameObject.GetComponent(typeof(AspectRatioScaler));
-		if(isletonScaler != null)
-			isletonScaler.ApplyModifications();
+		AspectRatioScaler zennoroScaler = (AspectRatioScaler)ZennoroGameObject.GetComponent(typeof(AspectRatioScaler));
+		if(zennoroScaler != null)
+			zennoroScaler.ApplyModifications();
 			
 		
 		// update the next level distance
