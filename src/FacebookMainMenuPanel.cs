@@ -210,10 +210,10 @@ public class FacebookMainMenuPanel : MonoBehaviour
 	/// </param>
 	void ApplyAspectRatioModifications(GameObject _object)
 	{
-		AspectRatioScaler[] cams = _object.GetComponents<AspectRatioScaler>();
+		AspectRatioScaler[] scalers = _object.GetComponents<AspectRatioScaler>();
 		
-		foreach (AspectRatioScaler cam in cams)
-		    cam.ApplyModifications();
+		foreach (AspectRatioScaler scaler in scalers)
+		    scaler.ApplyModifications();
 	}
 	
 	
