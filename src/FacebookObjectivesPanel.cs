@@ -19,7 +19,7 @@ public class FacebookObjectivesPanel : MonoBehaviour
 			return;
 		
 		// load up the list
-		for(int i = 0; i < 32; i++)
+		for(int i = 0; i < GameState.ObjectiveCount; i++)
 		{
 			GameObject item 		= (GameObject)Instantiate(ItemPrefab);
 			ObjectiveItem objItem 	= item.GetComponent<ObjectiveItem>();
