@@ -583,7 +583,7 @@ using UnityEngine;
 			string tomorrowsReward = playerInfo["tomorrowsReward"] != null ? playerInfo["tomorrowsReward"].ToString() : null;
 			long hoursElapsed = long.Parse(playerInfo["hoursElapsed"].ToString());
 			
-			bool isDayElapsed = (hoursElapsed >= 16);
+			bool isDayElapsed = (hoursElapsed >= HoursPerDailyRewardDay);
 			bool isSecondDayElapsed = (hoursElapsed >= 32);
 			bool areRewardsNull = (playerInfo["todaysReward"] == null || playerInfo["tomorrowsReward"] == null);
 			
