@@ -726,8 +726,7 @@ using UnityEngine;
 				return;
 			}
 			
-			FriendInfoSortByRank isbc = new FriendInfoSortByRank();
-			rankedFriendsInfo.Sort(isbc);
+			rankedFriendsInfo.Sort(new FriendInfoSortByRank());
 			FriendsDisplay.Instance.ClearLeaderboard();
 			LoadFriendPicSquares();
 		}
