@@ -19,10 +19,10 @@ public class FacebookObjectivesPanel : MonoBehaviour
 			return;
 		
 		// load up the list
-		for(int i = 0; i < 32; i++)
+		for(int i = 0; i < GameState.ObjectiveCount; i++)
 		{
 			GameObject item 		= (GameObject)Instantiate(ItemPrefab);
-			ObjectiveItem objItem 	= item.GetComponent<ObjectiveItem>() as ObjectiveItem;
+			ObjectiveItem objItem 	= item.GetComponent<ObjectiveItem>();
 			
 	   		GameState.SaveKey key 	= GameState.SaveKey.ObjectiveOne + i;
 			
